@@ -73,11 +73,11 @@ namespace SelroVan.Persistence
                     : record.Title,
             };
 
-            c.SetBaseStat(Stat.Str, record.Strength);
-            c.SetBaseStat(Stat.Int, record.Intelligence);
-            c.SetBaseStat(Stat.Wis, record.Wisdom);
-            c.SetBaseStat(Stat.Dex, record.Dexterity);
-            c.SetBaseStat(Stat.Con, record.Constitution);
+            c.SetBaseStat(Stat.Strength, record.Strength);
+            c.SetBaseStat(Stat.Intelligence, record.Intelligence);
+            c.SetBaseStat(Stat.Wisdom, record.Wisdom);
+            c.SetBaseStat(Stat.Dexterity, record.Dexterity);
+            c.SetBaseStat(Stat.Constitution, record.Constitution);
 
             foreach (var row in record.Affects ?? new List<AffectRow>())
             {
@@ -183,9 +183,9 @@ namespace SelroVan.Persistence
             c.Kingdom = (Kingdom)record.Side;
             PlayerRaceInfo pr = default;
             RaceInfo raceInfo = default;
-            // The race lookup only runs when the stored side is Unknown. A failed lookup leaves
-            // Unknown in place, and StartingAlignment below then gets Unknown.
-            if (c.Kingdom == Kingdom.Unknown && RaceTable.TryGetPlayerRace(c.RaceName, ref pr, ref raceInfo))
+            // The race lookup only runs when the stored side is None. A failed lookup leaves
+            // None in place, and StartingAlignment below then gets None.
+            if (c.Kingdom == Kingdom.None && RaceTable.TryGetPlayerRace(c.RaceName, out pr, out raceInfo))
             {
                 c.Kingdom = pr.Kingdom;
             }
@@ -245,11 +245,11 @@ namespace SelroVan.Persistence
             record.Trains = c.Trains;
             record.Health = c.Health;
             record.Mana = c.Mana;
-            record.Strength = c.BaseStat(Stat.Str);
-            record.Intelligence = c.BaseStat(Stat.Int);
-            record.Wisdom = c.BaseStat(Stat.Wis);
-            record.Dexterity = c.BaseStat(Stat.Dex);
-            record.Constitution = c.BaseStat(Stat.Con);
+            record.Strength = c.BaseStat(Stat.Strength);
+            record.Intelligence = c.BaseStat(Stat.Intelligence);
+            record.Wisdom = c.BaseStat(Stat.Wisdom);
+            record.Dexterity = c.BaseStat(Stat.Dexterity);
+            record.Constitution = c.BaseStat(Stat.Constitution);
             record.Strategy = (int)c.Strategy;
             record.Gold = c.Gold;
             record.Silver = c.Silver;

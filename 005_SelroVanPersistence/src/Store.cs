@@ -20,7 +20,7 @@ namespace SelroVan.Persistence
         IBankStore Banks { get; }
 
         /// <summary>Brings the schema up to date, applying every migration not yet
-        /// applied in version order, and returns the version it ends on.
+        /// applied in version order, and returns how many it applied.
         ///
         /// Idempotent: a second call applies nothing.</summary>
         int Migrate();

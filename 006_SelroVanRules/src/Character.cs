@@ -520,5 +520,89 @@ namespace SelroVan.Rules
 
         /// <summary>Whether a disengage is in progress.</summary>
         public bool IsDisengaging => DisengageSeconds > 0f;
+
+        // Social and channel state.
+
+        /// <summary>The clan, an index into the clan table; <c>ClanTable.None</c> for none.</summary>
+        public int Clan;
+
+        /// <summary>Channel and tell settings.</summary>
+        public CommFlags Comm;
+
+        /// <summary>Names this character will not hear; null until the first ignore.</summary>
+        public System.Collections.Generic.List<string> Ignored;
+
+        /// <summary>Who a reply goes to: the last one to send this character a tell.</summary>
+        public Character Reply;
+
+        /// <summary>Whether a first <c>delete</c> is waiting to be confirmed.</summary>
+        public bool ConfirmDelete;
+
+        /// <summary>The constable rank: <c>Constables.None</c>, <c>Constable</c> or <c>Head</c>.</summary>
+        public int Constable;
+
+        /// <summary>The text others read on looking at this character.</summary>
+        public string Description = "";
+
+        // Followers, mounts and hunting.
+
+        /// <summary>The character this one follows, if any.</summary>
+        public Character Master;
+
+        /// <summary>Whether this character is in a rider-and-mount pair.</summary>
+        public bool Riding;
+
+        /// <summary>The other half of the rider-and-mount pair: the mount of a rider, the rider of a mount.</summary>
+        public Character MountPartner;
+
+        /// <summary>The character a mob is hunting down, if any.</summary>
+        public Character Hunting;
+
+        /// <summary>The special procedure a mob runs, by name; null or empty for none.</summary>
+        public string SpecFun;
+
+        /// <summary>The character a mob program's commands are aimed at (<c>mob remember</c>).</summary>
+        public Character MobProgTarget;
+
+        /// <summary>Ticks until a mob program's delay trigger fires; -1 when none is set.</summary>
+        public int MobProgDelay = -1;
+
+        // Idling.
+
+        /// <summary>Ticks since this player last did anything.</summary>
+        public int IdleTicks;
+
+        /// <summary>Whether idling has moved this player into the void.</summary>
+        public bool InTheVoid;
+
+        /// <summary>Where the player stood before the void took them.</summary>
+        public float VoidX;
+
+        /// <summary>See <see cref="VoidX"/>.</summary>
+        public float VoidY;
+
+        /// <summary>Whether the player's connection is gone while the character stays in the world.</summary>
+        public bool LinkDead;
+
+        /// <summary>The weather last felt, so only a change is told.</summary>
+        public Precipitation WeatherFelt;
+
+        /// <summary>
+        /// The item vnum shown at each wear location in place of what is worn, one slot per
+        /// location; null when the character shows its own equipment.
+        /// </summary>
+        public int[] WornAppearance;
+
+        /// <summary>
+        /// The item vnum this character appears to wear at a location: the copied appearance
+        /// where one is set, otherwise the template of the item worn there; 0 for nothing.
+        /// </summary>
+        public int AppearanceVnumAt(WearLocation location)
+        {
+            if (location == SelroVan.Rules.WearLocation.None) return 0;
+            if (WornAppearance != null && (int)location < WornAppearance.Length) return WornAppearance[(int)location];
+            Item item = WornAt(location);
+            return item?.Template != null ? item.Template.Vnum : 0;
+        }
     }
 }

@@ -34,6 +34,9 @@ namespace SelroVan.Rules
         /// <summary>The registered template, or false -- never a guess by name.</summary>
         public static bool TryGet(int vnum, out MobTemplate template) => byVnum.TryGetValue(vnum, out template);
 
+        /// <summary>Every registered template, in no particular order.</summary>
+        public static IEnumerable<MobTemplate> All => byVnum.Values;
+
         /// <summary>How many templates are registered, for the immortal zone listing and tests.</summary>
         public static int Count => byVnum.Count;
 

@@ -60,15 +60,4 @@ namespace SelroVan.Rules
         Summer = 2,
         Fall = 3,
     }
-
-    /// <summary>
-    /// Sky states, in numeric order from clear to lightning.
-    /// </summary>
-    public enum Sky
-    {
-        Cloudless = 0,
-        Cloudy = 1,
-        Raining = 2,
-        Lightning = 3,
-    }
 }

@@ -28,7 +28,7 @@ public static class WeatherEffects
     /// <summary>What is falling on the character, or <see cref="Precipitation.None"/> for anyone not outside.</summary>
     public static Precipitation Outdoors(Character? character)
     {
-        if (character is null || !Darkness.IsOutside(character))
+        if (character is null || !Darkness.IsOutside(Sightlines.RoomOf(character)))
             return Precipitation.None;
 
         return Weather.Precipitation;

@@ -64,11 +64,11 @@ namespace SelroVan.Rules.Admin
             string query = (argument ?? "").Trim();
             if (query.Length == 0) { lines.Add(FindWhat); return lines; }
 
-            // Keywords or name, over the whole item catalogue.
+            // The keywords, over the whole item catalogue.
             foreach (ItemTemplate item in ItemCatalog.All)
             {
                 if (item == null) continue;
-                if (HelpVerb.IsName(query, item.Keywords) || HelpVerb.IsName(query, item.Name))
+                if (HelpVerb.IsName(query, item.Name))
                     lines.Add(Row(item.Vnum, item.ShortDescription));
             }
 
@@ -212,7 +212,7 @@ namespace SelroVan.Rules.Admin
             var lines = new List<string>();
             if (item == null) return lines;
 
-            lines.Add("Name(s): " + item.Template.Keywords);
+            lines.Add("Name(s): " + item.Template.Name);
 
             // Resets shows the template vnum again.
             lines.Add($"Vnum: {item.Template.Vnum}  Type: {item.Type}  "
@@ -300,8 +300,7 @@ namespace SelroVan.Rules.Admin
             {
                 // Instances with no template cannot match and are skipped.
                 if (item?.Template == null) continue;
-                if (HelpVerb.IsName(query, item.Template.Keywords)
-                    || HelpVerb.IsName(query, item.Template.Name))
+                if (HelpVerb.IsName(query, item.Template.Name))
                     return item;
             }
             return null;

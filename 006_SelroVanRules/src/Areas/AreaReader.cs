@@ -24,7 +24,7 @@ namespace SelroVan.Rules.Areas
         private static readonly HashSet<string> KnownSections = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "AREA", "AREADATA", "HELPS", "MOBILES", "MOBOLD", "OBJECTS", "OBJOLD",
-            "RESETS", "ROOMS", "SHOPS", "SOCIALS", "SPECIALS"
+            "RESETS", "ROOMS", "SHOPS", "SOCIALS", "SPECIALS", "MOBPROGS"
         };
 
         /// <summary>
@@ -55,6 +55,7 @@ namespace SelroVan.Rules.Areas
                     case "MOBILES":  ReadMobiles(tokenizer, area, fileName); break;
                     case "OBJECTS":  ReadObjects(tokenizer, area, fileName); break;
                     case "SHOPS":    ReadShops(tokenizer, area, fileName); break;
+                    case "MOBPROGS": ReadMobPrograms(tokenizer, area, fileName); break;
                     default:
                         // Not read. Recorded all the same, so it is not silent.
                         area.SkippedSections.Add(keyword.ToUpperInvariant());
@@ -264,6 +265,26 @@ namespace SelroVan.Rules.Areas
                 tokenizer.SkipToEndOfLine();
 
                 area.Shops.Add(shop);
+            }
+        }
+
+        /// <summary>
+        /// <c>#MOBPROGS</c>: each program is <c>#vnum</c> and then its code as one
+        /// <c>~</c> string; <c>#0</c> ends the section.
+        /// </summary>
+        private static void ReadMobPrograms(AreaTokenizer tokenizer, AreaFile area, string fileName)
+        {
+            while (true)
+            {
+                char hash = tokenizer.ReadLetter();
+                if (hash != '#')
+                    throw new AreaFormatException(string.Format(
+                        "{0}#MOBPROGS: expected '#' at line {1}, found '{2}'.", Where(fileName), tokenizer.Line, hash));
+
+                int vnum = tokenizer.ReadNumber();
+                if (vnum == 0) break;
+
+                area.MobPrograms[vnum] = tokenizer.ReadString();
             }
         }
 

@@ -143,7 +143,7 @@ namespace SelroVan.Rules.Areas
             }
 
             // A '-' applies only to this part of the value. A value after '|' has its own sign.
-            if (c == '|') return value + ReadFlag();
+            if (c == '|') return (negative ? -value : value) + ReadFlag();
             if (c != ' ' && c != -1) UnGet();
             return negative ? -value : value;
         }

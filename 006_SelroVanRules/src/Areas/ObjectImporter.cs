@@ -22,7 +22,7 @@ namespace SelroVan.Rules.Areas
             ItemTemplate template = new ItemTemplate
             {
                 Vnum = data.Vnum,
-                Name = data.ShortDescription,
+                Name = data.Name,
                 ShortDescription = data.ShortDescription,
                 Type = ItemTypeTable.Get(data.ItemType),
                 WearFlags = (WearFlags)data.WearFlags,
@@ -125,6 +125,14 @@ namespace SelroVan.Rules.Areas
                 case ItemType.Dark:
                     // Only slot 2 holds the hours; slots 0 and 1 are ignored for lights.
                     template.LightHours = (int)v[2];
+                    break;
+
+                case ItemType.Furniture:
+                    // People, weight allowance, postures, heal and mana percents.
+                    template.FurnitureCapacity = (int)v[0];
+                    template.Postures = (FurnitureFlags)(int)v[2];
+                    template.HealPercent = (int)v[3];
+                    template.ManaPercent = (int)v[4];
                     break;
 
                 case ItemType.Treasure:

@@ -90,17 +90,15 @@ namespace SelroVan.Rules.Areas
 
                         if (onlyRooms != null && !onlyRooms.Contains(roomVnum)) break;
 
-                        int worldCount;
-                        fresh.TryGetValue(vnum, out worldCount);
-                        worldCount += existing?.InWorld(vnum) ?? 0;
+                        fresh.TryGetValue(vnum, out int freshWorld);
+                        int worldCount = freshWorld + (existing?.InWorld(vnum) ?? 0);
                         // A limit of zero or less means no world limit.
                         if (worldLimit > 0 && worldCount >= worldLimit) break;
 
-                        int roomCount;
-                        freshInRoom.TryGetValue(new ValueTuple<int, int>(vnum, roomVnum), out roomCount);
-                        roomCount += existing?.InRoom(vnum, roomVnum) ?? 0;
-                        // Again, zero or less means no room limit; 'fresh' already includes
-                        // 'existing', so these counts are cumulative.
+                        freshInRoom.TryGetValue(new ValueTuple<int, int>(vnum, roomVnum), out int freshRoom);
+                        int roomCount = freshRoom + (existing?.InRoom(vnum, roomVnum) ?? 0);
+                        // Again, zero or less means no room limit; 'fresh' holds only this run's
+                        // spawns, and 'existing' is added to it once per check.
                         if (roomLimit > 0 && roomCount >= roomLimit) break;
 
                         MobTemplate template;
@@ -112,8 +110,8 @@ namespace SelroVan.Rules.Areas
 
                         // Written after the spawn succeeds, so failed spawns never use up a limit
                         // slot.
-                        fresh[vnum] = worldCount + 1;
-                        freshInRoom[new ValueTuple<int, int>(vnum, roomVnum)] = roomCount + 1;
+                        fresh[vnum] = freshWorld + 1;
+                        freshInRoom[new ValueTuple<int, int>(vnum, roomVnum)] = freshRoom + 1;
 
                         // Scattered inside the room.
                         float offsetX = (float)((random.Range(0, 1000) / 1000.0 - 0.5) * 2.0 * spread);
@@ -155,7 +153,7 @@ namespace SelroVan.Rules.Areas
                         // The item is placed in inventory first because Wear takes it from there;
                         // on failure it is removed so it is not left carried.
                         last.Inventory.Add(worn);
-                        if (Equipment.Wear(last, worn, where) != WearResult.Worn)
+                        if (Equipment.Wear(last, worn, where) != WearError.None)
                         {
                             last.Inventory.Remove(worn);
                         }

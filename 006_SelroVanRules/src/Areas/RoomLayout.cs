@@ -30,6 +30,18 @@ namespace SelroVan.Rules.Areas
             get { return placements; }
         }
 
+        private readonly Dictionary<int, int> floors = new Dictionary<int, int>();
+
+        /// <summary>
+        /// Each room's floor: the connected piece the walk reached it in, numbered from 1 in
+        /// the order the pieces were started. Rooms joined only by up and down exits are on
+        /// different floors.
+        /// </summary>
+        public IReadOnlyDictionary<int, int> FloorOf
+        {
+            get { return floors; }
+        }
+
         /// <summary>Lowest and highest grid coordinates in use.</summary>
         public int MinX { get; private set; }
         public int MaxX { get; private set; }
@@ -101,6 +113,7 @@ namespace SelroVan.Rules.Areas
                 // Every disconnected piece also starts at (0,0), so its rooms can share cells with
                 // the first piece.
                 layout.Place(start, 0, 0, ref first);
+                layout.floors[start] = component;
                 queue.Enqueue(start);
 
                 while (queue.Count > 0)
@@ -135,6 +148,7 @@ namespace SelroVan.Rules.Areas
                         }
 
                         layout.Place(exit.ToVnum, x, y, ref first);
+                        layout.floors[exit.ToVnum] = component;
                         queue.Enqueue(exit.ToVnum);
                     }
                 }

@@ -55,7 +55,7 @@ public static class CombatLock
             TimeRemaining = Affects.DurationToSeconds(Ticks),
             Location      = ApplyLocation.None,
             Modifier      = 0,
-            Bitvector     = (int)IntAffectFlags.Bit30,
+            Bitvector     = (int)AffFlags.NoQuit,
         });
 
         // True means the lock is in place for the next three ticks.

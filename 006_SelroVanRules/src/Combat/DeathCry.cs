@@ -123,7 +123,7 @@ public static class DeathCry
                 break;
         }
 
-        return new Result(Act.Render(cry, victim), farOff, Make(vnum, victim, killer, random));
+        return new Result(Act.Render(cry, victim, null, null), farOff, Make(vnum, victim, killer, random));
     }
 
     private static Item Make(int vnum, Character victim, Character killer, IRandomSource random)

@@ -203,7 +203,7 @@ public static class EnchantSpells
         }
 
         outcome.Succeeded = true;
-        LastResult = brilliant ? EnchantResult.Brilliant : EnchantResult.Enchanted;
+        LastResult = brilliant ? EnchantResult.Exceptional : EnchantResult.Enchanted;
         return outcome;
     }
 

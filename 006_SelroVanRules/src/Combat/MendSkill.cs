@@ -69,7 +69,7 @@ namespace SelroVan.Rules.Combat
             // teach.
             SkillGain gain = SkillImprovement.Improve(
                 user, SkillName,
-                aboveAverageRoll: true, difficulty: Difficulty, attempt.Random);
+                success: true, difficultyMultiplier: Difficulty, attempt.Random);
 
             if (gain.Improved)
             {

@@ -83,7 +83,7 @@ namespace SelroVan.Rules.Combat
                     TimeRemaining = Affects.DurationToSeconds(random.Range(1, 2 * power)),
                     Location = ApplyLocation.Strength,
                     Modifier = StrengthPenalty,
-                    Bitvector = (long)AffFlags.Plague
+                    Bitvector = (int)AffFlags.Plague
                 });
 
                 // Recomputed before any later target is looked at, so IsAffectedBy sees the new

@@ -206,7 +206,7 @@ namespace SelroVan.Rules.Combat
                         TimeRemaining = duration,
                         Location = location,
                         Modifier = modifier,
-                        Bitvector = (long)AffFlags.Calm
+                        Bitvector = (int)AffFlags.Calm
                     });
                 }
 
@@ -316,7 +316,7 @@ namespace SelroVan.Rules.Combat
                     TimeRemaining = Affects.DurationToSeconds(MassInvisTicks),
                     Location = ApplyLocation.None,
                     Modifier = 0,
-                    Bitvector = (long)AffFlags.Invisible
+                    Bitvector = (int)AffFlags.Invisible
                 });
 
                 target.RecomputeAffectCache();

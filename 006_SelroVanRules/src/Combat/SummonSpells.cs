@@ -64,7 +64,7 @@ namespace SelroVan.Rules.Combat
             Say(outcome, caster, ConjuredMount);
             // Mounts follow without being charmed, unlike the servant and guardian, which are
             // bound permanently.
-            Groups.Charming.BindUncharmed(mount, caster, onFollow: null);
+            Groups.Charming.BindUncharmed(mount, caster, said: null);
             outcome.Summoned = mount;
             outcome.Succeeded = true;
             return outcome;
@@ -184,7 +184,7 @@ namespace SelroVan.Rules.Combat
             // removes the corpse.
             Say(outcome, caster, corpse, RisesUp);
             Consume(corpse, caster);
-            Groups.Charming.BindPermanently(zombie, caster, onFollow: null);
+            Groups.Charming.BindPermanently(zombie, caster, said: null);
 
             Say(outcome, caster, zombie.Name + " says 'Death is only the beginning?'");
 
@@ -255,11 +255,11 @@ namespace SelroVan.Rules.Combat
             Say(outcome, caster, line);
             if (charmed)
             {
-                Groups.Charming.BindPermanently(mob, caster, onFollow: null);
+                Groups.Charming.BindPermanently(mob, caster, said: null);
             }
             else
             {
-                Groups.Charming.BindUncharmed(mob, caster, onFollow: null);
+                Groups.Charming.BindUncharmed(mob, caster, said: null);
             }
             outcome.Summoned = mob;
             outcome.Succeeded = true;

@@ -82,7 +82,7 @@ namespace SelroVan.Rules.Combat
             {
                 result.Disarmed = true;
                 result.Messages.Add(To(walker, Disarmed));
-                result.ToRoom = Messaging.Act.Render(DisarmedNearby, walker, null);
+                result.ToRoom = Messaging.Act.Render(DisarmedNearby, walker, null, null);
                 // Disarming removes the trap, so it cannot spring on anyone else.
                 Traps.Remove(trap);
                 return result;
@@ -94,7 +94,7 @@ namespace SelroVan.Rules.Combat
                 case TrapType.Fire:
                 {
                     result.Messages.Add(To(walker, Explosion));
-                    result.ToRoom = Messaging.Act.Render(ExplosionNearby, walker, null);
+                    result.ToRoom = Messaging.Act.Render(ExplosionNearby, walker, null, null);
                     DamageResult hit = DamageResolver.Resolve(
                         walker,
                         random.Range(trap.Level, trap.Level * 3),
@@ -106,7 +106,7 @@ namespace SelroVan.Rules.Combat
                 {
                     Hold(walker, trap, AffFlags.Web);
                     result.Messages.Add(To(walker, StickyNet));
-                    result.ToRoom = Messaging.Act.Render(NetNearby, walker, null);
+                    result.ToRoom = Messaging.Act.Render(NetNearby, walker, null, null);
                     break;
                 }
                 case TrapType.Stun:
@@ -115,7 +115,7 @@ namespace SelroVan.Rules.Combat
                     // Like the stun skill, this only lowers position, never raises it.
                     if (walker.Position > Position.Sleeping) walker.Position = Position.Sleeping;
                     result.Messages.Add(To(walker, KnockedOut));
-                    result.ToRoom = Messaging.Act.Render(KnockedOutNearby, walker, null);
+                    result.ToRoom = Messaging.Act.Render(KnockedOutNearby, walker, null, null);
                     break;
                 }
                 case TrapType.Blind:
@@ -131,7 +131,7 @@ namespace SelroVan.Rules.Combat
                     });
                     walker.RecomputeAffectCache();
                     result.Messages.Add(To(walker, Blinded));
-                    result.ToRoom = Messaging.Act.Render(BlindedNearby, walker, null);
+                    result.ToRoom = Messaging.Act.Render(BlindedNearby, walker, null, null);
                     break;
                 }
                 default:
@@ -141,7 +141,7 @@ namespace SelroVan.Rules.Combat
                     result.StaminaAfter = walker.Stamina / 2;
                     walker.Position = Position.Resting;
                     result.Messages.Add(To(walker, Fallen));
-                    result.ToRoom = Messaging.Act.Render(FallenNearby, walker, null);
+                    result.ToRoom = Messaging.Act.Render(FallenNearby, walker, null, null);
                     break;
                 }
             }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SelroVan.Rules.Magic;
 
 namespace SelroVan.Rules.Commands
 {

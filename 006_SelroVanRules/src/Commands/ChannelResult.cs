@@ -1,5 +1,4 @@
 using SelroVan.Rules.Commands;
-using SelroVan.Rules.Economy;
 using SelroVan.Rules.Flags;
 
 namespace SelroVan.Rules.Commands

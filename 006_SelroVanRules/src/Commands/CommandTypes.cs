@@ -3,23 +3,6 @@ using SelroVan.Rules.Items;
 
 namespace SelroVan.Rules.Commands
 {
-    public enum AreaChannelOutcome
-    {
-        Refused = 0,
-        Toggled = 1,
-        Speak = 2,
-    }
-
-    /// <summary>
-    /// Whether a command is logged as usual, always or never.
-    /// </summary>
-    public enum CommandLogPolicy
-    {
-        Normal = 0,
-        Always = 1,
-        Never = 2,
-    }
-
     /// <summary>
     /// Deletes tells the caller to carry out the deletion; Said is the reply.
     /// </summary>

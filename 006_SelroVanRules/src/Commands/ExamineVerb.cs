@@ -6,7 +6,6 @@ using SelroVan.Rules.Combat;
 using SelroVan.Rules.Groups;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Messaging;
-using SelroVan.Rules.Rooms;
 
 namespace SelroVan.Rules.Commands
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelroVan.Rules.Areas;
 using SelroVan.Rules.Flags;
-using SelroVan.Rules.Rooms;
 
 namespace SelroVan.Rules.Commands
 {

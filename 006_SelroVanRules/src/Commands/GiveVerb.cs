@@ -87,7 +87,7 @@ public static class GiveVerb
         result.ToGiver  = Act.Render($"You give $N {amount} {coin}.", giver, receiver, giver);
         result.ToReceiver = Act.Render($"$n gives you {amount} {coin}.", giver, receiver, receiver);
         // The room line never names the amount, only "some coins".
-        result.ToRoom   = Act.Render("$n gives $N some coins.", giver, receiver);
+        result.ToRoom   = Act.Render("$n gives $N some coins.", giver, receiver, null);
         return result;
     }
 

@@ -47,8 +47,8 @@ namespace SelroVan.Rules.Commands
             }
 
             // Bad weather cuts vision to band 2, which drops "off in the distance" entries.
-            int bandHere = outdoors != Precipitation.Clear ? 2 : 3;
-            if (outdoors != Precipitation.Clear)
+            int bandHere = outdoors != Precipitation.None ? 2 : 3;
+            if (outdoors != Precipitation.None)
                 result.ToActor.Add("The weather has limited how far you can see.");
 
             string typed = (argument ?? "").Trim().ToLowerInvariant();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SelroVan.Rules.Combat;
-using SelroVan.Rules.Data;
 
 namespace SelroVan.Rules.Commands;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SelroVan.Rules.Data;
 using SelroVan.Rules.Flags;
 
 namespace SelroVan.Rules.Commands;

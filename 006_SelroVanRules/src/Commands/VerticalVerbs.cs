@@ -48,7 +48,7 @@ public static class VerticalVerbs
             return NoWay;
         }
 
-        int wall = Stairs.WallOf(vnum, which);
+        int wall = Stairs.WallOf(vnum, which, WorldRooms.RoomCells);
         // A wall index outside 0 to 3 falls back to north rather than throwing.
         string side = Walls[wall < 0 || wall > 3 ? 0 : wall];
 

@@ -7,7 +7,7 @@ public static class WeatherVerb
     public static string Weather(Character? character)
     {
         // The weather is only described to those outside.
-        if (!Darkness.IsOutside(character))
+        if (!Darkness.IsOutside(Sightlines.RoomOf(character)))
         {
             return Indoors;
         }

@@ -50,8 +50,8 @@ namespace SelroVan.Rules.Groups
                 return FollowError.WantsNoFollowers;
             }
 
-            // Clears the NoFollower flag on whoever tries to follow.
-            character.PlayerFlags &= ~PlrFlags.NoFollower;
+            // Clears the NoFollow flag on whoever tries to follow.
+            character.PlayerFlags &= ~PlrFlags.NoFollow;
 
             if (character.Master != null)
             {

@@ -175,6 +175,25 @@ namespace SelroVan.Rules.Groups
             return new[] { character };
         }
 
+        /// <summary>
+        /// Puts a follower bound to <paramref name="master"/> (a charmed or summoned pet) into her
+        /// group without an invitation, making the group first if she has none. A follower
+        /// already in a group, or a full group, is left as it is.
+        /// </summary>
+        public static void Conscript(Character master, Character follower)
+        {
+            if (master == null || follower == null || follower.Group != null)
+                return;
+
+            PlayerGroup group = master.Group ?? new PlayerGroup(master);
+            if (group.IsFull)
+                return;
+
+            master.Group = group;
+            group.Add(follower);
+            follower.Group = group;
+        }
+
         /// <summary>Breaks a group up, every member of it free again.</summary>
         public static IReadOnlyList<Character> Disband(PlayerGroup group)
         {

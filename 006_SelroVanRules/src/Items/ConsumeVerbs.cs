@@ -258,7 +258,7 @@ namespace SelroVan.Rules.Items
                 TimeRemaining = Affects.DurationToSeconds(ticksPerStrength * strength),
                 Location = ApplyLocation.None,
                 Modifier = 0,
-                Bitvector = (int)AffectFlags.Poison,
+                Bitvector = (int)AffFlags.Poison,
             });
         }
 

@@ -212,7 +212,7 @@ namespace SelroVan.Rules.Items
             {
                 // A character of any other kingdom gets 0 and is refused every kingdom-flagged
                 // item.
-                WearFlags requiredKingdom = character.Kingdom == Kingdom.Hela ? WearFlags.Tier
+                WearFlags requiredKingdom = character.Kingdom == Kingdom.Tier ? WearFlags.Tier
                     : character.Kingdom == Kingdom.Kael ? WearFlags.Kael
                     : character.Kingdom == Kingdom.Undermountain ? WearFlags.Ud : 0;
                 if (requiredKingdom == 0 || (template.WearFlags & requiredKingdom) == 0)
@@ -283,7 +283,7 @@ namespace SelroVan.Rules.Items
                 return WearError.TooHeavyToWield;
             }
             // Huge and larger characters may swing a two-handed weapon with a shield worn.
-            if (character.Size < SizeCategory.Huge && template.IsTwoHanded
+            if (character.Size < Size.Huge && template.IsTwoHanded
                 && character.WornAt(WearLocation.Shield) != null)
             {
                 return WearError.NeedsTwoHands;

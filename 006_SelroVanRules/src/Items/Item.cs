@@ -135,6 +135,79 @@ public class Item
     /// <summary>The description naming this item (C: <c>short_descr</c>) — the override, else the template's own.</summary>
     public string ShortDescription => ShortDescriptionOverride ?? Template.ShortDescription;
 
+    /// <summary>A replacement for the template's item type (a corpse part turned to trash); null keeps the template's.</summary>
+    public ItemType? TypeOverride;
+
+    /// <summary>What kind of item this is: the override, else the template's type.</summary>
+    public ItemType Type => TypeOverride ?? Template.Type;
+
+    /// <summary>
+    /// Whether the item holds its own copy of the template's modifiers and extra flags
+    /// (C: <c>obj->enchanted</c>), made by <see cref="MakeOwnCopy"/>.
+    /// </summary>
+    public bool Enchanted;
+
+    /// <summary>The item's own modifiers, meaningful once <see cref="Enchanted"/>.</summary>
+    public readonly List<ItemModifier> OwnModifiers = new List<ItemModifier>();
+
+    /// <summary>The item's own extra flags, meaningful once <see cref="Enchanted"/>.</summary>
+    public ItemExtraFlags OwnExtraFlags;
+
+    /// <summary>The modifiers in force: the item's own copy once enchanted, else the template's.</summary>
+    public IReadOnlyList<ItemModifier> EffectiveModifiers => Enchanted ? OwnModifiers : Template.Modifiers;
+
+    /// <summary>The extra flags in force: the item's own copy once enchanted, else the template's.</summary>
+    public ItemExtraFlags EffectiveExtraFlags => Enchanted ? OwnExtraFlags : Template.ExtraFlags;
+
+    /// <summary>
+    /// Gives the item its own copy of the template's modifiers and extra flags, so changing
+    /// them leaves the shared template alone. A second call keeps the copy already made.
+    /// </summary>
+    public void MakeOwnCopy()
+    {
+        if (Enchanted) return;
+        OwnModifiers.Clear();
+        OwnModifiers.AddRange(Template.Modifiers);
+        OwnExtraFlags = Template.ExtraFlags;
+        Enchanted = true;
+    }
+
+    /// <summary>A replacement for the template's liquid once the vessel is refilled; null keeps the template's.</summary>
+    public string LiquidNameOverride;
+
+    /// <summary>The liquid a vessel holds, a <see cref="Liquids"/> name.</summary>
+    public string LiquidName => LiquidNameOverride ?? Template.LiquidName;
+
+    /// <summary>Ticks the poison on an envenomed weapon lasts; 0 for none.</summary>
+    public int PoisonTicks;
+
+    /// <summary>The level the envenoming poison strikes at.</summary>
+    public int PoisonLevel;
+
+    /// <summary>How far acid has pitted the item.</summary>
+    public int AcidPitting;
+
+    /// <summary>Charges a wand or staff has left (C: <c>value[2]</c>).</summary>
+    public int ChargesLeft;
+
+    /// <summary>Charges a wand or staff holds when full (C: <c>value[1]</c>); 0 once it can take no more recharging.</summary>
+    public int MaxCharges;
+
+    /// <summary>The spell a wand or staff casts (C: <c>value[3]</c>).</summary>
+    public string SpellName;
+
+    /// <summary>The level a wand or staff casts at (C: <c>value[0]</c>).</summary>
+    public int SpellLevel;
+
+    /// <summary>The room vnum a portal leads to.</summary>
+    public int PortalTo;
+
+    /// <summary>Whether the item is a shopkeeper's stock rather than something carried.</summary>
+    public bool ShopStock;
+
+    /// <summary>Whether a shop never runs out of the item (C: <c>ITEM_INVENTORY</c>).</summary>
+    public bool IsEndlessStock => (EffectiveExtraFlags & ItemExtraFlags.Inventory) != 0;
+
     /// <summary>The item's short description, falling back to its keyword when it is empty.</summary>
     public override string ToString() =>
         ShortDescription.Length > 0 ? ShortDescription : Template.Name;

@@ -87,6 +87,9 @@ public static class ItemCatalog
         return byVnum.TryGetValue(vnum, out var template) ? new Item(template) : null;
     }
 
+    /// <summary>Every registered template, in no particular order.</summary>
+    public static IEnumerable<ItemTemplate> All => byVnum.Values;
+
     public static int Count => byVnum.Count;
 
     public static void Clear()

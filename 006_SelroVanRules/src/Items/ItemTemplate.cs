@@ -90,6 +90,18 @@ public class ItemTemplate
     /// <summary>The units an instance's vessel starts with.</summary>
     public int LiquidAmount;
 
+    /// <summary>How many can use a piece of furniture at once (C: <c>value[0]</c>).</summary>
+    public int FurnitureCapacity;
+
+    /// <summary>The postures a piece of furniture offers, and at/on/in (C: <c>value[2]</c>).</summary>
+    public FurnitureFlags Postures;
+
+    /// <summary>A piece of furniture's healing rate, a percent (C: <c>value[3]</c>); 100 is neutral.</summary>
+    public int HealPercent = 100;
+
+    /// <summary>A piece of furniture's mana rate, a percent (C: <c>value[4]</c>); 100 is neutral.</summary>
+    public int ManaPercent = 100;
+
     /// <summary>Structured applies — location/modifier pairs.</summary>
     public readonly List<ItemModifier> Modifiers = new List<ItemModifier>();
 

@@ -147,7 +147,7 @@ namespace SelroVan.Rules.Items
             }
 
             var why = Equipment.Wear(character, item, slot);
-            if (why != WearError.Worn)
+            if (why != WearError.None)
             {
                 if (!quiet) said.Add(Equipment.Describe(why));
                 return;
@@ -698,7 +698,7 @@ namespace SelroVan.Rules.Items
             return false;
         }
 
-        private static Item FindHere(Character character, string argument)
+        internal static Item FindHere(Character character, string argument)
         {
             // Where you can reach, then the pack, then the gear on you.
             foreach (var gi in Ground.WithinReach(character))
@@ -841,7 +841,7 @@ namespace SelroVan.Rules.Items
             }
         }
 
-        private static bool CanDrop(Character character, Item item)
+        internal static bool CanDrop(Character character, Item item)
         {
             if ((item.Template.ExtraFlags & ItemExtraFlags.NoDrop) == 0) return true;
 
@@ -874,7 +874,7 @@ namespace SelroVan.Rules.Items
             return int.TryParse(words[0], out _) ? CoinsNotImplemented : "Getting things out of containers is not implemented yet.";
         }
 
-        private static Item Find(Character character, string argument)
+        internal static Item Find(Character character, string argument)
         {
             foreach (var item in character.Inventory)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SelroVan.Rules.Tables;
 
 namespace SelroVan.Rules.Items
 {

@@ -106,7 +106,7 @@ namespace SelroVan.Rules.Items
             item.Cost = 0;
             if (!Carrying.TryTake(character, item)) return;
 
-            if (Equipment.Wear(character, item, slot) != WearResult.Worn)
+            if (Equipment.Wear(character, item, slot) != WearError.None)
                 character.Inventory.Remove(item);
         }
     }

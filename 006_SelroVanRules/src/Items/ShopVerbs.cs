@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using SelroVan.Rules.Commands;
-using SelroVan.Rules.Economy;
 using SelroVan.Rules.Flags;
-using SelroVan.Rules.Magic;
 using SelroVan.Rules.Progression;
 
 namespace SelroVan.Rules.Items

@@ -71,8 +71,8 @@ public static class Hunting
         // The order of these refusals decides which message a player sees; weather is checked
         // before the quarry is even looked up.
         if (weather == Precipitation.Rain || weather == Precipitation.HeavyRain) return Refuse("You can't see any useful tracks while its raining.");
-        // Relies on Precipitation ordering every snow level at or above HeavySnow after it.
-        if (weather >= Precipitation.HeavySnow) return Refuse("It is snowing heavily enough that the tracks are impossible to follow.");
+        // Blizzard is the heavy snow, and the last Precipitation member.
+        if (weather >= Precipitation.Blizzard) return Refuse("It is snowing heavily enough that the tracks are impossible to follow.");
 
         // No-one around by that name
         if (quarry is null) return Refuse(NoOneByThatName);
@@ -118,7 +118,7 @@ public static class Hunting
         var from = grid.CellAt(hunter.X, hunter.Y);
         var center = grid.CellAt(quarry.X, quarry.Y);
 
-        if (!new PathFinder().TryFindPath(grid, from, center, path, 0f)) return false;
+        if (!new PathFinder().TryFindPath(grid, from, center, path)) return false;
         // A one-cell path means hunter and quarry share a cell, which has no heading to report.
         if (path.Count < 2) return false;
 

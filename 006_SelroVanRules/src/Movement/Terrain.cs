@@ -3,21 +3,6 @@ namespace SelroVan.Rules.Movement;
 using Tables;
 
 /// <summary>
-/// Why terrain refuses a character, if it does.
-/// </summary>
-public enum TerrainRefusal
-{
-    /// <summary>
-    /// None must stay the default value, so a default TerrainRefusal means the character may enter.
-    /// </summary>
-    None,
-    CannotFly,
-    MountCannotFly,
-    MountCannotSwim,
-    NeedABoat,
-}
-
-/// <summary>
 /// Whether a character may enter a sector: sectors that need flight or a boat refuse those without.
 /// </summary>
 public static class Terrain

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SelroVan.Rules.Flags;
-using SelroVan.Rules.Utility;
 
 namespace SelroVan.Rules.Progression
 {

@@ -2,19 +2,6 @@ using System.Collections.Generic;
 
 namespace SelroVan.Rules.Social;
 
-/// <summary>
-/// NotASocial is zero, so a default shape reads as NotASocial.
-/// </summary>
-public enum SocialShape
-{
-    NotASocial = 0,
-    Refused = 1,
-    NoArgument = 2,
-    TargetMissing = 3,
-    Self = 4,
-    Target = 5,
-}
-
 public enum SocialMessage
 {
     CharNoArg = 0,

@@ -1,35 +1,39 @@
 namespace SelroVan.Rules.Tables;
 
+/// <summary>
+/// One row of the liquid table (<see cref="SelroVan.Rules.Items.Liquids"/>): what a serving of
+/// it does to the four conditions.
+/// </summary>
 [System.Serializable]
-public struct LiquidInfo
+public struct Liquid
 {
     /// <summary>Display name, e.g. "fresh water".</summary>
-    public string name;
+    public string Name;
 
     /// <summary>
     /// Display colour token as authored, e.g. "&amp;cfresh &amp;Cwater&amp;w".
     /// </summary>
-    public string color;
+    public string Colour;
 
     /// <summary>Alcohol proof.</summary>
-    public int proof;
-    public int full;
-    public int thirst;
-    public int food;
-    public int servingSize;
+    public int Proof;
+    public int Full;
+    public int Thirst;
+    public int Food;
+    public int ServingSize;
 
     /// <summary>
     /// Four int parameters follow proof. Swapping full, thirst, food or servingSize still compiles,
     /// so rows must keep this order.
     /// </summary>
-    public LiquidInfo(string name, string color, int proof, int full, int thirst, int food, int servingSize)
+    public Liquid(string name, string color, int proof, int full, int thirst, int food, int servingSize)
     {
-        this.name = name;
-        this.color = color;
-        this.proof = proof;
-        this.full = full;
-        this.thirst = thirst;
-        this.food = food;
-        this.servingSize = servingSize;
+        this.Name = name;
+        this.Colour = color;
+        this.Proof = proof;
+        this.Full = full;
+        this.Thirst = thirst;
+        this.Food = food;
+        this.ServingSize = servingSize;
     }
 }

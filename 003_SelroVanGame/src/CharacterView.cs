@@ -211,7 +211,7 @@ namespace SelroVan.Game
             foreach (CharacterAffect affect in Character.Affects)
             {
                 bool show = includeStealth
-                    ? AffectPolarities.Of(affect.Type) != AffectPolarity.Neutral || AffectPolarities.IsStealth(affect.Type)
+                    ? AffectPolarities.Of(affect.Type) != AffectPolarity.Hidden || AffectPolarities.IsStealth(affect.Type)
                     : AffectPolarities.IsShown(affect.Type);
                 // Only the first affect of each type is kept, so two affects of one type produce a
                 // single badge carrying the first one's level and time.

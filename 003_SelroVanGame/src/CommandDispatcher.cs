@@ -156,11 +156,11 @@ namespace SelroVan.Game
             // classified and resolved by the rules layer, so a typed command
             // and a queued one are read alike.
             PlayerInput player = CommandInput.Classify(input);
-            if (player.Kind == InputKind.Nothing) return;
+            if (player.Kind == InputKind.Empty) return;
 
             // Plain channel text bypasses the interpreter entirely; the channel comes from the
             // speaker's kingdom, not from a command word.
-            if (player.Kind == InputKind.Channel)
+            if (player.Kind == InputKind.Chat)
             {
                 Channel(actor, ChannelVerbs.VerbFor(actor.Kingdom), player.Text);
                 return;
@@ -168,7 +168,7 @@ namespace SelroVan.Game
 
             CommandResolution found = Interpreter.Resolve(actor, player.Text);
             // Text that names no command is dropped without a reply.
-            if (found.Outcome == CommandOutcome.NotACommand) return;
+            if (found.Outcome == CommandOutcome.NotFound) return;
 
             if (!found.ShouldRun)
             {
@@ -347,7 +347,7 @@ namespace SelroVan.Game
 
             // a player who has just engaged another player is refused until the
             // flag runs out.
-            if (actor.IsAffectedBy(AffFlags.NO_QUIT))
+            if (actor.IsAffectedBy(AffFlags.NoQuit))
             {
                 Tell(actor, "You have recently engaged in combat with players.\nYou cannot quit yet.");
                 return;
@@ -447,7 +447,7 @@ namespace SelroVan.Game
                 ? TravelVerb.Transfer(actor, argument, candidates)
                 : TravelVerb.Goto(actor, argument, candidates);
 
-            if (result.Outcome != TravelOutcome.Moved)
+            if (result.Outcome != TravelOutcome.Move)
             {
                 // a refusal is said only to the person who asked.
                 Tell(actor, result.Said);
@@ -549,7 +549,7 @@ namespace SelroVan.Game
         {
             // Observers are rebuilt only when the change was reported, so a refusal republishes
             // nothing.
-            if (result.Outcome == StaffOutcome.Reported) Reveal(actor);
+            if (result.Outcome == StaffOutcome.Done) Reveal(actor);
             Tell(actor, result.Said);
         }
 
@@ -571,10 +571,10 @@ namespace SelroVan.Game
 
             switch (result.Outcome)
             {
-                case StaffOutcome.Ejected:   Eject(result.Target);       break;
+                case StaffOutcome.Eject:     Eject(result.Target);       break;
                 // Any other non-refused outcome only sends the report lines; nothing reaches the
                 // body.
-                case StaffOutcome.Confirmed: Kill(actor, result.Target); break;
+                case StaffOutcome.Kill:      Kill(actor, result.Target); break;
             }
 
             Tell(actor, result.Said);
@@ -663,7 +663,7 @@ namespace SelroVan.Game
         {
             var result = BanVerb.Parse(actor, argument, permanent, System.DateTime.UtcNow);
 
-            if (result.Outcome == BanOutcome.Added)
+            if (result.Outcome == BanOutcome.Set)
             {
                 // Without a store the ban could not survive a reboot, so it is
                 // refused.
@@ -683,7 +683,7 @@ namespace SelroVan.Game
         {
             var result = BanVerb.Lift(actor, argument, System.DateTime.UtcNow);
 
-            if (result.Outcome == BanOutcome.Removed)
+            if (result.Outcome == BanOutcome.Lifted)
             {
                 // Lifting is refused the same way when there is no store, so the lists the store
                 // holds and the lines said stay in step.

@@ -118,7 +118,7 @@ namespace SelroVan.Game
         /// </summary>
         public static WearLocation DriverFor(ShowableSlot slot) => slot switch
         {
-            ShowableSlot.Head => WearLocation.Helmet,
+            ShowableSlot.Head => WearLocation.Head,
             ShowableSlot.Chest => WearLocation.Body,
             _ => WearLocation.None,
         };
@@ -129,8 +129,8 @@ namespace SelroVan.Game
         /// </summary>
         public static WearLocation[] Covers(ShowableSlot slot) => slot switch
         {
-            ShowableSlot.Head => new[] { WearLocation.Helmet },
-            ShowableSlot.Chest => new[] { WearLocation.Body, WearLocation.RightArm, WearLocation.LeftArm, WearLocation.Waist, WearLocation.RightWrist, WearLocation.LeftWrist },
+            ShowableSlot.Head => new[] { WearLocation.Head },
+            ShowableSlot.Chest => new[] { WearLocation.Body, WearLocation.Arms, WearLocation.Waist, WearLocation.WristRight, WearLocation.WristLeft },
             _ => System.Array.Empty<WearLocation>(),
         };
 

@@ -82,9 +82,9 @@ namespace SelroVan.Game
             for (int step = 1; step <= MaterialReach; step++)
             {
                 CellKind beyond = kind(x + dx * step, y + dy * step);
-                if (beyond == CellKind.Ground) return sector(x + dx * step, y + dy * step);
+                if (beyond == CellKind.Floor) return sector(x + dx * step, y + dy * step);
                 // Any cell that is neither ground nor closed ends the search.
-                if (beyond != CellKind.Closed) break;
+                if (beyond != CellKind.Wall) break;
             }
             return -1;
         }

@@ -58,7 +58,7 @@ namespace SelroVan.Game
 			x -= x0;
 			y -= y0;
 			if (x < 0 || y < 0 || x >= width || y >= height)
-				return CellKind.None;
+				return CellKind.Void;
 			return kind[y * width + x];
 		}
 
@@ -305,16 +305,16 @@ namespace SelroVan.Game
 			bool NorthEdgeVisible(int dx)
 			{
 				return Kind(x + dx, y) == CellKind.Wall &&
-					Kind(x + dx, y - 1) == CellKind.Ground &&
-					Kind(x + dx, y - 2) == CellKind.Ground;
+					Kind(x + dx, y - 1) == CellKind.Floor &&
+					Kind(x + dx, y - 2) == CellKind.Floor;
 			}
 
 			// A wall with two cells of cleared ground west of it.
 			bool WestEdgeVisible(int dy)
 			{
 				return Kind(x, y + dy) == CellKind.Wall &&
-					Kind(x - 1, y + dy) == CellKind.Ground &&
-					Kind(x - 2, y + dy) == CellKind.Ground;
+					Kind(x - 1, y + dy) == CellKind.Floor &&
+					Kind(x - 2, y + dy) == CellKind.Floor;
 			}
 
 			// A wall with no wall below it, the start of a short column of
@@ -327,7 +327,7 @@ namespace SelroVan.Game
 				// ground cells follow, otherwise no gap.
 				for (var k = 0; k < Thickness; k++)
 				{
-					if (Kind(x + dx, y + k + 1) == CellKind.Ground && Kind(x + dx, y + k + 2) == CellKind.Ground)
+					if (Kind(x + dx, y + k + 1) == CellKind.Floor && Kind(x + dx, y + k + 2) == CellKind.Floor)
 						return true;
 					if (Kind(x + dx, y + k + 1) != CellKind.Wall)
 						return false;
@@ -343,7 +343,7 @@ namespace SelroVan.Game
 					return false;
 				for (var k = 0; k < Thickness; k++)
 				{
-					if (Kind(x + k + 1, y + dy) == CellKind.Ground && Kind(x + k + 2, y + dy) == CellKind.Ground)
+					if (Kind(x + k + 1, y + dy) == CellKind.Floor && Kind(x + k + 2, y + dy) == CellKind.Floor)
 						return true;
 					if (Kind(x + k + 1, y + dy) != CellKind.Wall)
 						return false;

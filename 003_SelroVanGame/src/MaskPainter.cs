@@ -103,7 +103,7 @@ namespace SelroVan.Game
 
             // ---- store the corner in the room's own mask ---------------------
             if (!WorldRooms.SetMaskCell(roomId, cellX, cellY,
-                    floor ? CellOverride.Open : CellOverride.Closed, maskWidth))
+                    floor ? CellOverride.Floor : CellOverride.Wall, maskWidth))
             { why = "That room's mask is the wrong size for this build."; return false; }
 
             // ---- then on the world grid ---------------------------------------
@@ -186,7 +186,7 @@ namespace SelroVan.Game
         [Server]
         private static CellKind KindAt(int x, int y)
         {
-            if (!InAnyRoom(x, y)) return CellKind.Empty;
+            if (!InAnyRoom(x, y)) return CellKind.Void;
             return IsFloor(x, y) ? CellKind.Floor : CellKind.Wall;
         }
 

@@ -62,8 +62,8 @@ namespace SelroVan.Game
             {
                 return;
             }
-            // The "just a you" channel is direct-say only; no /chat to it.
-            if (channel == Kingdom.Solo)
+            // The "just a you" channel (no kingdom) is direct-say only; no /chat to it.
+            if (channel == Kingdom.None)
             {
                 return;
             }

@@ -5,6 +5,7 @@ using SelroVan.Rules.Admin;
 using SelroVan.Rules.Areas;
 using SelroVan.Rules.Combat;
 using SelroVan.Rules.Commands;
+using SelroVan.Rules.Flags;
 using SelroVan.Rules.Groups;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Messaging;
@@ -289,7 +290,7 @@ namespace SelroVan.Game
             if (self.Position == Position.Fighting)
                 return;
             // A charmed mobile does not attack its own master.
-            if ((self.AffectedBy & IsAffected.Charm) != 0 && self.Master == victim)
+            if ((self.AffectedBy & AffFlags.Charm) != 0 && self.Master == victim)
             {
                 Fault(self, "kill -- a charmed mobile was told to attack its own master");
                 return;

@@ -128,7 +128,7 @@ namespace SelroVan.Game
                     return amount == attached.Percent;
 
                 // Fires when hit points fall below the program's percentage.
-                case MobTrigger.HitPercent:
+                case MobTrigger.HitPointCount:
                     // Integer percentage, truncated: 49 of 100 health gives 49, which fires a
                     // program set at 50. A zero maximum never fires, which also avoids dividing by
                     // zero.

@@ -148,8 +148,7 @@ namespace SelroVan.Game
                 Messenger.Send(self, GameMessage.System("The portal doesn't seem to go anywhere."));
                 return;
             }
-            (float X, float Y) to = default;
-            if (!WorldRooms.TryCentreOf(portal.PortalTo, ref to))
+            if (!WorldRooms.TryCentreOf(portal.PortalTo, out (float X, float Y) to))
             {
                 return;
             }

@@ -67,19 +67,19 @@ namespace SelroVan.Game
                 foreach (var door in Portals.Doors)
                 {
                     if (!Portals.TryPositionOf(vnum, door, size, out var at)) continue;
-                    var art = door == DownDoor ? Stairs.ArtFor(vnum, Stairway.Descending)
-                        : door == UpDoor ? Stairs.ArtFor(vnum, Stairway.Ascending)
+                    var art = door == DownDoor ? Stairs.ArtFor(vnum, Stairway.Down)
+                        : door == UpDoor ? Stairs.ArtFor(vnum, Stairway.Up)
                         : ArtFor(door);
                     // Every placed marker is kept in markers and counted, whether or not it
                     // carries a DecorView to receive the art.
-                    var marker = Object.Instantiate(prefab, new Vector3(at.x, at.y, MarkerZ), Quaternion.identity);
+                    var marker = Object.Instantiate(prefab, new Vector3(at.X, at.Y, MarkerZ), Quaternion.identity);
                     marker.name = $"Portal {Portals.Names[door]} ({vnum})";
                     var decor = marker.GetComponent<DecorView>();
                     if (decor != null)
                     {
                         decor.NetworkArtKey = art;
                         decor.NetworkRoomVnum = vnum;
-                        decor.NetworkSpot = new Vector2(at.x, at.y);
+                        decor.NetworkSpot = new Vector2(at.X, at.Y);
                     }
                     NetworkServer.Spawn(marker);
                     markers.Add(marker);
@@ -90,8 +90,8 @@ namespace SelroVan.Game
 
         private static string ArtFor(int door)
         {
-            if (door == DownDoor) return Stairs.ArtFor(Stairway.Descending, 2);
-            if (door == UpDoor) return Stairs.ArtFor(Stairway.Ascending, 0);
+            if (door == DownDoor) return Stairs.ArtFor(Stairway.Down, 2);
+            if (door == UpDoor) return Stairs.ArtFor(Stairway.Up, 0);
             return "rift";
         }
 
@@ -143,8 +143,8 @@ namespace SelroVan.Game
             if (!Portals.TryArrival(to, which, size, out var at)) return;
             var move = view.GetComponent<CharacterMovement>();
             if (move == null) return;
-            var x = at.x;
-            var y = at.y;
+            var x = at.X;
+            var y = at.Y;
             // Nudges the arrival to a clear spot near the door when a grid exists, so the
             // traveller does not land inside something.
             if (WorldGrid.Active != null)

@@ -15,6 +15,9 @@ namespace SelroVan.Rules
         /// <summary>Who it is aimed at; null for none yet.</summary>
         public Character Target;
 
+        /// <summary>The item it is aimed at; null for none.</summary>
+        public Items.Item TargetItem;
+
         /// <summary>When the wind-up began, in seconds of game time.</summary>
         public float StartedAt;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using SelroVan.Rules;
 using SelroVan.Rules.Admin;
 using SelroVan.Rules.Areas;
+using SelroVan.Rules.Flags;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Npc;
 using Xunit;

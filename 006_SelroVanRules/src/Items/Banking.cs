@@ -9,8 +9,8 @@ namespace SelroVan.Rules.Items
     public static class Banking
     {
         /// <summary>
-        /// The room flag that marks a bank, the area file's letter B (bit 2), a letter no other
-        /// room flag takes.
+        /// The room flag that marks a bank, the area file's letter B (bit 1, counting A as bit 0
+        /// as <see cref="RoomFlags"/> does), a letter no other room flag takes.
         /// </summary>
         public const long BankRoomFlag = 2L;
 

@@ -23,6 +23,26 @@ namespace SelroVan.Game
             get { return views; }
         }
 
+        /// <summary>
+        /// The character of every registered view that is still alive, in registration order:
+        /// a fresh list on each read, so a caller may change the registry while walking it.
+        /// </summary>
+        public static IReadOnlyList<Character> Living
+        {
+            get
+            {
+                List<Character> living = new List<Character>();
+                foreach (CharacterView view in views)
+                {
+                    if (view != null && view.Character != null && view.Character.IsAlive)
+                    {
+                        living.Add(view.Character);
+                    }
+                }
+                return living;
+            }
+        }
+
         public static int Count
         {
             get { return views.Count; }

@@ -160,6 +160,22 @@ namespace SelroVan.Game
             Apply();
         }
 
+        /// <summary>
+        /// How far the top of the drawn sprite stands above the character's origin, in world
+        /// units; 0 when nothing is drawn.
+        /// </summary>
+        public float Headroom
+        {
+            get
+            {
+                if (spriteRenderer == null || spriteRenderer.sprite == null)
+                {
+                    return 0f;
+                }
+                return spriteRenderer.bounds.max.y - transform.position.y;
+            }
+        }
+
         /// <summary>Whether the current member has an idle of their own, so "not walking" isn't always the feet together.</summary>
         private bool HasIdle
         {

@@ -43,6 +43,55 @@ namespace SelroVan.Game
         [SyncVar] public int KingdomValue;
         [SyncVar] public bool IsNpcFlag;
         [SyncVar] public bool IsStaffFlag;
+        // The combat strategy, which the owner's status row shows.
+        [SyncVar(hook = nameof(OnStrategyValueChanged))] public int StrategyValue;
+
+        // The setters Mirror's weaver writes for each [SyncVar]: the field is set, and the hook
+        // a SyncVar names is called when the value changed.
+        public string NetworkAnonymousLabel { get { return AnonymousLabel; } set { AnonymousLabel = value; } }
+        public string NetworkBodyKey
+        {
+            get { return BodyKey; }
+            set
+            {
+                string old = BodyKey;
+                BodyKey = value;
+                if (old != value) OnBodyKeyChanged(old, value);
+            }
+        }
+        public int NetworkLevel { get { return Level; } set { Level = value; } }
+        public int NetworkHealth { get { return Health; } set { Health = value; } }
+        public int NetworkMaxHealth { get { return MaxHealth; } set { MaxHealth = value; } }
+        public int NetworkMana { get { return Mana; } set { Mana = value; } }
+        public int NetworkMaxMana { get { return MaxMana; } set { MaxMana = value; } }
+        public int NetworkStamina { get { return Stamina; } set { Stamina = value; } }
+        public int NetworkMaxStamina { get { return MaxStamina; } set { MaxStamina = value; } }
+        public uint NetworkTargetNetId { get { return TargetNetId; } set { TargetNetId = value; } }
+        public int NetworkPositionValue { get { return PositionValue; } set { PositionValue = value; } }
+        public int NetworkKingdomValue { get { return KingdomValue; } set { KingdomValue = value; } }
+        public bool NetworkIsNpcFlag { get { return IsNpcFlag; } set { IsNpcFlag = value; } }
+        public bool NetworkIsStaffFlag { get { return IsStaffFlag; } set { IsStaffFlag = value; } }
+        public int NetworkStrategyValue
+        {
+            get { return StrategyValue; }
+            set
+            {
+                int old = StrategyValue;
+                StrategyValue = value;
+                if (old != value) OnStrategyValueChanged(old, value);
+            }
+        }
+
+        void OnStrategyValueChanged(int oldValue, int newValue)
+        {
+            // Only the owning client's status row shows a strategy.
+            if (isOwned) ClientSkillState.SetStrategy((Strategy)newValue);
+        }
+
+        public override void OnStartAuthority()
+        {
+            ClientSkillState.SetStrategy((Strategy)StrategyValue);
+        }
 
         /// <summary>The true label if this client was sent one, otherwise the anonymous label.</summary>
         public string LabelForThisClient
@@ -271,6 +320,109 @@ namespace SelroVan.Game
 
         public bool KnownDarkness { get; private set; }
 
+        // The owner's sky, calendar and hour, as last told by the server.
+        public Sky KnownSky { get; private set; }
+        public int KnownMonth { get; private set; }
+        public int KnownHour { get; private set; } = WorldClock.DaylightHour;
+        public bool KnownOutdoors { get; private set; }
+        public int KnownSnowCover { get; private set; }
+
+        // Server-only change detection for the weather: null until the first send.
+        string lastSentWeather;
+
+        /// <summary>
+        /// Server. Tell the owning client the hour, the month, the sky, the snow cover and
+        /// whether it stands outdoors; sent only when any of them changed.
+        /// </summary>
+        [Server]
+        public void TellWeather(int hour, int month, Sky sky, int snowCover, bool outdoors)
+        {
+            if (connectionToClient == null) return;
+            string weather = hour + "/" + month + "/" + (int)sky + "/" + snowCover + "/" + outdoors;
+            if (weather == lastSentWeather) return;   // unchanged: nothing to say
+            lastSentWeather = weather;
+            TargetWeather(connectionToClient, hour, month, sky, snowCover, outdoors);
+        }
+
+        [TargetRpc]
+        void TargetWeather(NetworkConnectionToClient conn, int hour, int month, Sky sky, int snowCover, bool outdoors)
+        {
+            KnownHour = hour;
+            KnownMonth = month;
+            KnownSky = sky;
+            KnownSnowCover = snowCover;
+            KnownOutdoors = outdoors;
+        }
+
+        /// <summary>The traps the owner can see, as last told by the server.</summary>
+        public TrapMark[] KnownTraps { get; private set; } = System.Array.Empty<TrapMark>();
+
+        // Server-only change detection for the traps: null until the first send.
+        string lastSentTraps;
+
+        /// <summary>
+        /// Server. Tell the owning client the traps it can see; a trap of its own kingdom is
+        /// marked as its own. Sent only when the list changed.
+        /// </summary>
+        [Server]
+        public void TellTraps(List<SelroVan.Rules.Combat.PlacedTrap> traps)
+        {
+            if (connectionToClient == null || Character == null) return;
+            TrapMark[] marks = new TrapMark[traps.Count];
+            System.Text.StringBuilder key = new System.Text.StringBuilder();
+            for (int i = 0; i < traps.Count; i++)
+            {
+                SelroVan.Rules.Combat.PlacedTrap trap = traps[i];
+                marks[i] = new TrapMark
+                {
+                    X = trap.X, Y = trap.Y, Type = (int)trap.Type, Kingdom = (int)trap.Kingdom,
+                    Mine = trap.Kingdom == Character.Kingdom,
+                };
+                key.Append(trap.X).Append(',').Append(trap.Y).Append(',').Append((int)trap.Type)
+                   .Append(',').Append((int)trap.Kingdom).Append(';');
+            }
+            if (key.ToString() == lastSentTraps) return;   // unchanged: nothing to say
+            lastSentTraps = key.ToString();
+            TargetTraps(connectionToClient, marks);
+        }
+
+        [TargetRpc]
+        void TargetTraps(NetworkConnectionToClient conn, TrapMark[] marks)
+        {
+            KnownTraps = marks ?? System.Array.Empty<TrapMark>();
+        }
+
+        /// <summary>
+        /// Raised on the owning client when its character went through a door (the door's
+        /// index; 4 and 5 are the stairs).
+        /// </summary>
+        public static event System.Action<int> LocalTraversed;
+
+        /// <summary>Tell the owning client its character went through a door.</summary>
+        [TargetRpc]
+        public void TargetTraversed(NetworkConnectionToClient conn, int door)
+        {
+            LocalTraversed?.Invoke(door);
+        }
+
+        /// <summary>
+        /// Ask every client to show a puff of smoke at a spot: the projectile layer's "poof"
+        /// art, held where it stands for one flight. Server only.
+        /// </summary>
+        [Server]
+        public void ShowPoof(Vector3 at)
+        {
+            RpcPoof(at);
+        }
+
+        [ClientRpc]
+        void RpcPoof(Vector3 at)
+        {
+            // Clients with no active projectile layer ignore the RPC.
+            if (ProjectileLayer.Active == null) return;
+            ProjectileLayer.Active.Fire("poof", at, null, at);
+        }
+
         /// <summary>
         /// Ask every client to animate a projectile for a skill that hit `target`. Server only.
         /// </summary>
@@ -336,6 +488,7 @@ namespace SelroVan.Game
             NetworkPositionValue = (int)Character.Position;
             NetworkKingdomValue = (int)Character.Kingdom;
             NetworkIsNpcFlag = Character.IsNpc;
+            NetworkStrategyValue = (int)Character.Strategy;
 
             // A change of staff status changes who is entitled to which labels, so labels are
             // re-exchanged.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SelroVan.Rules;
 using SelroVan.Rules.Combat;
 using SelroVan.Rules.Commands;
 using UnityEngine;
@@ -17,6 +18,20 @@ namespace SelroVan.Game
         public static SkillCooldowns Cooldowns { get; private set; } = new SkillCooldowns();
 
         public static event Action SlotsChanged;
+
+        /// <summary>The local player's combat strategy, as the server last told it.</summary>
+        public static Strategy Strategy { get; private set; }
+
+        /// <summary>Raised when the local player's strategy changes.</summary>
+        public static event Action StrategyChanged;
+
+        /// <summary>Takes the strategy the server sent, telling listeners when it moved.</summary>
+        public static void SetStrategy(Strategy strategy)
+        {
+            if (strategy == Strategy) return;
+            Strategy = strategy;
+            StrategyChanged?.Invoke();
+        }
 
         public static IReadOnlyList<ToolbarAction> Slots => slots;
 

@@ -101,6 +101,9 @@ namespace SelroVan.Game
             // still point here, so a newer instance's registration survives an older one's
             // teardown.
             SkillRanges.UnitsFor = RangeFor;
+            // The calendar is brought up to the wallclock and the weather started for its month.
+            WorldCalendar.Sync(DateTime.UtcNow);
+            Weather.Boot(WorldCalendar.Month, Random);
         }
 
         private void OnDestroy()
@@ -189,6 +192,11 @@ namespace SelroVan.Game
                 // default.
                 if (!sightlines.TryGetValue(view.Character, out Sightline sight)) continue;
                 view.TellSight(sight.Radius, sight.InDarkness);
+                // What the sky, the calendar and the traps within sight look like from here,
+                // sent on the same beat and only when changed.
+                view.TellWeather(WorldClock.Hour, WorldCalendar.Month, Weather.Sky, Weather.SnowCover,
+                                 IsOutdoors(view.Character));
+                view.TellTraps(Traps.VisibleTo(view.Character, sight.Radius));
             }
         }
 
@@ -368,6 +376,10 @@ namespace SelroVan.Game
             // announced.
             bool turned = WorldClock.Advance();
             Sunlight sun = WorldClock.Sun;
+            // The calendar follows the wallclock, and the weather takes one step on the same beat;
+            // a change of weather is told to the same players who see the sun turn.
+            WorldCalendar.Sync(DateTime.UtcNow);
+            string weather = Weather.Update(WorldCalendar.Month, Random);
 
             foreach (CharacterView view in CharacterRegistry.All)
             {
@@ -387,6 +399,8 @@ namespace SelroVan.Game
                     Messenger.Send(character,
                                    GameMessage.System(WorldClock.AnnouncementFor(sun)));
                 }
+                if (weather != null && outdoors && character.Position > Position.Sleeping)
+                    Messenger.Send(character, GameMessage.System(weather));
 
                 // Sun weakness is updated every cycle, not just on a turn, so moving indoors or
                 // out is picked up on the next cycle.
@@ -480,6 +494,38 @@ namespace SelroVan.Game
                                                     targetItem);
             Apply(userView, result);
             return result;
+        }
+
+        /// <summary>
+        /// A mob program's cast: the spell goes off at once at the user's level, with nothing
+        /// learned, paid or wound up, on <paramref name="victim"/> or on whoever the spell's own
+        /// target rules pick, and is applied as any fired skill is. <paramref name="targetName"/>
+        /// is the name the program gave, named in the warning when the cast finds no one.
+        /// </summary>
+        public void ForceSkill(CharacterView userView, string spellName, Character victim, string targetName)
+        {
+            if (userView == null || userView.Character == null) return;
+
+            Character user = userView.Character;
+            ItemCastResult cast = ItemCasting.Cast(user, spellName, user.Level, victim, null, Random,
+                                                   CommandDispatcher.Near(user), Time.time, RoundSeconds);
+            if (!cast.Cast)
+            {
+                Debug.LogWarning($"[SelroVan][mprog] {user.Name} could not cast '{spellName}' " +
+                                 $"at '{targetName}': {cast.Message ?? cast.Refusal.ToString()}");
+                return;
+            }
+
+            Apply(userView, new SkillResult
+            {
+                Skill = spellName,
+                Fired = true,
+                Target = cast.Victim,
+                Outcome = cast.Outcome,
+                Messages = cast.Outcome.Messages ?? new List<AddressedMessage>(),
+                Learned = cast.Outcome.Learned ?? new List<SkillLearned>(),
+                ShouldEngage = cast.ShouldEngage,
+            });
         }
 
         /// <summary>
@@ -709,6 +755,19 @@ namespace SelroVan.Game
             // Killed is raised after the corpse is on the ground and before Extract, so a handler
             // still sees the victim where they fell.
             Killed?.Invoke(killerView, victimView);
+            Extract(victim, victimView);
+        }
+
+        /// <summary>
+        /// Takes <paramref name="victimView"/> out of the world with no corpse and no rewards:
+        /// any fight ends and the victim is removed or sent home, as after a death.
+        /// </summary>
+        public void Purge(CharacterView victimView)
+        {
+            if (victimView == null || victimView.Character == null) return;
+
+            Character victim = victimView.Character;
+            if (victim.Fighting != null) CombatState.StopFighting(victim, victim.Fighting);
             Extract(victim, victimView);
         }
 

@@ -8,6 +8,7 @@ using SelroVan.Rules.Commands;
 using SelroVan.Rules.Groups;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Messaging;
+using SelroVan.Rules.Movement;
 using SelroVan.Rules.Progression;
 using SelroVan.Rules.Reports;
 using SelroVan.Rules.War;
@@ -502,7 +503,10 @@ namespace SelroVan.Game
             Tell(actor, result.Said);
         }
 
-        static bool CanRelocate(CharacterView view)
+        /// <summary>
+        /// Whether the body carries a walking component that can be moved.
+        /// </summary>
+        public static bool CanRelocate(CharacterView view)
         {
             return view != null
                 && (view.GetComponent<CharacterMovement>() != null
@@ -510,10 +514,16 @@ namespace SelroVan.Game
         }
 
         /// <summary>
-        /// Moves whichever walking component the body carries.
+        /// Moves whichever walking component the body carries. A spot that was not
+        /// found on the walk grid (<paramref name="foundTile"/> false) is first moved to
+        /// the nearest place the body fits, when there is a grid.
         /// </summary>
-        static void Relocate(CharacterView view, float x, float y)
+        public static void Relocate(CharacterView view, float x, float y, bool foundTile = true)
         {
+            if (!foundTile && WorldGrid.Active != null && view.Character != null)
+                Placement.TryClearNear(WorldGrid.Active.Grid, x, y, out x, out y,
+                    Footprint.RadiusOf(view.Character));
+
             var movement = view.GetComponent<CharacterMovement>();
             if (movement != null)
             {
@@ -532,7 +542,7 @@ namespace SelroVan.Game
         /// Tells the characters near one a line, skipping the one the line is
         /// about.
         /// </summary>
-        static void Announce(List<Character> here, Character about, string text)
+        public static void Announce(List<Character> here, Character about, string text)
         {
             foreach (Character character in here)
             {
@@ -811,7 +821,7 @@ namespace SelroVan.Game
         /// hear them. Server-only, because "in the same place" is a fact about the
         /// bodies on the map and this is where that map is consulted.
         /// </summary>
-        static List<Character> Near(Character who)
+        public static List<Character> Near(Character who)
         {
             var heard = new List<Character>();
             // Null or unregistered characters hear nobody, so the announcing commands say nothing
@@ -980,7 +990,7 @@ namespace SelroVan.Game
         /// names a skill or a spell is the name; a line naming none is given back
         /// whole, its quotes trimmed.
         /// </summary>
-        static string SpellNameIn(string line, out string rest)
+        public static string SpellNameIn(string line, out string rest)
         {
             rest = "";
 
@@ -1025,6 +1035,23 @@ namespace SelroVan.Game
                 // The first match in inventory order wins, so two items sharing a word resolve to
                 // the earlier one.
                 if (held != null && !held.IsWorn && ItemVerbs.Matches(held, word)) return held;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// A named thing the character carries, or failing that wears: the pack is
+        /// searched first, by the same matching rule.
+        /// </summary>
+        public static Item InPackOrWorn(Character who, string word)
+        {
+            Item carried = InPack(who, word);
+            if (carried != null) return carried;
+
+            foreach (Item held in who.Inventory)
+            {
+                if (held != null && held.IsWorn && ItemVerbs.Matches(held, word)) return held;
             }
 
             return null;

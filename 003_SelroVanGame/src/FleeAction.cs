@@ -23,7 +23,7 @@ namespace SelroVan.Game
 
             // Taken before the jump: the room the runner has just left is who
             // it has just run from, and that is the room addressed below.
-            System.Collections.Generic.List<Character> near = CommandDispatcher.NearTo(self);
+            System.Collections.Generic.List<Character> near = CommandDispatcher.Near(self);
             // A refused leap is a failed flight: with nowhere to go, nothing
             // moves.
             FleeResult outcome = FleeVerb.Flee(self, random, () => Jump(view, self, random));
@@ -31,7 +31,7 @@ namespace SelroVan.Game
             // Actor messages go to the runner itself, in the order the verb produced them.
             foreach (string to in outcome.ToActor) Messenger.Send(self, GameMessage.System(to));
             // Sent to the list taken before the jump, not to whoever stands near the landing spot.
-            if (outcome.ToRoom != null) CommandDispatcher.AnnounceTo(near, self, outcome.ToRoom);
+            if (outcome.ToRoom != null) CommandDispatcher.Announce(near, self, outcome.ToRoom);
 
             // Pushed on success and on failure alike.
             view.PushProjection();
@@ -54,7 +54,7 @@ namespace SelroVan.Game
 
             // Nearby characters are gathered again here, at the jump itself. On false no poof is
             // shown and nothing moves.
-            if (!FleeJump.Pick(grid, self, CommandDispatcher.NearTo(self),
+            if (!FleeJump.Pick(grid, self, CommandDispatcher.Near(self),
                                random, out float x, out float y, 0.45f)) return false;
 
             // A puff at the spot the body leaves and another where it lands.

@@ -167,6 +167,51 @@ namespace SelroVan.Game
         public IsoWallPiece[] Walls;
     }
 
+    /// <summary>
+    /// One line of game text for the client that drives a character: a
+    /// <c>GameMessage</c> of the rules, its channel and kind carried as ints.
+    /// </summary>
+    public struct GameMessageEvent : NetworkMessage
+    {
+        /// <summary>Holds a MessageChannel value.</summary>
+        public int Channel;
+
+        /// <summary>Holds a MessageKind value.</summary>
+        public int Kind;
+
+        /// <summary>The line itself.</summary>
+        public string Text;
+    }
+
+    /// <summary>
+    /// What a corpse or other container holds, sent to the client that opened it.
+    /// </summary>
+    public struct LootResponse : NetworkMessage
+    {
+        /// <summary>Lets the client match the answer to the container it opened.</summary>
+        public uint CorpseNetId;
+        public string Title;
+
+        /// <summary>One line per item inside; empty when the container is closed.</summary>
+        public string[] Rows;
+        public bool Closed;
+        public bool Locked;
+
+        /// <summary>Whether the container takes a key at all.</summary>
+        public bool Lockable;
+
+        /// <summary>Whether the opener carries that key.</summary>
+        public bool HasKey;
+    }
+
+    /// <summary>
+    /// A client's request for every mask paint made so far, so a player who joins
+    /// late sees the same brushwork. It carries nothing.
+    /// </summary>
+    public struct MaskSyncRequest : NetworkMessage
+    {
+    }
+
     /// <summary>A trap marked at a point.</summary>
     public struct TrapMark : NetworkMessage
     {

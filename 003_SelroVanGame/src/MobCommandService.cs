@@ -437,9 +437,9 @@ namespace SelroVan.Game
                 Fault(self, $"mload could not build mobile {vnum}");
                 return;
             }
-            // Building the mobile is not enough; SpawnMobile must exist and accept it, or the
-            // mobile is never placed in the world.
-            if (CommandDispatcher.SpawnMobile == null || !CommandDispatcher.SpawnMobile(mobile, self))
+            // Building the mobile is not enough; the server's spawn hook must exist and accept it,
+            // or the mobile is never placed in the world.
+            if (LoadVerb.SpawnIntoWorld == null || !LoadVerb.SpawnIntoWorld(mobile, self))
                 Fault(self, $"mload built mobile {vnum} and nothing could give it a body");
         }
 
@@ -757,7 +757,7 @@ namespace SelroVan.Game
         /// </summary>
         static void Cast(Character self, string argument)
         {
-            CommandDispatcher.SplitSpell(argument, out string spell, out string target);
+            string spell = CommandDispatcher.SpellNameIn((argument ?? "").Trim(), out string target);
             if (spell.Length == 0)
             {
                 Fault(self, "cast wants a spell");
@@ -866,7 +866,7 @@ namespace SelroVan.Game
 
         static List<Character> Here(Character self)
         {
-            return CommandDispatcher.NearTo(self);
+            return CommandDispatcher.Near(self);
         }
 
         static Character InRoom(Character self, string name)

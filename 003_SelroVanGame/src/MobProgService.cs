@@ -252,7 +252,7 @@ namespace SelroVan.Game
                 Target = mob.MobProgTarget,
                 Hour = WorldClock.Hour,
                 RandomPercent = Percent(),
-                Here = CommandDispatcher.NearTo(mob),
+                Here = CommandDispatcher.Near(mob),
                 World = CharacterRegistry.Living,
                 Lying = LyingBy(mob),
                 Objects = null,

@@ -92,6 +92,15 @@ namespace SelroVan.Game
         }
 
         /// <summary>
+        /// Builds the grid again from the extent, terrain and walls set here, dropping every
+        /// cell painted on it since.
+        /// </summary>
+        public void Rebuild()
+        {
+            Build();
+        }
+
+        /// <summary>
         /// A world position characters can be spawned at: the cell at the
         /// grid's centre if it is walkable, otherwise the nearest that is.
         /// Logs an error and returns the origin when nothing at all is

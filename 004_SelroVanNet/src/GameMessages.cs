@@ -29,6 +29,12 @@ namespace SelroVan.Net
     /// Weight and Count are current totals against MaxWeight and MaxCount; Gold and Silver are long
     /// so large balances do not overflow.
     /// </summary>
+    /// <summary>Asks for what the character carries; answered with an InventoryResponse.</summary>
+    public struct InventoryRequest : NetworkMessage
+    {
+    }
+
+    /// <summary>
     public struct InventoryResponse : NetworkMessage
     {
         public InventoryItemRow[] Items;

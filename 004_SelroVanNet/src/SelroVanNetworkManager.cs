@@ -60,11 +60,11 @@ namespace SelroVan.Net
         public ServerConfig Config { get; private set; }
 
         /// <summary>
-        /// The server's game mode, or `GameMode.Normal` until <see cref="Awake"/> has read the
+        /// The server's game mode, or `GameMode.Production` until <see cref="Awake"/> has read the
         /// configuration. One global per server: it comes from the configuration, never from
         /// flags on individual characters.
         /// </summary>
-        public GameMode ServerMode { get { return Config == null ? GameMode.Normal : Config.Mode; } }
+        public GameMode ServerMode { get { return Config == null ? GameMode.Production : Config.Mode; } }
 
         /// <summary>
         /// The server's store. One per server process, and it lives on the main thread: every
@@ -248,8 +248,8 @@ namespace SelroVan.Net
                 // A banner stating what kind of instance this is.
                 if (Config.Mode == GameMode.Test)
                     UnityEngine.Debug.LogWarning("[SelroVan] TEST MODE. Every character created on this server is" +
-                        " fully trusted and can run administrative commands, and THE DATABASE IS DELETED ON" +
-                        " SHUTDOWN -- accounts and characters do not survive a restart. Do not run this where" +
+                        " fully trusted and can run administrative commands, and THE DATABASE IS DELETED AT" +
+                        " STARTUP -- accounts and characters do not survive a restart. Do not run this where" +
                         " players can reach it.");
 
                 // register the game's Items before any CharacterRecord is read back
@@ -477,15 +477,15 @@ namespace SelroVan.Net
             // error found. A full account is told so even when its name is also taken.
             CreationError error = CharacterCreation.ValidateSlotAvailable(Store.Characters.NamesForAccount(account).Count);
 
-            if (error == CreationError.Ok)
+            if (error == CreationError.None)
                 error = CharacterCreation.ValidateName(message.Name, Store.Characters.NameTaken(message.Name));
 
             Kingdom kingdom = message.Kingdom;
-            if (error == CreationError.Ok) error = CharacterCreation.ValidateClass(message.Class, kingdom);
-            if (error == CreationError.Ok) error = CharacterCreation.ValidateRace(message.Race, kingdom);
-            if (error == CreationError.Ok) error = CharacterCreation.ValidateWeapon(message.Weapon, message.Class);
+            if (error == CreationError.None) error = CharacterCreation.ValidateClass(message.Class, kingdom);
+            if (error == CreationError.None) error = CharacterCreation.ValidateRace(message.Race, kingdom);
+            if (error == CreationError.None) error = CharacterCreation.ValidateWeapon(message.Weapon, message.Class);
 
-            if (error != CreationError.Ok)
+            if (error != CreationError.None)
             {
                 conn.Send(new CharacterCreateResponse { Success = false, Message = CharacterCreation.Describe(error) });
                 return;
@@ -504,7 +504,7 @@ namespace SelroVan.Net
                 Trust = GameSettings.StartingTrust,
                 Alignment = CharacterCreation.StartingAlignment(kingdom, message.Race),
                 Position = Position.Standing,
-                Strategy = Strategy.Normal
+                Strategy = Strategy.Engage
             };
 
             // The starting state is applied before the outfit, so equipment goes onto a character
@@ -1057,9 +1057,9 @@ namespace SelroVan.Net
             var go = new GameObject("LoadHarness");
             var harness = go.AddComponent<LoadHarness>();
             harness.Bots = Options.Bots;
-            harness.Spread = Options.Spread == BotSpread.Plaza
-                ? LoadHarness.Placement.Plaza
-                : LoadHarness.Placement.Here;
+            harness.Spread = Options.Spread == BotSpread.Cluster
+                ? LoadHarness.Placement.Cluster
+                : LoadHarness.Placement.World;
             harness.CsvPath = Options.LoadCsv;
             harness.BotPrefab = prefab;
         }
@@ -1509,6 +1509,9 @@ namespace SelroVan.Net
 
         private void SaveWarscore()
         {
+            // A start that failed has no store (or has closed it) by the time OnStopServer saves.
+            if (storeDisposed || Store == null) return;
+
             // Only the kingdoms in WarReports.Columns are written.
             foreach (Kingdom kingdom in WarReports.Columns)
             {
@@ -1541,7 +1544,7 @@ namespace SelroVan.Net
             {
                 var kind = (BanSubject)row.Kind;
                 // An unknown kind is logged and dropped, but its row stays in the store.
-                if (kind != BanSubject.Name && kind != BanSubject.Address)
+                if (kind != BanSubject.Account && kind != BanSubject.Address)
                 {
                     UnityEngine.Debug.LogWarning("[SelroVan] Ban on '" + row.Subject + "' has unknown kind " +
                         row.Kind + "; ignored.");

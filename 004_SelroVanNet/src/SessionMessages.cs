@@ -49,6 +49,14 @@ namespace SelroVan.Net
     }
 
     /// <summary>
+    /// Asks for the account's roster; the server answers with a CharacterListResponse. The
+    /// account comes from the connection, so the request carries nothing.
+    /// </summary>
+    public struct CharacterListRequest : NetworkMessage
+    {
+    }
+
+    /// <summary>
     /// Plain struct rather than a message: it travels only inside CharacterListResponse.Characters,
     /// which Mirror serialises as a struct array.
     /// </summary>

@@ -239,7 +239,7 @@ namespace SelroVan.Persistence
             sb.AppendLine("# can run administrative commands -- `load`, and everything that follows it.");
             sb.AppendLine("# Levels and rules are unchanged; only command access differs.");
             sb.AppendLine("#");
-            sb.AppendLine("# TEST ALSO DELETES THE DATABASE WHEN THE SERVER SHUTS DOWN, so accounts and");
+            sb.AppendLine("# TEST ALSO DELETES THE DATABASE WHEN THE SERVER STARTS UP, so accounts and");
             sb.AppendLine("# characters do not survive a restart. That is the point of it during a");
             sb.AppendLine("# rebuild -- a schema that changed underneath a saved character is worse than");
             sb.AppendLine("# no saved character -- and it is the reason production never wipes anything.");

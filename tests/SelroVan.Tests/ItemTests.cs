@@ -1,13 +1,15 @@
 using System.Collections.Generic;
 using SelroVan.Rules;
 using SelroVan.Rules.Areas;
+using SelroVan.Rules.Combat;
+using SelroVan.Rules.Commands;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Progression;
 using Xunit;
 
 namespace SelroVan.Tests
 {
-    /// <summary>Banking through the account's bank, and the condition rules.</summary>
+    /// <summary>Banking through the account's bank, the condition rules, look, score and skill ranges.</summary>
     public class ItemTests
     {
         // One room whose flags carry B, the bank letter.
@@ -19,8 +21,7 @@ namespace SelroVan.Tests
         public void DepositAndWithdrawMoveCoinsThroughTheAccountsBank()
         {
             AreaFile area = AreaReader.Read(BankArea, "bank.are");
-            WorldRooms.Describe(area);
-            WorldRooms.Add(WorldMap.Build(area, RoomLayout.Build(area), WorldMap.DefaultRoomSize));
+            WorldRooms.Register(area);
             Assert.True(WorldRooms.TryCentreOf(990300, out (float, float) centre));
             Banks.Clear();
             Character saver = new Character { Name = "Saver", Account = "saver", Silver = 250, X = centre.Item1, Y = centre.Item2 };
@@ -50,6 +51,54 @@ namespace SelroVan.Tests
             // Only thirst at zero (hunger is fixed at -1) halves regeneration.
             drinker.Conditions[(int)Condition.Thirst] = 0;
             Assert.Equal(2, Conditions.RegenerationDivisor(drinker));
+        }
+    
+        // Two indoor rooms joined east-west.
+        private const string LookArea =
+            "#AREA\nlook.are~\nLook~\nTests~\n990400 990499\n\n" +
+            "#ROOMS\n#990400\nThe reading room~\nShelves of books.\n~\n0 D 0\nD1\n~\n~\n0 0 990401\nS\n" +
+            "#990401\nThe annex~\nMore books.\n~\n0 D 0\nD3\n~\n~\n0 0 990400\nS\n#0\n\n#$\n";
+
+        [Fact]
+        public void LookShowsTheRoomItsExitsAndWhoIsThere()
+        {
+            AreaFile area = AreaReader.Read(LookArea, "look.are");
+            WorldRooms.Register(area);
+            Assert.True(WorldRooms.TryCentreOf(990400, out (float, float) centre));
+            Character reader = new Character { Name = "Reader", X = centre.Item1, Y = centre.Item2 };
+            Character sleeper = new Character { Name = "Sleeper", X = centre.Item1, Y = centre.Item2, Position = Position.Sleeping };
+
+            List<string> seen = LookVerb.Look(reader, new[] { reader, sleeper }, true);
+
+            Assert.Equal("The reading room [Room 990400]", seen[0]);
+            Assert.Contains("[Exits: east]", seen);
+            Assert.EndsWith("is sleeping here.", seen[seen.Count - 1]);
+            Assert.Equal(new List<string> { LookVerb.Asleep }, LookVerb.Look(sleeper, new[] { reader, sleeper }, false));
+        }
+
+        [Fact]
+        public void ScoreSheetRatesArmourAndLeavesAnEmptyHandWithoutProficiency()
+        {
+            Character fighter = new Character { Name = "Fighter" };
+            fighter.SetArmourAt(ArmorCategory.Pierce, -30);
+
+            ScoreSheet sheet = ScoreSheet.For(fighter);
+
+            Assert.Null(sheet.WieldedProficiency);
+            ArmourRating pierce = sheet.Armour[(int)ArmorCategory.Pierce];
+            Assert.Equal("very well-armored", pierce.Description);
+            Assert.Equal(65, pierce.Percent);
+            Assert.Equal(0, sheet.Armour[(int)ArmorCategory.Bash].Percent);
+        }
+
+        [Fact]
+        public void SkillRangeTellsEachKindOfSkillItsBand()
+        {
+            Assert.Equal(SkillRange.Engaged, SkillRangeVerb.BandOf(SelroVan.Rules.Tables.SpellTable.Find("bash").Value));
+            Assert.Equal(SkillRange.Close, SkillRangeVerb.BandOf(SelroVan.Rules.Tables.SpellTable.Find("chill touch").Value));
+            Assert.Equal(SkillRange.Long, SkillRangeVerb.BandOf(SelroVan.Rules.Tables.SpellTable.Find("acid blast").Value));
+            Assert.Equal(new List<string> { SkillRangeVerb.NoSuchSkill },
+                SkillRangeVerb.SkillRangeCommand(new Character(), "zzz"));
         }
     }
 }

@@ -3,17 +3,14 @@ using System;
 namespace SelroVan.Rules.Tables;
 
 /// <summary>
-/// Which callings a kingdom trains. Knights serve only good Tier and necromancers only evil
-/// Undermountain; every other class, and every class outside a kingdom, is open.
+/// Which callings a kingdom trains. No table of the rules ties a class to a kingdom, so every
+/// class in <see cref="ClassTable"/> is open to every kingdom.
 /// </summary>
 public static class ClassKingdoms
 {
+    /// <summary>Whether <paramref name="kingdom"/> trains <paramref name="className"/>.</summary>
     public static bool IsAvailable(string className, Kingdom kingdom)
     {
-        if (string.Equals(className, "knight", StringComparison.OrdinalIgnoreCase))
-            return kingdom == Kingdom.Tier || kingdom == Kingdom.None;
-        if (string.Equals(className, "necromancer", StringComparison.OrdinalIgnoreCase))
-            return kingdom == Kingdom.Undermountain || kingdom == Kingdom.None;
-        return true;
+        return ClassTable.TryGet(className, out _);
     }
 }

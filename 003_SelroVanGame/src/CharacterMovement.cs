@@ -30,6 +30,9 @@ namespace SelroVan.Game
 
         private readonly PathWalker walker = new PathWalker();
 
+        /// <summary>The room this character was last seen in, for RoomTransitions.</summary>
+        private int lastRoom = RoomTransitions.Nowhere;
+
         private void Awake()
         {
             view = GetComponent<CharacterView>();
@@ -60,6 +63,8 @@ namespace SelroVan.Game
             lastSentX = x;
             lastSentY = y;
             CmdSetIntent(x, y);
+            // The stop is also sent on the reliable channel, so it cannot be lost.
+            if (x == 0f && y == 0f) { CmdStopReliably(); }
         }
 
         private static void ReadLocalInput(out float x, out float y)
@@ -92,7 +97,6 @@ namespace SelroVan.Game
             intentY = float.IsNaN(y) || float.IsInfinity(y) ? 0f : Mathf.Clamp(y, -1f, 1f);
             // This runs on the server, so it only sets the intent directly; a zero from any
             // channel ends movement.
-            if (intentX == 0f && intentY == 0f) { CmdStopReliably(); }
         }
 
         /// <summary>
@@ -231,6 +235,7 @@ namespace SelroVan.Game
             character.X = nx;
             character.Y = ny;
             transform.position = new Vector3(nx, ny, transform.position.z);
+            RoomTransitions.Notice(character, nx, ny, ref lastRoom);
         }
 
         [Server]
@@ -243,6 +248,8 @@ namespace SelroVan.Game
                 character.Y = y;
             }
             transform.position = new Vector3(x, y, transform.position.z);
+            // Told after the body stands there, so whoever greets the arrival finds it present.
+            if (character != null) RoomTransitions.Notice(character, x, y, ref lastRoom);
             // The intent is cleared so a held direction does not carry on from the new spot,
             // though an active approach is left running.
             intentX = 0f;

@@ -109,6 +109,7 @@ namespace SelroVan.Game
         private void OnDestroy()
         {
             CharacterRegistry.Leaving -= Forget;
+            if (logOpened) EventLog.Close();
             // Another instance may have taken over since Awake; clearing unconditionally would
             // orphan it.
             if (Active == this) Active = null;
@@ -135,6 +136,13 @@ namespace SelroVan.Game
             // runs it.
             if (!NetworkServer.active) return;
 
+            // The structured log is opened on the server's first frame, in its working directory.
+            if (!logOpened)
+            {
+                EventLog.Open(Environment.CurrentDirectory);
+                logOpened = true;
+            }
+
             // The roster changes inside TickCharacter (a monster's corpse is
             // destroyed, and with it goes a registration), so work from a copy.
             ticking.Clear();
@@ -152,6 +160,7 @@ namespace SelroVan.Game
 
         private float nextDecayAt;
         private float nextSightAt;
+        private bool logOpened;
 
         /// <summary>
         /// How often sight is recomputed and pushed to players.

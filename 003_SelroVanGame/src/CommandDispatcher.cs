@@ -143,6 +143,9 @@ namespace SelroVan.Game
                 { "quit",       (ch, arg) => Quit(ch) },
 
                 { "group",      Group },
+
+                // A mobile program's own commands (and staff of trust 75 and up).
+                { "mob",        (ch, arg) => MobCommandService.Run(ch, arg) },
             };
 
         public static bool IsHandledByTheClient(string commandName)
@@ -284,6 +287,8 @@ namespace SelroVan.Game
             }
 
             Messenger.SayOnKingdomChannel(speaker, spoken.Channel, spoken.Text);
+            // Mobiles within hearing try their speech programs against the words.
+            MobSpeech.Heard(speaker, spoken.Text);
         }
 
         static void Group(Character character, string argument)

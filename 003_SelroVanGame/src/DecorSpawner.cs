@@ -76,6 +76,21 @@ namespace SelroVan.Game
         void Awake() => Active = this;
         void OnDestroy() { if (Active == this) Active = null; }
 
+        /// <summary>Whether this server's scenery has been placed.</summary>
+        private bool placed;
+
+        /// <summary>
+        /// The scenery is placed on the first frame the server runs, once its areas are loaded;
+        /// a later server in the same process places it again.
+        /// </summary>
+        void Update()
+        {
+            if (!NetworkServer.active) { placed = false; return; }
+            if (placed) return;
+            placed = true;
+            SpawnAll();
+        }
+
         // ---------- startup ----------
 
         /// <summary>

@@ -25,6 +25,30 @@ namespace SelroVan.Game
         /// </summary>
         [SyncVar(hook = nameof(OnSpotChanged))] public Vector2 Spot;
 
+        // The setters Mirror's weaver writes for each [SyncVar]: the field is set, and the hook
+        // a SyncVar names is called when the value changed.
+        public string NetworkArtKey
+        {
+            get { return ArtKey; }
+            set
+            {
+                string old = ArtKey;
+                ArtKey = value;
+                if (old != value) OnArtKeyChanged(old, value);
+            }
+        }
+        public int NetworkRoomVnum { get { return RoomVnum; } set { RoomVnum = value; } }
+        public Vector2 NetworkSpot
+        {
+            get { return Spot; }
+            set
+            {
+                Vector2 old = Spot;
+                Spot = value;
+                if (old != value) OnSpotChanged(old, value);
+            }
+        }
+
         /// <summary>Frames per second an animated piece of decor plays at.</summary>
         public const float DecorFrameRate = 8f;
 

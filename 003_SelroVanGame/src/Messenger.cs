@@ -67,6 +67,7 @@ namespace SelroVan.Game
             {
                 return;
             }
+            CharacterView speakerView = CharacterRegistry.ViewFor(speaker);
             // The speaker is also a listener if it can hear the channel, so it sees its own line.
             foreach (CharacterView view in CharacterRegistry.All)
             {
@@ -87,6 +88,16 @@ namespace SelroVan.Game
                     MessageChannel.Communication,
                     MessageKind.Chat,
                     shown + ": " + text));
+                // The words also rise over the speaker's head on each listener's screen.
+                if (speakerView != null && view.connectionToClient != null)
+                {
+                    view.connectionToClient.Send(new SpeechEvent
+                    {
+                        Speaker = speakerView.netId,
+                        Kind = (int)SpeechKind.Say,
+                        Text = text,
+                    });
+                }
             }
         }
     }

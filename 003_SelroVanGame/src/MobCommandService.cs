@@ -456,16 +456,16 @@ namespace SelroVan.Game
                 // mobile.
                 foreach (Character c in new List<Character>(Here(self)))
                 {
-                    // Players, the mobile itself and mobiles flagged PreventPurge survive a bare
+                    // Players, the mobile itself and mobiles flagged NoPurge survive a bare
                     // purge.
-                    if (c != null && c != self && c.IsNpc && (c.ActFlags & ActFlags.PreventPurge) == 0)
+                    if (c != null && c != self && c.IsNpc && (c.ActFlags & ActFlags.NoPurge) == 0)
                         Extract(c);
                 }
                 foreach (GroundItem ground in new List<GroundItem>(Ground.WithinReach(self)))
                 {
-                    // Ground items marked as donations stay; everything else within reach is
+                    // Ground items flagged NoPurge stay; everything else within reach is
                     // removed.
-                    if ((ground.Item.Template.ExtraFlags & ItemExtraFlags.MarkDonation) == 0)
+                    if ((ground.Item.Template.ExtraFlags & ItemExtraFlags.NoPurge) == 0)
                         Ground.Take(ground.Item);
                 }
                 return;

@@ -36,6 +36,9 @@ namespace SelroVan.Game
         private Character closingOn;
 
         private readonly PathWalker walker = new PathWalker();
+
+        /// <summary>The room this monster was last seen in, for RoomTransitions.</summary>
+        private int lastRoom = RoomTransitions.Nowhere;
         private readonly List<Character> nearby = new List<Character>();
 
         private void Awake()
@@ -55,6 +58,7 @@ namespace SelroVan.Game
                 self.Y = y;
             }
             transform.position = new Vector3(x, y, transform.position.z);
+            if (self != null) RoomTransitions.Notice(self, x, y, ref lastRoom);
 
             destination = null;
             walker.Reset();
@@ -324,6 +328,7 @@ namespace SelroVan.Game
             self.Y = nextY;
 
             transform.position = new Vector3(nextX, nextY, transform.position.z);
+            RoomTransitions.Notice(self, nextX, nextY, ref lastRoom);
         }
     }
 }

@@ -97,9 +97,14 @@ namespace SelroVan.Game
 
         private readonly System.Collections.Generic.List<GameObject> markers = new System.Collections.Generic.List<GameObject>();
 
+        /// <summary>Whether this server's markers have been placed.</summary>
+        private bool placed;
+
         private void Update()
         {
-            if (!NetworkServer.active) return;
+            if (!NetworkServer.active) { placed = false; return; }
+            // The markers go down on the first frame the server runs, as the scenery does.
+            if (!placed) { placed = true; PlaceMarkers(); }
             var size = 7;
             // Copied because teleporting inside Take can change the registry while it is walked.
             foreach (var view in new System.Collections.Generic.List<CharacterView>(CharacterRegistry.All))

@@ -25,16 +25,15 @@ namespace SelroVan.Net
         public int Target;
     }
 
-    /// <summary>
-    /// Weight and Count are current totals against MaxWeight and MaxCount; Gold and Silver are long
-    /// so large balances do not overflow.
-    /// </summary>
     /// <summary>Asks for what the character carries; answered with an InventoryResponse.</summary>
     public struct InventoryRequest : NetworkMessage
     {
     }
 
     /// <summary>
+    /// Weight and Count are current totals against MaxWeight and MaxCount; Gold and Silver are long
+    /// so large balances do not overflow.
+    /// </summary>
     public struct InventoryResponse : NetworkMessage
     {
         public InventoryItemRow[] Items;
@@ -79,6 +78,11 @@ namespace SelroVan.Net
         public int Slot;
     }
 
+    /// <summary>Asks for what the character wears; answered with an EquipmentResponse.</summary>
+    public struct EquipmentRequest : NetworkMessage
+    {
+    }
+
     public struct EquipmentResponse : NetworkMessage
     {
         public EquipmentSlotRow[] Worn;
@@ -91,6 +95,11 @@ namespace SelroVan.Net
         public int Vnum;
         public int Type;
         public string Detail;        // gear-class qualifier (daggers, maces/staves/whips, shields) or "Missile"/"Melee"
+    }
+
+    /// <summary>Asks for the attribute sheet; answered with an AttributeResponse.</summary>
+    public struct AttributeRequest : NetworkMessage
+    {
     }
 
     public struct AttributeResponse : NetworkMessage
@@ -160,6 +169,11 @@ namespace SelroVan.Net
         public int Max;                       // bar scale ceiling, 0 = fixed ×/% number readout
     }
 
+    /// <summary>Asks for the score sheet; answered with a ScoreResponse.</summary>
+    public struct ScoreRequest : NetworkMessage
+    {
+    }
+
     public struct ScoreResponse : NetworkMessage
     {
         public string Strategy;               // two-line trade strategy + racial ability, '\n'-joined
@@ -174,6 +188,11 @@ namespace SelroVan.Net
         public string Description;
         public int Percent;
         public int ArmourClass;
+    }
+
+    /// <summary>Asks for the war window; answered with a WarResponse.</summary>
+    public struct WarRequest : NetworkMessage
+    {
     }
 
     public struct WarResponse : NetworkMessage
@@ -221,6 +240,11 @@ namespace SelroVan.Net
         public long Id;
     }
 
+    /// <summary>Asks for the skills the character can use; answered with a SkillbookResponse.</summary>
+    public struct SkillbookRequest : NetworkMessage
+    {
+    }
+
     public struct SkillbookResponse : NetworkMessage
     {
         public SkillbookRow[] Skills;
@@ -255,6 +279,11 @@ namespace SelroVan.Net
         /// </summary>
         public int From;
         public int To;
+    }
+
+    /// <summary>Asks for the account's saved panel positions; answered with a WindowLayoutResponse.</summary>
+    public struct WindowLayoutRequest : NetworkMessage
+    {
     }
 
     /// <summary>Saved panel positions (window name → normalised 0..1 top-left).</summary>

@@ -139,8 +139,10 @@ namespace SelroVan.Net
             catch (Exception e)
             {
                 // Everything after this reads the configuration, so there is no point
-                // continuing; the message already says exactly what was wrong.
+                // continuing; the message already says exactly what was wrong. Disabled, the
+                // manager gets no Start, so nothing goes on to start without a configuration.
                 UnityEngine.Debug.LogError("[SelroVan] " + e.Message);
+                enabled = false;
                 throw;
             }
 
@@ -340,6 +342,8 @@ namespace SelroVan.Net
                 NetworkServer.RegisterHandler<FeedbackRequest>(OnFeedback, true);
                 NetworkServer.RegisterHandler<WindowLayoutRequest>(OnWindowLayout, true);
                 NetworkServer.RegisterHandler<WindowMovedRequest>(OnWindowMoved, true);
+                NetworkServer.RegisterHandler<ItemMenuRequest>(OnItemMenu, true);
+                NetworkServer.RegisterHandler<InventoryActionRequest>(OnInventoryAction, true);
 
                 // The first timed save comes one interval after startup. nextRepopTime starts at
                 // 0, so the first repopulation tick runs on the first Update.
@@ -953,6 +957,81 @@ namespace SelroVan.Net
         }
 
         /// <summary>
+        /// What may be done with one carried item, row for row as the rules offer it. A handle
+        /// that names nothing carried gets an empty menu, which the client does not open.
+        /// </summary>
+        private void OnItemMenu(NetworkConnectionToClient conn, ItemMenuRequest message)
+        {
+            if (AccountAuthenticator.AccountFor(conn) == null) { conn.Disconnect(); return; }
+
+            Character c = CharacterFor(conn);
+            Item item = c != null ? InventoryListing.Find(c, message.Handle) : null;
+            var rows = new List<ItemMenuRow>();
+            if (item != null)
+            {
+                foreach (ItemMenuEntry entry in ItemMenu.For(c, item))
+                {
+                    rows.Add(new ItemMenuRow
+                    {
+                        Action = (byte)entry.Action,
+                        Label = entry.Label,
+                        Enabled = entry.Enabled,
+                        Reason = entry.Reason ?? "",
+                        Magic = entry.Magic
+                    });
+                }
+            }
+            conn.Send(new ItemMenuResponse
+            {
+                Handle = message.Handle,
+                Title = item != null ? item.ShortDescription : "",
+                Rows = rows.ToArray()
+            });
+        }
+
+        /// <summary>
+        /// A row of the item menu chosen. Only a row the menu offers now, and enabled, is carried
+        /// out: equipping and dropping act on that very item, the rest go as the command the
+        /// action is sent as.
+        /// </summary>
+        private void OnInventoryAction(NetworkConnectionToClient conn, InventoryActionRequest message)
+        {
+            var action = (ItemAction)message.Action;
+            Act(conn, message.Handle, (actor, item) =>
+            {
+                bool offered = false;
+                foreach (ItemMenuEntry entry in ItemMenu.For(actor, item))
+                    if (entry.Action == action && entry.Enabled) offered = true;
+                if (!offered) return new List<string> { "You can't do that now." };
+
+                if (action == ItemAction.Equip) return ItemVerbs.WearItem(actor, item);
+                if (action == ItemAction.Drop) return ItemVerbs.DropItem(actor, item);
+
+                string verb = ItemUse.VerbName(action);
+                string keyword = item.Template.Name.Split(' ')[0];
+                string spell = SpellFor(action);
+                CommandDispatcher.Execute(actor, spell != null
+                    ? verb + " '" + spell + "' " + keyword
+                    : verb + " " + keyword);
+                return new List<string>();
+            });
+        }
+
+        /// <summary>The spell an item menu's magic row casts, or null for a row that casts none.</summary>
+        private static string SpellFor(ItemAction action)
+        {
+            switch (action)
+            {
+                case ItemAction.Fireproof: return "fireproof";
+                case ItemAction.EnchantArmour: return "enchant armor";
+                case ItemAction.EnchantWeapon: return "enchant weapon";
+                case ItemAction.CreateWater: return CreationSpells.CreateWaterEntry.Name;
+                case ItemAction.Recharge: return RechargeSpell.Entry.Name;
+                default: return null;
+            }
+        }
+
+        /// <summary>
         /// Every verb the inventory panel can drive starts the same way: find the named item
         /// among what the player is carrying, or say it is gone -- then run the verb, then
         /// tell the player. ``verb`` is the one thing that differs.
@@ -1327,6 +1406,55 @@ namespace SelroVan.Net
             }
 
             TickRepopulation();
+            PushGroups();
+        }
+
+        /// <summary>what each connection was last told of its group, so a roster goes out only when it changed</summary>
+        private readonly Dictionary<int, string> sentGroups = new Dictionary<int, string>();
+
+        /// <summary>
+        /// Tells each player who else is in their group: on entering the world, and again
+        /// whenever the group's make-up changes. An empty roster means no group.
+        /// </summary>
+        private void PushGroups()
+        {
+            // A connection that has left the world is forgotten, so its next entry is told again.
+            foreach (int connectionId in new List<int>(sentGroups.Keys))
+                if (!playing.ContainsKey(connectionId)) sentGroups.Remove(connectionId);
+
+            foreach (KeyValuePair<int, PlayingCharacter> entry in playing)
+            {
+                Character c = entry.Value.Character;
+                List<Character> others = SelroVan.Rules.Groups.GroupRoster.Others(c, c.Group);
+                int shown = Math.Min(others.Count, SelroVan.Rules.Groups.GroupRoster.MaxFrames);
+
+                var rows = new GroupMemberRow[shown];
+                var key = new System.Text.StringBuilder();
+                for (int i = 0; i < shown; i++)
+                {
+                    Character member = others[i];
+                    CharacterView memberView = CharacterRegistry.ViewFor(member);
+                    rows[i] = new GroupMemberRow
+                    {
+                        NetId = memberView != null ? memberView.netId : 0,
+                        Name = member.Name,
+                        Level = member.Level,
+                        Health = member.Health, MaxHealth = member.MaxHealth,
+                        Mana = member.Mana, MaxMana = member.MaxMana,
+                        Stamina = member.Stamina, MaxStamina = member.MaxStamina,
+                        Affects = Array.Empty<CharacterView.AffectBadge>()
+                    };
+                    key.Append(member.Name).Append('/').Append(rows[i].NetId).Append(';');
+                }
+
+                string said;
+                if (sentGroups.TryGetValue(entry.Key, out said) && said == key.ToString()) continue;
+
+                CharacterView view = CharacterRegistry.ViewFor(c);
+                if (view == null || view.connectionToClient == null) continue;
+                sentGroups[entry.Key] = key.ToString();
+                view.connectionToClient.Send(new GroupResponse { Members = rows });
+            }
         }
 
         /// <summary>

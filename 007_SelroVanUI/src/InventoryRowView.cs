@@ -64,6 +64,13 @@ namespace SelroVan.UI
             icon.preserveAspect = true;
 
             label = Child("Label", font, fontSize, 300f);
+
+            // On a touch screen, holding a row opens the item's menu, the way a mouse has a
+            // button of its own for it; headings and empty rows have no item to ask about.
+            LongPress.On(gameObject).Held += position =>
+            {
+                if (!heading && Handle != 0) ItemContextMenu.Open(Handle, position);
+            };
         }
 
         private TextMeshProUGUI Child(string name, TMP_FontAsset font, float fontSize, float width)

@@ -265,7 +265,7 @@ namespace SelroVan.UI
             for (int i = holder.childCount - 1; i >= 0; i--)
             {
                 Transform child = holder.GetChild(i);
-                if (child.name == "Title")
+                if (child.name == "Text")
                 {
                     continue;
                 }

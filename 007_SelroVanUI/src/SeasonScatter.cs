@@ -184,7 +184,7 @@ namespace SelroVan.UI
             int cover = view.KnownSnowCover;
             ResolveArt();
             Precipitation fall = Weather.PrecipitationOf(view.KnownSky, season);
-            bool raining = fall == Precipitation.Rain || fall == Precipitation.Thunderstorm;
+            bool raining = fall == Precipitation.Rain || fall == Precipitation.HeavyRain;
             // Every rainy frame pushes the deadline out, so the puddles linger counting from the
             // last rainy frame.
             if (raining)

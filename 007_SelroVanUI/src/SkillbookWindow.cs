@@ -98,6 +98,8 @@ namespace SelroVan.UI
             // The viewport stops short of the scrollbar column so rows never sit under it.
             viewport.offsetMax = new Vector2(-ScrollbarWidth, 0f);
             viewport.gameObject.AddComponent<RectMask2D>();
+            // Drags on the empty space between rows scroll the list rather than reach the world.
+            viewport.gameObject.AddComponent<ScrollCatcher>();
             scroll.viewport = viewport;
 
             rowHolder = UiFactory.Rect("Rows", viewport);

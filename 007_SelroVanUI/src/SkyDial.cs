@@ -129,13 +129,13 @@ namespace SelroVan.UI
         /// down, the night where it is not.</summary>
         public static int DiscFor(int hour, Season season)
         {
-            switch (WorldClock.SunAt(hour, season))
+            switch (WorldClock.SunAt(hour))
             {
                 // These returns are indexes into the discs array built in Composite: 0 night, 1
                 // twilight, 2 day. The two must change together.
-                case Sunlight.Day: return 2;
-                case Sunlight.Dusk:
-                case Sunlight.Dawn: return 1;
+                case Sunlight.Light: return 2;
+                case Sunlight.Set:
+                case Sunlight.Rise: return 1;
                 default: return 0;
             }
         }
@@ -159,7 +159,7 @@ namespace SelroVan.UI
                     overlay.Count = 1;
                     break;
                 case Precipitation.HeavyRain:
-                case Precipitation.HeavySnow:
+                case Precipitation.Blizzard:
                     overlay.Count = 3;
                     break;
                 default:
@@ -236,7 +236,7 @@ namespace SelroVan.UI
 
         void Show(SkyOverlay overlay)
         {
-            var mark = overlay.Kind == Precipitation.Snow || overlay.Kind == Precipitation.HeavySnow ? art.Snow : art.Rain;
+            var mark = overlay.Kind == Precipitation.Snow || overlay.Kind == Precipitation.Blizzard ? art.Snow : art.Rain;
             for (int i = 0; i < icons.Length; i++)
             {
                 Sprite sprite = null;

@@ -165,9 +165,8 @@ namespace SelroVan.UI
         {
             switch (position)
             {
-                case Position.Lying:   return 0;   // SLEEP: off the feet
-                case Position.Crouching:
-                case Position.Kneeling:return 1;   // REST: low, but awake
+                case Position.Sleeping: return 0;   // SLEEP: off the feet
+                case Position.Resting: return 1;   // REST: low, but awake
                 case Position.Standing:
                 case Position.Sitting: return 2;   // STAND
                 // Any other position leaves the pose bar with nothing selected.

@@ -31,7 +31,7 @@ namespace SelroVan.UI
         [SerializeField] private float fontSize = 13f;
 
         private bool open;
-        private WarResponse war = null;
+        private WarResponse war;
         private bool hasWar;
         private int tab; // 0 = War, 1 = Top Players.
 
@@ -88,7 +88,7 @@ namespace SelroVan.UI
         {
             // Registers OnWar as this session's handler for war responses; OnDisable unregisters
             // it again while the client is active.
-            NetworkClient.ReplaceHandler<WarResponse>(OnWar, replaceExisting: false);
+            NetworkClient.ReplaceHandler<WarResponse>(OnWar, requireAuthentication: false);
             // A new session forgets the previous figures, so Draw shows nothing until a fresh
             // response arrives.
             hasWar = false;

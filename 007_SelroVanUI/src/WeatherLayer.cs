@@ -225,9 +225,9 @@ namespace SelroVan.UI
             transform.position = new Vector3(camera.transform.position.x,
                 camera.transform.position.y, 0f);
 
-            // The snow kinds sit after the rain kinds in Precipitation. Any kind from LightSnow up
+            // The snow kinds sit after the rain kinds in Precipitation. Any kind from Snow up
             // counts as snow, so adding a kind to the enum changes this test.
-            bool snow = falling >= Precipitation.LightSnow;
+            bool snow = falling >= Precipitation.Snow;
             var velocity = snow ? SnowVelocity : RainVelocity;
             float dt = Time.deltaTime;
 
@@ -283,7 +283,7 @@ namespace SelroVan.UI
                 case Precipitation.Rain: return RainCount;
                 // Storm counts are rounded: 140 × 2.2 gives 308, and 90 × 2.2 gives 198.
                 case Precipitation.HeavyRain: return Mathf.RoundToInt(RainCount * StormMultiplier);
-                case Precipitation.LightSnow: return SnowCount;
+                case Precipitation.Snow: return SnowCount;
                 case Precipitation.Blizzard: return Mathf.RoundToInt(SnowCount * StormMultiplier);
                 default: return 0;
             }
@@ -386,9 +386,9 @@ namespace SelroVan.UI
             // The sorting order of -1 draws splashes beneath the drops, which use 150.
             renderer.sortingOrder = -1;
             renderer.color = RainColour;
-            var splash = new Splash { Root = root, Renderer = renderer };
-            splashes.Add(splash);
-            return splash;
+            var made = new Splash { Root = root, Renderer = renderer };
+            splashes.Add(made);
+            return made;
         }
 
         Drop Spawn(float halfWidth, float halfHeight)
@@ -416,7 +416,7 @@ namespace SelroVan.UI
 
         void Dress(Drop drop)
         {
-            bool snow = falling >= Precipitation.LightSnow;
+            bool snow = falling >= Precipitation.Snow;
             // Variant is fixed when the drop spawns, so a flake keeps the same art across
             // redresses as long as the flake count does not change.
             drop.Renderer.sprite = snow ? flakes[drop.Variant % flakes.Length] : rainSprite;

@@ -39,7 +39,7 @@ namespace SelroVan.UI
         {
             // Registers OnLayout as this session's handler for layout responses; OnDisable
             // unregisters it again.
-            NetworkClient.ReplaceHandler<WindowLayoutResponse>(OnLayout, replaceExisting: false);
+            NetworkClient.ReplaceHandler<WindowLayoutResponse>(OnLayout, requireAuthentication: false);
             // Saved places belong to the previous account. They are cleared, and asked is reset so
             // Update requests the new ones.
             foreach (Tracked entry in tracked) entry.HasSaved = false;

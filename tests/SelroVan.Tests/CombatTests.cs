@@ -1,5 +1,7 @@
 using SelroVan.Rules;
+using SelroVan.Rules.Areas;
 using SelroVan.Rules.Combat;
+using SelroVan.Rules.Items;
 using SelroVan.Rules.Tables;
 using Xunit;
 
@@ -106,6 +108,30 @@ namespace SelroVan.Tests
             Assert.Empty(saver.Affects);
             Assert.True(taken.Succeeded);
             Assert.Single(failer.Affects);
+        }
+
+        // One wand: spell level 20, three charges of three, the spell quoted as area files write it.
+        private const string WandArea =
+            "#AREA\nwand.are~\nWand~\nTests~\n990500 990599\n\n" +
+            "#OBJECTS\n#990500\nwand lightning~\na lightning wand~\nA wand lies here.~\nwood~\n" +
+            "wand 0 AO\n20 3 3 'chain lightning' 0\n10 5 100 P\n#0\n\n#$\n";
+
+        [Fact]
+        public void AWandReadFromAnAreaFileZapsItsSpell()
+        {
+            ObjectImporter.Register(AreaReader.Read(WandArea, "wand.are"));
+            Item wand = ItemCatalog.Create(990500);
+            Character zapper = Mage(0);
+            zapper.Inventory.Add(wand);
+            Assert.Equal(WearError.None, Equipment.Wear(zapper, wand, WearLocation.Hold));
+            Character target = Monster(1, 200);
+
+            WandResult zap = WandVerbs.Zap(zapper, "monster", target, null, new[] { zapper, target }, new FixedDice(0));
+
+            Assert.True(zap.Invoked);
+            Assert.True(zap.Casts[0].Cast);
+            Assert.Equal(2, wand.ChargesLeft);
+            Assert.True(target.Health < 200);
         }
 
         [Fact]

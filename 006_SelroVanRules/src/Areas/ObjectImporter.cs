@@ -135,6 +135,15 @@ namespace SelroVan.Rules.Areas
                     template.ManaPercent = (int)v[4];
                     break;
 
+                case ItemType.Wand:
+                case ItemType.Staff:
+                    // Spell level, charges when full, charges left, spell name.
+                    template.SpellLevel = (int)v[0];
+                    template.MaxCharges = (int)v[1];
+                    template.ChargesLeft = (int)v[2];
+                    template.SpellName = data.ValueWords[3];
+                    break;
+
                 case ItemType.Treasure:
                 case ItemType.Money:
                 case ItemType.Key:

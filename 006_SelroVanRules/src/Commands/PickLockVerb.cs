@@ -77,8 +77,9 @@ public static class PickLockVerb
         if (!Containers.Has(item, ContainerFlags.Closed))
             return new PickResult { ToActor = NotClosed };
 
-        // A negative key number marks a container with no lock at all.
-        if (item.Template.KeyVnum < 0)
+        // A key number of zero marks a container with no lock at all (the importer stores a
+        // negative one as zero, as ItemVerbs' lock and unlock read it).
+        if (item.Template.KeyVnum <= 0)
             return new PickResult { ToActor = CannotUnlock };
 
         if (!Containers.Has(item, ContainerFlags.Locked))

@@ -69,5 +69,7 @@ namespace SelroVan.Rules.Flags
         Changer = 1 << 29,       // dd
         /// <summary>Hunts down those who fled from it.</summary>
         Hunt = 1 << 30,          // ee
+        /// <summary>Killing this mobile earns no experience.</summary>
+        NoExperience = 1 << 31,  // ff
     }
 }

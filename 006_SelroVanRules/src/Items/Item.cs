@@ -118,6 +118,10 @@ public class Item
         Poisoned = template.Poisoned;
         Capacity = template.Capacity;
         MaxItemWeight = template.MaxItemWeight;
+        SpellLevel = template.SpellLevel;
+        MaxCharges = template.MaxCharges;
+        ChargesLeft = template.ChargesLeft;
+        SpellName = template.SpellName;
     }
 
     /// <summary>Keyword the item answers to (C: <c>name</c>).</summary>

@@ -102,6 +102,18 @@ public class ItemTemplate
     /// <summary>A piece of furniture's mana rate, a percent (C: <c>value[4]</c>); 100 is neutral.</summary>
     public int ManaPercent = 100;
 
+    /// <summary>The level a wand or staff casts at (C: <c>value[0]</c>).</summary>
+    public int SpellLevel;
+
+    /// <summary>Charges a wand or staff holds when full (C: <c>value[1]</c>).</summary>
+    public int MaxCharges;
+
+    /// <summary>Charges a new wand or staff starts with (C: <c>value[2]</c>).</summary>
+    public int ChargesLeft;
+
+    /// <summary>The spell a wand or staff casts, a spell table name (C: <c>value[3]</c>).</summary>
+    public string SpellName;
+
     /// <summary>Structured applies — location/modifier pairs.</summary>
     public readonly List<ItemModifier> Modifiers = new List<ItemModifier>();
 

@@ -116,7 +116,6 @@ namespace SelroVan.Rules.Items
             if (keeper == null)
                 return said;
 
-            Shop shop = Shopping.ShopOf(keeper);
             Item stock = InStock(keeper, argument);
             if (stock == null)
             {
@@ -124,6 +123,37 @@ namespace SelroVan.Rules.Items
                 return said;
             }
 
+            return BuyFrom(shopper, keeper, stock, random, learned, said);
+        }
+
+        /// <summary>
+        /// buy by the <see cref="ShopRow.Handle"/> of a row of the keeper's list (see
+        /// <see cref="ShopListing.Find"/>), from <paramref name="keeper"/> when the shopper is
+        /// trading with one, otherwise from whoever keeps shop among <paramref name="nearby"/>.
+        /// </summary>
+        public static List<string> Buy(Character shopper, int handle, IEnumerable<Character> nearby,
+            int hour, IRandomSource random, ICollection<SkillLearned> learned, Character keeper)
+        {
+            var said = new List<string>();
+            Character serving = Keeper(shopper, keeper != null ? new[] { keeper } : nearby, hour, said);
+            if (serving == null)
+                return said;
+
+            Item stock = ShopListing.Find(serving, handle);
+            if (stock == null)
+            {
+                said.Add(serving.Name + " tells you 'I don't sell that -- try 'list'.'");
+                return said;
+            }
+
+            return BuyFrom(shopper, serving, stock, random, learned, said);
+        }
+
+        /// <summary>The keeper sells <paramref name="stock"/> to the shopper, haggled, paid and carried.</summary>
+        private static List<string> BuyFrom(Character shopper, Character keeper, Item stock,
+            IRandomSource random, ICollection<SkillLearned> learned, List<string> said)
+        {
+            Shop shop = Shopping.ShopOf(keeper);
             // The haggled price, not the list price, is what is checked, spent and credited below.
             long price = Shopping.PriceToBuy(shop, stock);
             HaggleResult haggle = Haggling.OnBuy(shopper, stock, price, random, learned);
@@ -199,6 +229,44 @@ namespace SelroVan.Rules.Items
                 return said;
             }
 
+            return SellTo(shopper, keeper, item, random, learned, said);
+        }
+
+        /// <summary>
+        /// sell the carried, unworn item whose instance id is <paramref name="handle"/> (the
+        /// handle of the shopper's inventory row), to <paramref name="keeper"/> when the shopper is
+        /// trading with one, otherwise to whoever keeps shop among <paramref name="nearby"/>.
+        /// </summary>
+        public static List<string> Sell(Character shopper, int handle, IEnumerable<Character> nearby,
+            int hour, IRandomSource random, ICollection<SkillLearned> learned, Character keeper)
+        {
+            var said = new List<string>();
+            Character serving = Keeper(shopper, keeper != null ? new[] { keeper } : nearby, hour, said);
+            if (serving == null)
+                return said;
+
+            Item item = null;
+            foreach (Item carried in shopper.Inventory)
+            {
+                if (carried != null && !carried.IsWorn && handle != 0 && carried.InstanceId == handle)
+                {
+                    item = carried;
+                    break;
+                }
+            }
+            if (item == null)
+            {
+                said.Add("You don't have that.");
+                return said;
+            }
+
+            return SellTo(shopper, serving, item, random, learned, said);
+        }
+
+        /// <summary>The shopper sells <paramref name="item"/> to the keeper, haggled and paid.</summary>
+        private static List<string> SellTo(Character shopper, Character keeper, Item item,
+            IRandomSource random, ICollection<SkillLearned> learned, List<string> said)
+        {
             Shop shop = Shopping.ShopOf(keeper);
             // A price of zero or less means the keeper will not take this kind of item.
             long price = Shopping.PriceToSell(shop, item, keeper.Inventory);

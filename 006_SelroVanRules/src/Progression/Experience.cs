@@ -27,6 +27,10 @@ namespace SelroVan.Rules.Progression
             {
                 return 0;
             }
+            if ((victim.ActFlags & Flags.ActFlags.NoExperience) != 0)
+            {
+                return 0;
+            }
 
             int victimLevel = victim.IsNpc ? Math.Min(victim.Level, Character.NpcExperienceMaxLevel) : victim.Level;
             int gap = victimLevel - gainer.Level;

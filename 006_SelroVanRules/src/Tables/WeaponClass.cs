@@ -19,4 +19,8 @@ public enum WeaponClass
     Whip = 7,
     Polearm = 8,
     Bow = 9,
+    /// <summary>A staff, drawn as its own class of weapon.</summary>
+    Staff = 10,
+    /// <summary>No weapon class at all.</summary>
+    None = -1,
 }

@@ -35,9 +35,6 @@ namespace UnityEngine
         /// <summary>Whether the object has a component of the type, and that component.</summary>
         public bool TryGetComponent<T>(out T component) => ownerObject.TryGetComponent(out component);
 
-        /// <summary>Every component of the type on the same object.</summary>
-        public T[] GetComponents<T>() => ownerObject.GetComponents<T>();
-
         /// <summary>The first component of the type on the object or an active child.</summary>
         public T GetComponentInChildren<T>() => ownerObject.GetComponentInChildren<T>();
 
@@ -55,9 +52,6 @@ namespace UnityEngine
 
         /// <summary>The first component of the type on the object or a parent.</summary>
         public T GetComponentInParent<T>(bool includeInactive) => ownerObject.GetComponentInParent<T>(includeInactive);
-
-        /// <summary>Every component of the type on the object and its parents.</summary>
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => ownerObject.GetComponentsInParent<T>(includeInactive);
     }
 
     /// <summary>A component that can be turned on and off.</summary>
@@ -117,23 +111,11 @@ namespace UnityEngine
             coroutines.Remove(routine);
         }
 
-        /// <summary>Stops the coroutine running the enumerator.</summary>
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine coroutine in coroutines.ToArray())
-            {
-                if (coroutine.Runs(routine)) StopCoroutine(coroutine);
-            }
-        }
-
         /// <summary>Stops every coroutine this script started.</summary>
         public void StopAllCoroutines()
         {
             foreach (Coroutine coroutine in coroutines.ToArray()) coroutine.Stop();
             coroutines.Clear();
         }
-
-        /// <summary>Logs a message.</summary>
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -80,21 +80,13 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> frames = new Stack<IEnumerator>();
         internal object waitingOn;
         internal float resumeAt;
+        internal int yieldFrame;
         internal bool finished;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
             frames.Push(routine);
-        }
-
-        internal bool Runs(IEnumerator routine)
-        {
-            foreach (IEnumerator frame in frames)
-            {
-                if (ReferenceEquals(frame, routine)) return true;
-            }
-            return false;
         }
 
         internal void Stop()

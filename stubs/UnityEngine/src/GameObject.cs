@@ -46,9 +46,6 @@ namespace UnityEngine
         /// <summary>The object itself, as components name it.</summary>
         public GameObject gameObject => this;
 
-        /// <summary>The layer the object renders in.</summary>
-        public int layer { get; set; }
-
         /// <summary>The object's own activity flag.</summary>
         public bool activeSelf => active;
 
@@ -128,17 +125,6 @@ namespace UnityEngine
             return component != null;
         }
 
-        /// <summary>Every component of the type on this object.</summary>
-        public T[] GetComponents<T>()
-        {
-            var found = new List<T>();
-            foreach (Component component in components)
-            {
-                if (!component.isDestroyed && component is T match) found.Add(match);
-            }
-            return found.ToArray();
-        }
-
         /// <summary>The first component of the type on this object or an active child.</summary>
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
@@ -186,18 +172,6 @@ namespace UnityEngine
                 if (found != null && !(found is Object gone && gone.isDestroyed)) return found;
             }
             return default;
-        }
-
-        /// <summary>Every component of the type on this object and its parents.</summary>
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            for (Transform at = ownTransform; at != null; at = at.parentTransform)
-            {
-                if (!includeInactive && !at.gameObject.activeInHierarchy) continue;
-                found.AddRange(at.gameObject.GetComponents<T>());
-            }
-            return found.ToArray();
         }
     }
 }

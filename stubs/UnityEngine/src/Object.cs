@@ -109,28 +109,9 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>A copy of the original, with its components and field values.</summary>
-        public static Object Instantiate(Object original) => Instantiator.Clone(original, null, false, null);
-
-        /// <summary>A copy of the original.</summary>
-        public static T Instantiate<T>(T original) where T : Object
-            => (T)Instantiator.Clone(original, null, false, null);
-
-        /// <summary>A copy of the original under the parent, keeping its local placement.</summary>
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-            => (T)Instantiator.Clone(original, parent, false, null);
-
-        /// <summary>A copy of the original under the parent.</summary>
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => (T)Instantiator.Clone(original, parent, worldPositionStays, null);
-
-        /// <summary>A copy of the original at the position.</summary>
+        /// <summary>A copy of the original, with its components and saved field values, at the position.</summary>
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)Instantiator.Clone(original, null, false, position);
-
-        /// <summary>A copy of the original at the world position under the parent.</summary>
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Instantiator.Clone(original, parent, false, position);
+            => (T)Instantiator.Clone(original, position);
 
         /// <summary>Every live object of the type in active objects.</summary>
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object

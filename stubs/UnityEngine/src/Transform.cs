@@ -1,15 +1,13 @@
 // Stand-in for the Unity engine, written from this tree's callers: Transform, RectTransform and
-// RectTransformUtility. Rotation is kept but not applied: nothing in the tree turns objects.
-using System.Collections;
+// RectTransformUtility. There is no rotation: nothing in the tree turns objects.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     /// <summary>An object's place in the hierarchy and in the world.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [SerializeField] private Vector3 localPositionValue;
-        [SerializeField] private Quaternion localRotationValue = Quaternion.identity;
         [SerializeField] private Vector3 localScaleValue = Vector3.one;
 
         /// <summary>The parent, or null at the scene's root.</summary>
@@ -22,7 +20,6 @@ namespace UnityEngine
         internal virtual void TakeOver(Transform old)
         {
             localPositionValue = old.localPosition;
-            localRotationValue = old.localRotationValue;
             localScaleValue = old.localScaleValue;
             parentTransform = old.parentTransform;
             if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(old)] = this;
@@ -37,20 +34,6 @@ namespace UnityEngine
         {
             get => localPositionValue;
             set => localPositionValue = value;
-        }
-
-        /// <summary>The rotation relative to the parent.</summary>
-        public Quaternion localRotation
-        {
-            get => localRotationValue;
-            set => localRotationValue = value;
-        }
-
-        /// <summary>The rotation in the world.</summary>
-        public Quaternion rotation
-        {
-            get => localRotationValue;
-            set => localRotationValue = value;
         }
 
         /// <summary>The scale relative to the parent.</summary>
@@ -92,40 +75,19 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        /// <summary>The topmost parent.</summary>
-        public Transform root
-        {
-            get
-            {
-                Transform at = this;
-                while (at.parentTransform != null) at = at.parentTransform;
-                return at;
-            }
-        }
-
         /// <summary>The number of children.</summary>
         public int childCount => children.Count;
 
         /// <summary>The child at the sibling index.</summary>
         public Transform GetChild(int index) => children[index];
 
-        /// <summary>This transform's index among its siblings.</summary>
-        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-
-        /// <summary>Moves this transform to the index among its siblings.</summary>
-        public void SetSiblingIndex(int index)
+        /// <summary>Moves this transform to the end of its siblings, drawn over them.</summary>
+        public void SetAsLastSibling()
         {
             if (parentTransform == null) return;
-            List<Transform> siblings = parentTransform.children;
-            siblings.Remove(this);
-            siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
+            parentTransform.children.Remove(this);
+            parentTransform.children.Add(this);
         }
-
-        /// <summary>Moves this transform to the end of its siblings, drawn over them.</summary>
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        /// <summary>Moves this transform to the front of its siblings, drawn under them.</summary>
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         /// <summary>Whether this transform is the given one or under it.</summary>
         public bool IsChildOf(Transform parent)
@@ -155,25 +117,6 @@ namespace UnityEngine
             if (wasActive != nowActive) EngineLoop.HierarchyActivityChanged(gameObject, nowActive);
         }
 
-        /// <summary>The child with the name, or a path of names split by '/'.</summary>
-        public Transform Find(string name)
-        {
-            Transform at = this;
-            foreach (string part in name.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform child in at.children)
-                {
-                    if (child.name == part) { next = child; break; }
-                }
-                if (next == null) return null;
-                at = next;
-            }
-            return at;
-        }
-
-        /// <inheritdoc/>
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
 
     /// <summary>The placement of an interface element inside its parent's rectangle.</summary>
@@ -234,13 +177,16 @@ namespace UnityEngine
         }
 
         /// <summary>Whether this is a root canvas, which covers the screen.</summary>
-        private bool CoversScreen
+        private bool CoversScreen => ScreenCanvas != null;
+
+        /// <summary>The canvas that makes this a root canvas over the screen, or null.</summary>
+        private Canvas ScreenCanvas
         {
             get
             {
-                if (parentTransform != null || ownerObject == null) return false;
+                if (parentTransform != null || ownerObject == null) return null;
                 Canvas canvas = ownerObject.GetComponent<Canvas>();
-                return canvas != null && canvas.renderMode != RenderMode.WorldSpace;
+                return canvas != null && canvas.renderMode != RenderMode.WorldSpace ? canvas : null;
             }
         }
 
@@ -252,7 +198,12 @@ namespace UnityEngine
             get
             {
                 Vector2 size;
-                if (CoversScreen) size = new Vector2(Screen.width, Screen.height);
+                Canvas screenCanvas = ScreenCanvas;
+                if (screenCanvas != null)
+                {
+                    float scale = screenCanvas.scaleFactor > 0f ? screenCanvas.scaleFactor : 1f;
+                    size = new Vector2(Screen.width / scale, Screen.height / scale);
+                }
                 else size = Vector2.Scale(ParentRect.size, anchorMaxValue - anchorMinValue) + sizeDeltaValue;
                 return new Rect(-pivotValue.x * size.x, -pivotValue.y * size.y, size.x, size.y);
             }
@@ -293,23 +244,6 @@ namespace UnityEngine
             return Rect.MinMaxRect(Mathf.Min(low.x, high.x), Mathf.Min(low.y, high.y), Mathf.Max(low.x, high.x), Mathf.Max(low.y, high.y));
         }
 
-        /// <summary>Sets the size along one axis, keeping the anchors.</summary>
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int index = (int)axis;
-            Vector2 delta = sizeDeltaValue;
-            delta[index] = size - ParentRect.size[index] * (anchorMaxValue[index] - anchorMinValue[index]);
-            sizeDeltaValue = delta;
-        }
-
-        /// <summary>An axis of the rectangle.</summary>
-        public enum Axis
-        {
-            /// <summary>Left to right.</summary>
-            Horizontal,
-            /// <summary>Bottom to top.</summary>
-            Vertical,
-        }
     }
 
     /// <summary>Conversions between screen points and interface rectangles.</summary>
@@ -323,8 +257,5 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Whether the screen point lies inside the rectangle.</summary>
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
-            => rect.WorldRect().Contains(screenPoint);
     }
 }

@@ -1,0 +1,98 @@
+// Stand-in for the Unity engine, written from this tree's callers: the start program's scene, the
+// objects the game's scene would hold. The engine reads them from the scene file; here they are
+// made in code.
+using Mirror;
+using SelroVan.Game;
+using SelroVan.Net;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace UnityPlayer
+{
+    /// <summary>The objects the game's scene holds.</summary>
+    internal static class Scene
+    {
+        /// <summary>
+        /// ===== THE SCENE IS BUILT HERE =====
+        /// Creates the scene's objects and sets their fields. Every Awake and OnEnable runs after
+        /// this returns, as when the engine loads a scene, so fields set here are there in Awake.
+        /// A prefab is an object kept under the inactive <paramref name="prefabs"/> holder:
+        /// Instantiate copies it as an active object with its components and saved fields.
+        /// </summary>
+        internal static void Build(Transform prefabs)
+        {
+            var camera = new GameObject("Main Camera");
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            camera.AddComponent<Camera>();
+
+            camera.AddComponent<CameraFollow>();
+
+            new GameObject("EventSystem", typeof(EventSystem));
+
+            // The prefabs: the player's body, the body every mobile and bot is given, and the
+            // networked objects for ground piles and scenery.
+            GameObject player = Prefab(prefabs, "Player");
+            player.AddComponent<NetworkIdentity>();
+            player.AddComponent<CharacterView>();
+            player.AddComponent<NetworkTransformBase>();
+            player.AddComponent<CharacterMovement>();
+            player.AddComponent<PlayerCombatInput>();
+            player.AddComponent<TargetPicker>();
+            player.AddComponent<LootInput>();
+            player.AddComponent<ShopInput>();
+            player.AddComponent<WorldEditInput>();
+            player.AddComponent<CharacterSprite>();
+
+            GameObject mob = Prefab(prefabs, "Mob");
+            mob.AddComponent<NetworkIdentity>();
+            mob.AddComponent<CharacterView>();
+            mob.AddComponent<NetworkTransformBase>();
+            mob.AddComponent<NpcBehaviour>();
+            mob.AddComponent<CharacterSprite>();
+
+            GameObject groundItem = Prefab(prefabs, "Ground Item");
+            groundItem.AddComponent<NetworkIdentity>();
+            groundItem.AddComponent<GroundItemTag>();
+            groundItem.AddComponent<GroundItemArt>();
+            groundItem.AddComponent<SpriteRenderer>();
+
+            GameObject decor = Prefab(prefabs, "Decor");
+            decor.AddComponent<NetworkIdentity>();
+            decor.AddComponent<DecorView>();
+            decor.AddComponent<SpriteRenderer>();
+
+            // The world the server runs: the grid the crossroads area is placed on, combat, the
+            // ground and the scenery, and the watchers over rooms, portals and stairs.
+            var world = new GameObject("World");
+            world.AddComponent<WorldGrid>();
+            world.AddComponent<CombatService>();
+            world.AddComponent<GroundItemSpawner>().ItemPrefab = groundItem;
+            world.AddComponent<DecorSpawner>().DecorPrefab = decor;
+            world.AddComponent<MaskPainter>();
+            world.AddComponent<MobGreeter>();
+            world.AddComponent<PortalWatcher>();
+            world.AddComponent<StairwellWatcher>();
+
+            // The network manager with its transport, authenticator and interest management.
+            var network = new GameObject("NetworkManager");
+            Transport transport = network.AddComponent<Transport>();
+            AccountAuthenticator authenticator = network.AddComponent<AccountAuthenticator>();
+            network.AddComponent<StaffVisibilityInterest>();
+            SelroVanNetworkManager manager = network.AddComponent<SelroVanNetworkManager>();
+            manager.transport = transport;
+            manager.authenticator = authenticator;
+            manager.playerPrefab = player;
+            manager.spawnPrefabs.Add(mob);
+
+            // The canvas with the client's interface is added here once the client's part compiles.
+        }
+
+        /// <summary>An object kept under the inactive prefab holder, to be copied by Instantiate.</summary>
+        private static GameObject Prefab(Transform prefabs, string name)
+        {
+            var prefab = new GameObject(name);
+            prefab.transform.SetParent(prefabs, false);
+            return prefab;
+        }
+    }
+}

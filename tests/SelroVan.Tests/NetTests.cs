@@ -108,6 +108,18 @@ namespace SelroVan.Tests
         }
 
         [Fact]
+        public void PostgresProviderEndsTheStartCleanlyWithTheStoresMessage()
+        {
+            File.WriteAllText(Path.Combine(folder, "selrovan-server.cfg"), "provider = postgres\n");
+            LoadScene();
+            manager.StartServer();
+            Frames(1);
+
+            Assert.Contains("Postgres backend is not implemented", manager.StartupError);
+            Assert.False(NetworkServer.active);
+        }
+
+        [Fact]
         public void HostAutologinRegistersTheAccountAndAWrongPasswordIsRefused()
         {
             LoadScene();

@@ -74,7 +74,8 @@ namespace UnityEngine
                 {
                     string at = frame.Trim();
                     if (!at.StartsWith("at ", StringComparison.Ordinal)) continue;
-                    bool engine = at.StartsWith("at UnityEngine.", StringComparison.Ordinal) || at.StartsWith("at System.", StringComparison.Ordinal);
+                    bool engine = at.StartsWith("at UnityEngine.", StringComparison.Ordinal) || at.StartsWith("at System.", StringComparison.Ordinal)
+                        || at.StartsWith("at InvokeStub_", StringComparison.Ordinal);
                     if (trace == StackTraceLogType.Full || !engine) frames.Append('\n').Append(at.Substring(3));
                 }
                 line += frames.ToString();

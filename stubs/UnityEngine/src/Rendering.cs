@@ -78,6 +78,7 @@ namespace UnityEngine
     }
 
     /// <summary>The root of an interface; a root canvas covers the screen.</summary>
+    [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
         [SerializeField] private RenderMode renderModeValue = RenderMode.ScreenSpaceOverlay;

@@ -236,6 +236,8 @@ namespace SelroVan.Game
             character.Y = ny;
             transform.position = new Vector3(nx, ny, transform.position.z);
             RoomTransitions.Notice(character, nx, ny, ref lastRoom);
+            // Each step may bring the walker within reach of a trap.
+            if (CombatService.Active != null) CombatService.Active.StepNearTraps(view);
         }
 
         [Server]

@@ -210,6 +210,29 @@ namespace SelroVan.Game
         }
 
         /// <summary>
+        /// A player's step: staff coming beside a trap are shown it once, and anyone else it
+        /// catches springs it (or disarms it), with the room told and a death from it handled
+        /// as a death with no attacker.
+        /// </summary>
+        public void StepNearTraps(CharacterView view)
+        {
+            Character walker = view.Character;
+            PlacedTrap watched = Traps.Watching(walker);
+            if (watched != null) Messenger.Send(walker, GameMessage.System(TrapTrigger.Describe(watched)));
+
+            PlacedTrap trap = Traps.Triggering(walker);
+            if (trap == null) return;
+            TrapOutcome sprung = TrapTrigger.Walk(walker, trap, Random);
+            walker.Stamina = sprung.StaminaAfter;
+            Messenger.Send(sprung.Messages);
+            CommandDispatcher.Announce(CommandDispatcher.Near(walker), walker, sprung.ToRoom);
+            view.PushProjection();
+            if (!walker.IsDead) return;
+            LeaveCorpse(null, walker, view);
+            Extract(walker, view);
+        }
+
+        /// <summary>
         /// Advances the world clock and object decay every
         /// <see cref="DecaySeconds"/>, telling each carrier what decayed.
         /// </summary>
@@ -606,6 +629,17 @@ namespace SelroVan.Game
                 : null;
 
             ShowProjectile(userView, targetView, result);
+            // What the rules leave to the game: the traveller of a gate, teleport or recall is
+            // moved, and a conjured creature is given a body beside its caster.
+            if (result.Outcome.Relocation.HasValue)
+            {
+                (Character Traveller, float X, float Y) move = result.Outcome.Relocation.Value;
+                CharacterView travellerView = CharacterRegistry.ViewFor(move.Traveller);
+                if (CommandDispatcher.CanRelocate(travellerView))
+                    CommandDispatcher.Relocate(travellerView, move.X, move.Y, false);
+            }
+            if (result.Outcome.Summoned != null && SelroVan.Rules.Commands.LoadVerb.SpawnIntoWorld != null)
+                SelroVan.Rules.Commands.LoadVerb.SpawnIntoWorld(result.Outcome.Summoned, user);
             userView.PushProjection();
             if (targetView != null) targetView.PushProjection();
 

@@ -134,8 +134,7 @@ namespace SelroVan.Net
     }
 
     /// Menu row → server dispatch. Action = the verb's id
-    /// (ItemMenuRow.Action, 101..116 — death items ride the same
-    /// 1xx verbs).
+    /// (ItemMenuRow.Action: the rules' ItemAction, 1..17).
     public struct InventoryActionRequest : NetworkMessage
     {
         public int  Handle;

@@ -5,6 +5,7 @@ using Mirror;
 using SelroVan.Game;
 using SelroVan.Rules;
 using SelroVan.Rules.Areas;
+using SelroVan.Rules.Combat;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Npc;
 using UnityEngine;
@@ -175,6 +176,49 @@ namespace SelroVan.Tests
             Assert.Contains("Welcome, traveller.", heard);
             MobProgService.Roll = null;
             UnityEngine.Object.Destroy(greeter.gameObject);
+        }
+
+        [Fact]
+        public void ATeleportCastMovesTheCastersBodyToAnotherRoom()
+        {
+            CombatService combat = new GameObject("combat").AddComponent<CombatService>();
+            combat.Random = new FixedDice();
+            Character hero = Hero();
+            CharacterView heroView = Body(hero, 9300, player: true);
+
+            combat.ForceSkill(heroView, "teleport", hero, "self");
+
+            Assert.True(WorldRooms.TryRoomAt(heroView.transform.position.x, heroView.transform.position.y, out int room));
+            Assert.Equal(9301, room);
+            UnityEngine.Object.Destroy(combat.gameObject);
+        }
+
+        [Fact]
+        public void ATrapSetInARoomSpringsOnAPlayerOfAnotherKingdomWalkingIn()
+        {
+            GameObject world = new GameObject("world");
+            WorldGrid grid = world.AddComponent<WorldGrid>();
+            grid.Origin = new Vector2(0f, -10020f);
+            grid.Rebuild();
+            world.AddComponent<CombatService>().Random = new FixedDice();
+            Traps.Clear();
+            Character hero = Hero();
+            CharacterView heroView = Body(hero, 9300, player: true);
+            Assert.True(WorldRooms.TryCentreOf(9301, out (float X, float Y) east));
+            Traps.Set(new Character { Name = "Setter", Level = 20, Kingdom = Kingdom.Kael, X = east.X, Y = east.Y }, TrapType.Trip);
+            GameObject mark = new GameObject("mark");
+            mark.transform.position = new Vector3(east.X, east.Y, 0f);
+
+            heard.Clear();
+            heroView.GetComponent<CharacterMovement>().Approach(mark.transform, 0.5f, null);
+            for (int frame = 0; frame < 3000 && Traps.All.Count > 0; frame++) EngineLoop.RunFrame();
+            EngineLoop.RunFrame();
+
+            Assert.Empty(Traps.All);
+            Assert.Contains(TrapTrigger.Fallen, heard);
+            Assert.Equal(Position.Resting, hero.Position);
+            UnityEngine.Object.Destroy(world);
+            UnityEngine.Object.Destroy(mark);
         }
     }
 }

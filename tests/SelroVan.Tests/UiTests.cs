@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Mirror;
 using SelroVan.Game;
 using SelroVan.Net;
 using SelroVan.Persistence;
+using SelroVan.Rules.Items;
+using SelroVan.Rules.Ui;
 using SelroVan.UI;
 using TMPro;
 using UnityEngine;
@@ -104,6 +108,10 @@ namespace SelroVan.Tests
         [Fact]
         public void SessionFlowCreatesTheMissingCharacterOnceAndSelectsIt()
         {
+            // The manager writes its configuration beside the data folder: a fresh one, here.
+            string folder = Path.Combine(Path.GetTempPath(), "selrovan-flow-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Application.dataPath = Path.Combine(folder, "Assets");
             // The host's authenticator is the one the game's manager names, as in the scene.
             AccountAuthenticator authenticator = host.gameObject.AddComponent<AccountAuthenticator>();
             host.authenticator = authenticator;
@@ -138,6 +146,91 @@ namespace SelroVan.Tests
             Assert.Equal("warrior", made.Class);
             Assert.Equal("human", made.Race);
             Assert.Equal("Brom", selected);
+            Directory.Delete(folder, true);
+        }
+    }
+
+    /// <summary>The server's side of the item menu, on the game's own network manager as a host.</summary>
+    public sealed class UiServerTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "selrovan-ui-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            EngineLoop.Shutdown();
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        private static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++) EngineLoop.RunFrame();
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string sub in Directory.GetDirectories(from)) Copy(sub, Path.Combine(to, Path.GetFileName(sub)));
+        }
+
+        private static string Shipped([CallerFilePath] string here = "") =>
+            Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets", "StreamingAssets");
+
+        [Fact]
+        public void ItemMenuListsTheRulesRowsAndOnlyAnOfferedRowIsCarriedOut()
+        {
+            Copy(Shipped(), Path.Combine(folder, "Assets", "StreamingAssets"));
+            Application.dataPath = Path.Combine(folder, "Assets");
+            SelroVanNetworkManager manager = null;
+            AccountAuthenticator authenticator = null;
+            EngineLoop.LoadScene(() =>
+            {
+                var prefabs = new GameObject("Prefabs");
+                prefabs.SetActive(false);
+                var player = new GameObject("Player");
+                player.transform.SetParent(prefabs.transform, false);
+                player.AddComponent<NetworkIdentity>();
+                player.AddComponent<CharacterView>();
+                var network = new GameObject("NetworkManager");
+                authenticator = network.AddComponent<AccountAuthenticator>();
+                manager = network.AddComponent<SelroVanNetworkManager>();
+                manager.transport = network.AddComponent<Transport>();
+                manager.authenticator = authenticator;
+                manager.playerPrefab = player;
+            });
+            authenticator.ClientAccount = "menus";
+            authenticator.ClientPassword = "secret1";
+            manager.StartHost();
+            Frames(3);
+            NetworkClient.RegisterHandler<CharacterCreateResponse>(_ => { });
+            NetworkClient.RegisterHandler<CharacterListResponse>(_ => { });
+            NetworkClient.Send(new CharacterCreateRequest { Name = "Menna", Class = "warrior", Race = "tieran human" });
+            Frames(2);
+            NetworkClient.Send(new CharacterSelectRequest { Name = "Menna" });
+            Frames(2);
+            SelroVan.Rules.Character menna = NetworkClient.localPlayer.GetComponent<CharacterView>().Character;
+            Item bread = ItemCatalog.Create(51002);
+            menna.Inventory.Add(bread);
+
+            var menus = new List<ItemMenuResponse>();
+            NetworkClient.RegisterHandler<ItemMenuResponse>(menus.Add);
+            NetworkClient.Send(new ItemMenuRequest { Handle = bread.InstanceId });
+            NetworkClient.Send(new ItemMenuRequest { Handle = 999999 });
+            Frames(2);
+            Assert.Equal(2, menus.Count);
+            Assert.Contains(menus[0].Rows, row => row.Action == (byte)ItemAction.Eat && row.Enabled);
+            Assert.DoesNotContain(menus[0].Rows, row => row.Action == (byte)ItemAction.Equip);
+            Assert.Empty(menus[1].Rows);
+
+            // Bread offers no bed to sleep on, so that row is refused without running; Drop is offered.
+            var heard = new List<string>();
+            NetworkClient.RegisterHandler<GameMessageEvent>(message => heard.Add(message.Text));
+            NetworkClient.Send(new InventoryActionRequest { Handle = bread.InstanceId, Action = (byte)ItemAction.Bed });
+            Frames(2);
+            Assert.Equal(new[] { "You can't do that now." }, heard);
+            NetworkClient.Send(new InventoryActionRequest { Handle = bread.InstanceId, Action = (byte)ItemAction.Drop });
+            Frames(2);
+            Assert.DoesNotContain(bread, menna.Inventory);
         }
     }
 }

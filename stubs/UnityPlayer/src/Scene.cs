@@ -4,6 +4,7 @@
 using Mirror;
 using SelroVan.Game;
 using SelroVan.Net;
+using SelroVan.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -84,7 +85,11 @@ namespace UnityPlayer
             manager.playerPrefab = player;
             manager.spawnPrefabs.Add(mob);
 
-            // The canvas with the client's interface is added here once the client's part compiles.
+            // The canvas with the client's interface: every window, the console and the session
+            // flow are built by its HUD.
+            var canvas = new GameObject("Canvas", typeof(RectTransform));
+            canvas.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
+            canvas.AddComponent<ClientHud>();
         }
 
         /// <summary>An object kept under the inactive prefab holder, to be copied by Instantiate.</summary>

@@ -320,11 +320,15 @@ namespace SelroVan.Game
 
         public bool KnownDarkness { get; private set; }
 
-        // The owner's sky, calendar and hour, as last told by the server.
+        /// <summary>The owner's sky, as last told by the server.</summary>
         public Sky KnownSky { get; private set; }
+        /// <summary>The month of the year, as last told by the server.</summary>
         public int KnownMonth { get; private set; }
+        /// <summary>The hour of the day, as last told by the server; daylight until then.</summary>
         public int KnownHour { get; private set; } = WorldClock.DaylightHour;
+        /// <summary>Whether the owner stands outdoors, as last told by the server.</summary>
         public bool KnownOutdoors { get; private set; }
+        /// <summary>The snow cover, 0 to 100, as last told by the server.</summary>
         public int KnownSnowCover { get; private set; }
 
         // Server-only change detection for the weather: null until the first send.

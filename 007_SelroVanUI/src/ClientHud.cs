@@ -24,9 +24,6 @@ namespace SelroVan.UI
         private bool built;
         private bool connected;
 
-        /// <summary>The console the session flow and the server's text go to.</summary>
-        public ConsoleWindow Console { get; private set; }
-
         private void Awake() => Build();
 
         /// <summary>Builds everything once; later calls do nothing.</summary>
@@ -53,8 +50,8 @@ namespace SelroVan.UI
             WorldEditorWindow.Build(area, font, fontSize - 1f, frameArt, buttonArt);
             GroupFrames.Build(area, font, null, null);
             StatusRow.Build(area, skyArt, null, null, new Sprite[3], new Sprite[4]);
-            Console = ConsoleWindow.Build(area, font, fontSize);
-            SessionFlow.Build(area, Console);
+            // The console the session flow and the server's text go to.
+            SessionFlow.Build(area, ConsoleWindow.Build(area, font, fontSize));
             TrapChooser.Build(area, font, fontSize + 1f);
             ItemContextMenu.Build(area, font, fontSize + 1f);
             DirectionPad.Build(area);

@@ -127,8 +127,10 @@ namespace SelroVan.UI
         {
             bool online = NetworkClient.isConnected;
             // The console shows from the moment the client is connected, so what the server says
-            // before a character is in the world, such as a refused selection, can be read.
-            if (panel != null && panel.gameObject.activeSelf != online) panel.gameObject.SetActive(online);
+            // before a character is in the world, such as a refused selection, can be read; with
+            // something logged it stays after the connection ends, so a refused login is read too.
+            bool shown = online || lines.Count > 0;
+            if (panel != null && panel.gameObject.activeSelf != shown) panel.gameObject.SetActive(shown);
 
             // The Enter that sent a line must not take the caret straight back, and neither may an
             // Enter meant for another field.

@@ -23,6 +23,7 @@ namespace SelroVan.UI
         /// <summary>Whether this session has already asked for the named character to be made.</summary>
         private bool created;
 
+        /// <summary>Builds the flow under the parent, saying what it has to say on the console.</summary>
         public static SessionFlow Build(Transform parent, ConsoleWindow console)
         {
             var go = new GameObject("Session Flow");

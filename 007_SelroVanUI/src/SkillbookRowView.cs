@@ -16,6 +16,7 @@ namespace SelroVan.UI
         private TextMeshProUGUI label;
         private TextMeshProUGUI figures;
 
+        /// <summary>Builds a row under the parent, for the window to fill with Show or ShowHeading.</summary>
         public static SkillbookRowView Build(RectTransform parent, TMP_FontAsset font, float fontSize)
         {
             var go = new GameObject("Row", typeof(RectTransform));
@@ -77,6 +78,7 @@ namespace SelroVan.UI
             figures.text = "";
         }
 
+        /// <summary>Hides the row until it is shown again.</summary>
         public void Hide()
         {
             if (gameObject.activeSelf) gameObject.SetActive(false);

@@ -65,6 +65,7 @@ namespace SelroVan.UI
         private Image[] pips;
         private float barWidth;
 
+        /// <summary>The frame's rect, which its owner places and shows or hides.</summary>
         public RectTransform Root => (RectTransform)transform;
 
         /// <summary>Builds an empty frame under the parent; a compact one is narrower.</summary>

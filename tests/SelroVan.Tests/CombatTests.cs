@@ -56,6 +56,18 @@ namespace SelroVan.Tests
         }
 
         [Fact]
+        public void AFighterKnockedDownToRestingStillSwings()
+        {
+            Character attacker = Monster(20, 100);
+            attacker.Position = Position.Resting;
+            Character target = Monster(5, 100);
+
+            RoundResult round = MultiHit.ResolveRound(attacker, target, new FixedDice(50));
+
+            Assert.True(round.TotalDamage > 0);
+        }
+
+        [Fact]
         public void ASpellCastSpendsManaAndIsRefusedWithoutEnough()
         {
             Character caster = Mage(500);

@@ -106,6 +106,16 @@ namespace SelroVan.Tests
         }
 
         [Fact]
+        public void ConsoleStaysReadableWithARefusalOnceTheConnectionIsGone()
+        {
+            ConsoleWindow console = ConsoleWindow.Build(canvas, null);
+            console.Print("Account name or password is incorrect.");
+            Frames(1);
+
+            Assert.Contains(console.GetComponentsInChildren<TextMeshProUGUI>(false), shown => shown.text.Contains("incorrect"));
+        }
+
+        [Fact]
         public void SessionFlowCreatesTheMissingCharacterOnceAndSelectsIt()
         {
             // The manager writes its configuration beside the data folder: a fresh one, here.

@@ -392,10 +392,13 @@ namespace SelroVan.Rules.Areas
             get { return masks; }
         }
 
+        /// <summary>Forgets every piece of scenery.</summary>
         public static void ClearDecor() => decor.Clear();
 
+        /// <summary>Forgets every object laid in a room.</summary>
         public static void ClearPlacements() => placements.Clear();
 
+        /// <summary>Forgets every room's wall mask.</summary>
         public static void ClearMasks() => masks.Clear();
 
         /// <summary>Takes a props file's scenery, laid objects and masks in, room by room.</summary>

@@ -14,7 +14,10 @@ namespace SelroVan.Rules.Combat
         /// <summary>Improvement difficulty of the weapon skills trained by swinging.</summary>
         public const int WeaponDifficulty = 5;
 
+        /// <summary>The skill that adds to a hit's damage.</summary>
         public const string EnhancedDamage = "enhanced damage";
+
+        /// <summary>The skill that steadies an off-hand swing.</summary>
         public const string DualWield = "dual wield";
 
         /// <summary>The character's hit roll, affects included.</summary>

@@ -29,7 +29,7 @@ namespace SelroVan.Rules.Combat
         /// <summary>What <paramref name="victim"/> would take from <paramref name="damage"/> of this kind.</summary>
         public static DamageResult Resolve(Character victim, int damage, DamageClass kind)
         {
-            var result = new DamageResult { Dealt = damage, DamageType = kind };
+            var result = new DamageResult();
             if (victim == null || damage <= 0) return result;
 
             int amount = SoftCapped(damage);
@@ -40,7 +40,6 @@ namespace SelroVan.Rules.Combat
             {
                 if ((victim.Immune & flag) != 0)
                 {
-                    result.Immune = true;
                     amount = 0;
                 }
                 else if ((victim.Resist & flag) != 0)
@@ -59,7 +58,7 @@ namespace SelroVan.Rules.Combat
 
         /// <summary>
         /// Takes the damage off the victim's health and sets their position from what is left.
-        /// Returns, and records, whether it killed: a victim already dead is not killed again.
+        /// Returns whether it killed: a victim already dead is not killed again.
         /// </summary>
         public static bool Apply(Character victim, DamageResult damage)
         {
@@ -69,8 +68,7 @@ namespace SelroVan.Rules.Combat
             victim.Health -= damage.Amount;
             CombatState.UpdatePosition(victim);
 
-            damage.Killed = !wasDead && victim.IsDead;
-            return damage.Killed;
+            return !wasDead && victim.IsDead;
         }
     }
 }

@@ -10,8 +10,13 @@ namespace SelroVan.Rules.Combat
     /// </summary>
     public static class MultiHit
     {
+        /// <summary>The skill of a second blow a round.</summary>
         public const string SecondAttack = "second attack";
+
+        /// <summary>The skill of a third blow a round.</summary>
         public const string ThirdAttack = "third attack";
+
+        /// <summary>The skill of a fourth blow a round.</summary>
         public const string FourthAttack = "fourth attack";
 
         /// <summary>Improvement difficulty of the extra-attack skills.</summary>
@@ -22,8 +27,8 @@ namespace SelroVan.Rules.Combat
         {
             var round = new RoundResult();
             if (attacker == null || target == null || random == null) return round;
-            // Someone knocked down, asleep or worse does not swing.
-            if (attacker.Position < Position.Fighting && attacker.Position != Position.Standing) return round;
+            // Someone asleep or worse does not swing; one knocked down to resting still does.
+            if (attacker.Position < Position.Resting) return round;
 
             if (!Swing(round, attacker, target, attacker.MainHand, false, random)) return round;
 

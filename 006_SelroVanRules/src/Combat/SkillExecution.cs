@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SelroVan.Rules.Commands;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Messaging;
 using SelroVan.Rules.Progression;
@@ -15,19 +16,46 @@ namespace SelroVan.Rules.Combat
     /// </summary>
     public static class SkillExecution
     {
+        /// <summary>No skill or spell goes by the name given.</summary>
         public const string NoSuchSkill = "You don't know any skills or spells of that name.";
+
+        /// <summary>The skill or spell is in the table but has no effect yet.</summary>
         public const string NoEffect = "Nothing comes of that yet.";
+
+        /// <summary>The user has not learned the spell.</summary>
         public const string NotLearnedSpell = "You don't know any spells of that name.";
+
+        /// <summary>The user has not learned the skill.</summary>
         public const string NotLearnedSkill = "You don't know how to do that.";
+
+        /// <summary>The user is winding up another cast.</summary>
         public const string AlreadyCasting = "You are already casting.";
+
+        /// <summary>The user is asleep.</summary>
         public const string InYourDreams = "In your dreams, or what?";
+
+        /// <summary>The user is not up to it.</summary>
         public const string CannotConcentrate = "You can't concentrate enough.";
+
+        /// <summary>The skill, or every skill, is still cooling down.</summary>
         public const string NotReady = "You are not ready yet.";
+
+        /// <summary>An attack spell with nobody to aim at.</summary>
         public const string CastOnWhom = "Cast the spell on whom?";
+
+        /// <summary>An item spell with no item named.</summary>
         public const string CastUponWhat = "What should the spell be cast upon?";
+
+        /// <summary>An attack spell at someone it may not touch.</summary>
         public const string NotOnThem = "Something isn't right...";
+
+        /// <summary>The target is beyond the skill's reach.</summary>
         public const string TooFar = "They are too far away.";
+
+        /// <summary>The user has too little mana.</summary>
         public const string NotEnoughMana = "You don't have enough mana.";
+
+        /// <summary>A spell fumbled; its mana is spent all the same.</summary>
         public const string LostConcentration = "You lost your concentration.";
 
         /// <summary>
@@ -253,26 +281,7 @@ namespace SelroVan.Rules.Combat
         {
             if (target == null || ReferenceEquals(target, user) || distance == null) return true;
             if (info.target == TargetType.Ignore) return true;
-            return SkillRanges.Within(BandFor(info), distance(target));
-        }
-
-        /// <summary>
-        /// How far a skill reaches: a fighting skill only to someone engaged, a helping spell or
-        /// a touch spell close by, any other attack spell far.
-        /// </summary>
-        public static SkillRange BandFor(SpellInfo info)
-        {
-            if (!info.isSpell) return SkillRange.Engaged;
-            switch (info.name)
-            {
-                case "chill touch":
-                case "shocking grasp":
-                case "burning hands":
-                    return SkillRange.Close;
-            }
-            return info.target == TargetType.CharOffensive || info.target == TargetType.ObjCharOff
-                ? SkillRange.Long
-                : SkillRange.Close;
+            return SkillRanges.Within(SkillRangeVerb.BandOf(info), distance(target));
         }
 
         /// <summary>

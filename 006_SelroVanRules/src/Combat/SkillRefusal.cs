@@ -3,6 +3,7 @@ namespace SelroVan.Rules.Combat
     /// <summary>Why a skill may not be used now; None when it may.</summary>
     public enum SkillRefusal
     {
+        /// <summary>Not refused.</summary>
         None = 0,
         /// <summary>The user or the target is not fit for it (no mount to charge from, no weapon...).</summary>
         BadTarget = 1,

@@ -220,20 +220,8 @@ namespace SelroVan.Rules.Combat
     /// <summary>Damage worked out against one victim, ready to apply.</summary>
     public sealed class DamageResult
     {
-        /// <summary>The damage as dealt, before the victim's protections.</summary>
-        public int Dealt;
-
         /// <summary>What the victim takes after the soft cap, immunity, resistance and vulnerability.</summary>
         public int Amount;
-
-        /// <summary>The kind of damage.</summary>
-        public DamageClass DamageType;
-
-        /// <summary>The victim is immune to this kind.</summary>
-        public bool Immune;
-
-        /// <summary>Whether applying it killed the victim; set by <see cref="DamageResolver.Apply"/>.</summary>
-        public bool Killed;
     }
 
     /// <summary>One round of blows from one attacker.</summary>

@@ -14,9 +14,6 @@ namespace SelroVan.Rules.Items
         /// </summary>
         public const long BankRoomFlag = 2L;
 
-        /// <summary>The most items a storage box holds, as BankVerbs counts them.</summary>
-        public const int StorageLimit = 50;
-
         public const string CannotStoreRelic = "You cannot store a relic.";
         public const string EmptyItFirst = "You will have to empty it first.";
 

@@ -13,10 +13,15 @@ namespace SelroVan.Rules.Movement
         private readonly bool[] blocked;
         private readonly SectorType[] sectors;
 
+        /// <summary>Cells across.</summary>
         public int Width { get; }
+        /// <summary>Cells from south to north.</summary>
         public int Height { get; }
+        /// <summary>World units a cell spans.</summary>
         public float CellSize { get; }
+        /// <summary>World X of cell (0,0)'s centre.</summary>
         public float OriginX { get; }
+        /// <summary>World Y of cell (0,0)'s centre.</summary>
         public float OriginY { get; }
 
         /// <summary>Whether a step may go diagonally; off gives the four compass directions.</summary>
@@ -53,6 +58,7 @@ namespace SelroVan.Rules.Movement
             y = OriginY + cell.Y * CellSize;
         }
 
+        /// <summary>Whether a cell lies on the grid.</summary>
         public bool InBounds(GridPoint cell)
         {
             return cell.X >= 0 && cell.Y >= 0 && cell.X < Width && cell.Y < Height;

@@ -24,6 +24,7 @@ namespace SelroVan.Rules.Tables
         /// <summary>How long it takes, in beats; twelve beats make one combat round.</summary>
         public readonly int beats;
 
+        /// <summary>A row of the table.</summary>
         public SpellInfo(string name, TargetType target, bool isSpell, int minimumMana, int beats)
         {
             this.name = name;

@@ -503,9 +503,9 @@ namespace SelroVan.Game
 
         /// <summary>
         /// Uses the named skill against the user's resolved target and
-        /// applies the result.
+        /// applies the result. <paramref name="argument"/> is what was typed after the name.
         /// </summary>
-        public SkillResult UseSkill(CharacterView userView, string skillName, Item targetItem = null)
+        public SkillResult UseSkill(CharacterView userView, string skillName, Item targetItem = null, string argument = null)
         {
             // A missing user yields the default result, which reports nothing started, allowed or
             // fired.
@@ -523,7 +523,8 @@ namespace SelroVan.Game
                                                     RoundSeconds,
                                                     Time.time,
                                                     Random,
-                                                    targetItem);
+                                                    targetItem,
+                                                    argument);
             Apply(userView, result);
             return result;
         }

@@ -986,7 +986,7 @@ namespace SelroVan.Game
                 }
             }
 
-            CombatService.Active.UseSkill(view, name, component);
+            CombatService.Active.UseSkill(view, name, component, rest);
         }
 
         /// <summary>

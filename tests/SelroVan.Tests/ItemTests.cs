@@ -100,5 +100,43 @@ namespace SelroVan.Tests
             Assert.Equal(new List<string> { SkillRangeVerb.NoSuchSkill },
                 SkillRangeVerb.SkillRangeCommand(new Character(), "zzz"));
         }
+
+        [Fact]
+        public void WakeReachesOnlyASleeperInTheSameRoom()
+        {
+            WorldRooms.Register(AreaReader.Read(LookArea, "look.are"));
+            Assert.True(WorldRooms.TryCentreOf(990400, out (float, float) here));
+            Assert.True(WorldRooms.TryCentreOf(990401, out (float, float) annex));
+            Character waker = new Character { Name = "Waker", X = here.Item1, Y = here.Item2 };
+            Character dozer = new Character { Name = "Dozer", X = annex.Item1, Y = annex.Item2, Position = Position.Sleeping };
+            SelroVan.Rules.World.Population.Everyone = () => new[] { waker, dozer };
+            try
+            {
+                Assert.Equal("They aren't here.", PositionVerbs.Wake(waker, "dozer").Actor);
+                dozer.X = here.Item1;
+                dozer.Y = here.Item2;
+                Assert.Equal("You wake Dozer.", PositionVerbs.Wake(waker, "dozer").Actor);
+            }
+            finally
+            {
+                SelroVan.Rules.World.Population.Everyone = null;
+            }
+        }
+
+        /// <summary>Dice that always roll their top.</summary>
+        private sealed class TopDice : IRandomSource
+        {
+            public int Range(int fromInclusive, int toInclusive) => toInclusive < fromInclusive ? fromInclusive : toInclusive;
+            public int Percent() => 100;
+            public int Bits(int bits) => 0;
+        }
+
+        [Fact]
+        public void AMobWithNoAttackTypeIsGivenABlastThatBashes()
+        {
+            // The third of MobFactory's hit, punch and blast: attack row 11.
+            Character brute = MobFactory.Create(new MobTemplate { ShortDescription = "a brute" }, new TopDice());
+            Assert.Equal(DamageClass.Bash, brute.MainHand.DamageType);
+        }
     }
 }

@@ -17,9 +17,12 @@ namespace SelroVan.Rules.Commands
         /// </summary>
         public static Func<Character, Character, bool> SpawnIntoWorld;
 
+        /// <summary>Said for words that name no mob or object vnum.</summary>
         public const string Syntax = "Syntax: load mob <vnum> | load obj <vnum>";
+        /// <summary>Said when no world takes the made mobile.</summary>
         public const string NoWorld = "There is no world to load it into.";
 
+        /// <summary>The lines to tell the loader.</summary>
         public static List<string> Load(Character c, string argument, IRandomSource random)
         {
             var said = new List<string>();

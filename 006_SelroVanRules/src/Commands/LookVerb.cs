@@ -12,10 +12,15 @@ namespace SelroVan.Rules.Commands
     /// </summary>
     public static class LookVerb
     {
+        /// <summary>Seen below sleeping.</summary>
         public const string Stars = "You can't see anything but stars!";
+        /// <summary>Seen asleep.</summary>
         public const string Asleep = "You can't see anything, you're sleeping!";
+        /// <summary>Seen blind.</summary>
         public const string Blind = "You can't see a thing!";
+        /// <summary>Seen in a dark room in place of its name and floor.</summary>
         public const string PitchBlack = "It is pitch black ... ";
+        /// <summary>Seen outside every room.</summary>
         public const string Nowhere = "You are nowhere at all.";
 
         /// <summary>

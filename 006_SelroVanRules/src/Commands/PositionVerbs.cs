@@ -6,16 +6,11 @@ using SelroVan.Rules.World;
 
 namespace SelroVan.Rules.Commands
 {
-    /// <summary>
-    /// What a change of posture came to: the line for the one who moved, the line for the room
-    /// (null when it sees nothing), and, for wake, who was woken and what they are told.
-    /// </summary>
+    /// <summary>What a change of posture came to: the line for the one who moved.</summary>
     public struct PositionResult
     {
+        /// <summary>The line told to the one who moved (or woke someone).</summary>
         public string Actor;
-        public string Room;
-        public Character Target;
-        public string ToTarget;
     }
 
     /// <summary>
@@ -24,10 +19,14 @@ namespace SelroVan.Rules.Commands
     /// </summary>
     public static class PositionVerbs
     {
+        /// <summary>Said to a magical sleeper who tries to rise.</summary>
         public const string CannotWake = "You can't wake up!";
+        /// <summary>Said to a fighter who tries to stand, rest or sleep.</summary>
         public const string AlreadyFighting = "You are already fighting!";
+        /// <summary>Said to a fighter who tries to sit.</summary>
         public const string FinishFight = "Maybe you should finish this fight first?";
 
+        /// <summary>stand: up from sitting, resting or (unless magically asleep) sleeping.</summary>
         public static PositionResult Stand(Character c)
         {
             if (c == null) return default(PositionResult);
@@ -35,10 +34,10 @@ namespace SelroVan.Rules.Commands
             {
                 case Position.Sleeping:
                     if (c.IsAffectedBy(AffFlags.Sleep)) return Say(CannotWake);
-                    return Move(c, Position.Standing, "You wake and stand up.", "{0} wakes and stands up.");
+                    return Move(c, Position.Standing, "You wake and stand up.");
                 case Position.Resting:
                 case Position.Sitting:
-                    return Move(c, Position.Standing, "You stand up.", "{0} stands up.");
+                    return Move(c, Position.Standing, "You stand up.");
                 case Position.Standing:
                     return Say("You are already standing.");
                 case Position.Fighting:
@@ -48,6 +47,7 @@ namespace SelroVan.Rules.Commands
             }
         }
 
+        /// <summary>sit: down from standing, up from resting or (unless magically asleep) sleeping.</summary>
         public static PositionResult Sit(Character c)
         {
             if (c == null) return default(PositionResult);
@@ -55,13 +55,13 @@ namespace SelroVan.Rules.Commands
             {
                 case Position.Sleeping:
                     if (c.IsAffectedBy(AffFlags.Sleep)) return Say(CannotWake);
-                    return Move(c, Position.Sitting, "You wake and sit up.", "{0} wakes and sits up.");
+                    return Move(c, Position.Sitting, "You wake and sit up.");
                 case Position.Resting:
-                    return Move(c, Position.Sitting, "You stop resting.", null);
+                    return Move(c, Position.Sitting, "You stop resting.");
                 case Position.Sitting:
                     return Say("You are already sitting down.");
                 case Position.Standing:
-                    return Move(c, Position.Sitting, "You sit down.", "{0} sits down on the ground.");
+                    return Move(c, Position.Sitting, "You sit down.");
                 case Position.Fighting:
                     return Say(FinishFight);
                 default:
@@ -69,6 +69,7 @@ namespace SelroVan.Rules.Commands
             }
         }
 
+        /// <summary>rest: from standing or sitting, or awake from a sleep that is not magical.</summary>
         public static PositionResult Rest(Character c)
         {
             if (c == null) return default(PositionResult);
@@ -76,12 +77,12 @@ namespace SelroVan.Rules.Commands
             {
                 case Position.Sleeping:
                     if (c.IsAffectedBy(AffFlags.Sleep)) return Say(CannotWake);
-                    return Move(c, Position.Resting, "You wake up and start resting.", "{0} wakes up and starts resting.");
+                    return Move(c, Position.Resting, "You wake up and start resting.");
                 case Position.Resting:
                     return Say("You are already resting.");
                 case Position.Sitting:
                 case Position.Standing:
-                    return Move(c, Position.Resting, "You rest.", "{0} sits down and rests.");
+                    return Move(c, Position.Resting, "You rest.");
                 case Position.Fighting:
                     return Say(AlreadyFighting);
                 default:
@@ -89,6 +90,7 @@ namespace SelroVan.Rules.Commands
             }
         }
 
+        /// <summary>sleep: from standing, sitting or resting; not in a fight.</summary>
         public static PositionResult Sleep(Character c)
         {
             if (c == null) return default(PositionResult);
@@ -99,7 +101,7 @@ namespace SelroVan.Rules.Commands
                 case Position.Resting:
                 case Position.Sitting:
                 case Position.Standing:
-                    return Move(c, Position.Sleeping, "You go to sleep.", "{0} goes to sleep.");
+                    return Move(c, Position.Sleeping, "You go to sleep.");
                 case Position.Fighting:
                     return Say(AlreadyFighting);
                 default:
@@ -119,8 +121,9 @@ namespace SelroVan.Rules.Commands
             if (c.Position <= Position.Sleeping) return Say("You are asleep yourself!");
 
             var nearby = new List<Character>();
+            int here = Sightlines.RoomOf(c);
             foreach (Character other in Population.EveryoneOrEmpty())
-                if (other != null && !ReferenceEquals(other, c) && Visibility.CanSee(c, other))
+                if (other != null && !ReferenceEquals(other, c) && Sightlines.RoomOf(other) == here && Visibility.CanSee(c, other))
                     nearby.Add(other);
             Character victim = WorldLocator.Find(name, nearby);
             if (victim == null) return Say("They aren't here.");
@@ -128,20 +131,15 @@ namespace SelroVan.Rules.Commands
             if (victim.IsAffectedBy(AffFlags.Sleep)) return Say("You can't wake " + victim.Name + "!");
 
             victim.Position = Position.Standing;
-            return new PositionResult
-            {
-                Actor = "You wake " + victim.Name + ".",
-                Target = victim,
-                ToTarget = c.Name + " wakes you.",
-            };
+            return Say("You wake " + victim.Name + ".");
         }
 
         private static PositionResult Say(string line) => new PositionResult { Actor = line };
 
-        private static PositionResult Move(Character c, Position to, string actor, string room)
+        private static PositionResult Move(Character c, Position to, string actor)
         {
             c.Position = to;
-            return new PositionResult { Actor = actor, Room = room == null ? null : string.Format(room, c.Name) };
+            return Say(actor);
         }
     }
 }

@@ -32,6 +32,7 @@ namespace SelroVan.Rules.Commands
     /// <summary>How well armoured a character is against one kind of harm.</summary>
     public struct ArmourRating
     {
+        /// <summary>The kind of harm.</summary>
         public ArmorCategory Category;
 
         /// <summary>The armour class in words ("well-armored").</summary>
@@ -57,17 +58,22 @@ namespace SelroVan.Rules.Commands
         /// <summary>The armour class that fills an armour bar: "almost invulnerable".</summary>
         public const int BestArmourClass = -100;
 
+        /// <summary>The fighting strategy chosen.</summary>
         public Strategy Strategy;
 
         /// <summary>The skill with the weapon in the main hand; null when the hand is empty.</summary>
         public ScoreBar? WieldedProficiency;
 
+        /// <summary>The hit bonus against <see cref="HitBonusCeiling"/>.</summary>
         public ScoreBar HitBonus;
 
         /// <summary>The damage bonus against the best roll of the weapon's own dice.</summary>
         public ScoreBar DamageBonus;
 
+        /// <summary>The parry skill.</summary>
         public ScoreBar Parry;
+
+        /// <summary>The dodge skill.</summary>
         public ScoreBar Dodge;
 
         /// <summary>One rating a damage category, in <see cref="ArmorCategory"/> order.</summary>

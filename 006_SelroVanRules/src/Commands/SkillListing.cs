@@ -16,8 +16,10 @@ namespace SelroVan.Rules.Commands
         /// <summary>Whether the name is a spell rather than a skill.</summary>
         public static bool IsSpell(string skillName) => SkillLookup.IsSpell(skillName);
 
+        /// <summary>skills [all | [min] max]: the skills, not spells, the class learns.</summary>
         public static List<string> Skills(Character c, string argument) => List(c, argument, false);
 
+        /// <summary>spells [all | [min] max]: the spells the class learns.</summary>
         public static List<string> Spells(Character c, string argument) => List(c, argument, true);
 
         private static List<string> List(Character c, string argument, bool spells)

@@ -12,7 +12,9 @@ namespace SelroVan.Rules.Commands
     /// </summary>
     public static class SkillRangeVerb
     {
+        /// <summary>Said for a name no skill or spell answers to.</summary>
         public const string NoSuchSkill = "There is no skill or spell of that name.";
+        /// <summary>The distance shown while the game has given the bands none.</summary>
         public const string NotMeasured = "unlimited";
 
         /// <summary>The lines to tell <paramref name="c"/>.</summary>

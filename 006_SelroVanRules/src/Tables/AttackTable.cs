@@ -5,10 +5,14 @@ namespace SelroVan.Rules.Tables;
 /// <summary>A kind of blow: the area file's word, the noun the fight prints, and the damage it deals.</summary>
 public struct AttackInfo
 {
+    /// <summary>The area file's word.</summary>
     public string name;
+    /// <summary>The noun the fight prints.</summary>
     public string noun;
+    /// <summary>The damage the blow deals.</summary>
     public DamageClass damageClass;
 
+    /// <summary>A row of the table.</summary>
     public AttackInfo(string name, string noun, DamageClass damageClass)
     {
         this.name = name;
@@ -19,30 +23,32 @@ public struct AttackInfo
 
 /// <summary>
 /// The blows mobiles and weapons deal, by index; row 0, "none", is a plain hit and stands in for
-/// any word or index the table does not hold.
+/// any word or index the table does not hold. Rows 3, 7 and 11 are the hit, punch and blast a
+/// mobile with no attack type is given (MobFactory).
 /// </summary>
 public static class AttackTable
 {
+    /// <summary>Every row, by index.</summary>
     public static readonly AttackInfo[] All =
     {
         new AttackInfo("none",      "hit",           DamageClass.None),
         new AttackInfo("slice",     "slice",         DamageClass.Slash),
         new AttackInfo("stab",      "stab",          DamageClass.Pierce),
-        new AttackInfo("slash",     "slash",         DamageClass.Slash),
+        new AttackInfo("hit",       "hit",           DamageClass.Bash),
         new AttackInfo("whip",      "whip",          DamageClass.Slash),
         new AttackInfo("claw",      "claw",          DamageClass.Slash),
-        new AttackInfo("blast",     "blast",         DamageClass.Bash),
-        new AttackInfo("pound",     "pound",         DamageClass.Bash),
+        new AttackInfo("pierce",    "pierce",        DamageClass.Pierce),
+        new AttackInfo("punch",     "punch",         DamageClass.Bash),
         new AttackInfo("crush",     "crush",         DamageClass.Bash),
         new AttackInfo("grep",      "grep",          DamageClass.Slash),
         new AttackInfo("bite",      "bite",          DamageClass.Pierce),
-        new AttackInfo("pierce",    "pierce",        DamageClass.Pierce),
+        new AttackInfo("blast",     "blast",         DamageClass.Bash),
         new AttackInfo("suction",   "suction",       DamageClass.Bash),
         new AttackInfo("beating",   "beating",       DamageClass.Bash),
         new AttackInfo("digestion", "digestion",     DamageClass.Acid),
         new AttackInfo("charge",    "charge",        DamageClass.Charge),
         new AttackInfo("slap",      "slap",          DamageClass.Bash),
-        new AttackInfo("punch",     "punch",         DamageClass.Bash),
+        new AttackInfo("pound",     "pound",         DamageClass.Bash),
         new AttackInfo("wrath",     "wrath",         DamageClass.Energy),
         new AttackInfo("magic",     "magic",         DamageClass.Energy),
         new AttackInfo("divine",    "divine power",  DamageClass.Holy),
@@ -65,6 +71,7 @@ public static class AttackTable
         new AttackInfo("thwack",    "thwack",        DamageClass.Bash),
         new AttackInfo("flame",     "flame",         DamageClass.Fire),
         new AttackInfo("chill",     "chill",         DamageClass.Cold),
+        new AttackInfo("slash",     "slash",         DamageClass.Slash),
     };
 
     /// <summary>The row of a word, ignoring case; 0 for an unknown, blank or null word.</summary>

@@ -3,9 +3,12 @@ namespace SelroVan.Rules.Tables;
 /// <summary>What a strength score allows: the weight carried and the weight wielded.</summary>
 public struct StrengthBonus
 {
+    /// <summary>The weight carried, in pounds.</summary>
     public int carryCapacity;
+    /// <summary>The weight wielded in the off hand; ten times it in the main hand.</summary>
     public int wieldCapacity;
 
+    /// <summary>A row of the strength table.</summary>
     public StrengthBonus(int carryCapacity, int wieldCapacity)
     {
         this.carryCapacity = carryCapacity;
@@ -16,8 +19,10 @@ public struct StrengthBonus
 /// <summary>What a constitution score adds to each level's hit points.</summary>
 public struct ConstitutionBonus
 {
+    /// <summary>The hit points added each level.</summary>
     public int hitPointBonus;
 
+    /// <summary>A row of the constitution table.</summary>
     public ConstitutionBonus(int hitPointBonus)
     {
         this.hitPointBonus = hitPointBonus;
@@ -27,8 +32,10 @@ public struct ConstitutionBonus
 /// <summary>How much of a practice or a use an intelligence score learns, in percent.</summary>
 public struct IntelligenceBonus
 {
+    /// <summary>The share learnt, in percent.</summary>
     public int learnPercent;
 
+    /// <summary>A row of the intelligence table.</summary>
     public IntelligenceBonus(int learnPercent)
     {
         this.learnPercent = learnPercent;
@@ -52,6 +59,7 @@ public static class AttributeBonusTables
         return score;
     }
 
+    /// <summary>The strength table.</summary>
     public static readonly StrengthBonus[] StrApp =
     {
         new StrengthBonus(0, 0),   new StrengthBonus(3, 1),   new StrengthBonus(3, 2),
@@ -65,6 +73,7 @@ public static class AttributeBonusTables
         new StrengthBonus(450, 55), new StrengthBonus(500, 60),
     };
 
+    /// <summary>The constitution table.</summary>
     public static readonly ConstitutionBonus[] ConApp =
     {
         new ConstitutionBonus(-4), new ConstitutionBonus(-3), new ConstitutionBonus(-2),
@@ -78,6 +87,7 @@ public static class AttributeBonusTables
         new ConstitutionBonus(7),  new ConstitutionBonus(8),
     };
 
+    /// <summary>The intelligence table.</summary>
     public static readonly IntelligenceBonus[] IntApp =
     {
         new IntelligenceBonus(3),  new IntelligenceBonus(5),  new IntelligenceBonus(7),

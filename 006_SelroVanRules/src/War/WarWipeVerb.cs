@@ -24,6 +24,7 @@ namespace SelroVan.Rules.War
     /// </summary>
     public static class WarWipeVerb
     {
+        /// <summary>Said for a word that names nothing to wipe.</summary>
         public const string Usage = "Wipe what? warwipe ledger | points | all";
 
         /// <summary>The target a word names; None for a word that names nothing.</summary>

@@ -6,6 +6,7 @@ using SelroVan.Game;
 using SelroVan.Rules;
 using SelroVan.Rules.Areas;
 using SelroVan.Rules.Combat;
+using SelroVan.Rules.Commands;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Npc;
 using UnityEngine;
@@ -19,21 +20,27 @@ namespace SelroVan.Tests
     /// </summary>
     public sealed class GameTests : IDisposable
     {
-        // Two rooms joined east-west; a guard who greets whoever walks in, and a sword.
+        // Two rooms joined east-west; a guard who greets whoever walks in, a keeper who sells
+        // weapons and food and trains, a sword, bread and a fountain.
         private const string Area =
             "#AREA\ngame.are~\nGame Hall~\nTesters~\n9300 9399\n\n" +
             "#MOBILES\n" +
             "#9300\nguard~\na guard~\nA guard stands here.\n~\nHe looks tough.\n~\nhuman~\n" +
             "A 0 0 0\n5 0 2d8+10 1d1+0 1d4+0 punch\n0 0 0 0\n0 0 0 0\nstand stand male 0\n0 0 medium flesh\n" +
             "M greet 9350 100~\nM grall 9350 100~\n" +
+            "#9301\nkeeper~\nthe keeper~\nThe keeper waits here.\n~\nShe sells and trains.\n~\nhuman~\n" +
+            "AJ 0 0 0\n5 0 2d8+10 1d1+0 1d4+0 punch\n0 0 0 0\n0 0 0 0\nstand stand female 800\n0 0 medium flesh\n" +
             "#0\n\n" +
             "#OBJECTS\n" +
             "#9300\nsword~\na test sword~\nA test sword lies here.~\nsteel~\nweapon 0 AN\nsword 2 5 slash 0\n1 5 100 P\n" +
+            "#9301\nbread~\na loaf of bread~\nA loaf of bread sits here.~\nbread~\nfood 0 A\n6 6 0 0 0\n0 5 8 P\n" +
+            "#9302\nfountain~\na stone fountain~\nA stone fountain splashes here.~\nstone~\nfountain 0 0\n1000 1000 water 0 0\n0 1000 0 P\n" +
             "#0\n\n" +
             "#ROOMS\n" +
             "#9300\nWest Hall~\nA plain hall.\n~\n0 0 0\nD1\n~\n~\n0 0 9301\nS\n" +
             "#9301\nEast Hall~\nAnother hall.\n~\n0 0 1\nD3\n~\n~\n0 0 9300\nS\n" +
             "#0\n\n" +
+            "#SHOPS\n9301 5 19 0 0 0 120 80 0 23\n0\n\n" +
             "#MOBPROGS\n#9350\nmob echo Welcome, traveller.\n~\n#0\n\n#$\n";
 
         /// <summary>Dice that always come up the same.</summary>
@@ -104,9 +111,9 @@ namespace SelroVan.Tests
             Name = "Hero", Level = 20, Health = 300, MaxHealth = 300, Kingdom = Kingdom.Tier,
         };
 
-        private static Character Guard()
+        private static Character Guard(int vnum = 9300)
         {
-            Assert.True(MobCatalog.TryGet(9300, out MobTemplate template));
+            Assert.True(MobCatalog.TryGet(vnum, out MobTemplate template));
             return MobFactory.Create(template, new FixedDice());
         }
 
@@ -219,6 +226,71 @@ namespace SelroVan.Tests
             Assert.Equal(Position.Resting, hero.Position);
             UnityEngine.Object.Destroy(world);
             UnityEngine.Object.Destroy(mark);
+        }
+        [Fact]
+        public void AShopkeeperListsHerStockSellsForCoinAndBuysWhatSheTrades()
+        {
+            Character hero = Hero();
+            hero.Silver = 50;
+            Body(hero, 9300, player: true);
+            Character keeper = Guard(9301);
+            keeper.Inventory.Add(ItemCatalog.Create(9301));
+            Body(keeper, 9300, player: false);
+
+            Assert.Contains(Typed(hero, "/list"), line => line.EndsWith("a loaf of bread"));
+            Assert.Contains("You buy a loaf of bread for 9 silver.", Typed(hero, "/buy bread"));
+            Assert.Equal(41, hero.Silver);
+            Assert.Contains(hero.Inventory, item => item.Template.Vnum == 9301);
+            Assert.Empty(keeper.Inventory);
+
+            Item sword = ItemCatalog.Create(9300);
+            hero.Inventory.Add(sword);
+            Assert.Contains("You sell a test sword for 80 silver.", Typed(hero, "/sell sword"));
+            Assert.Equal(121, hero.Silver);
+            Assert.Contains(sword, keeper.Inventory);
+        }
+
+        [Fact]
+        public void TrainingBesideATrainerSpendsASessionOnHitPoints()
+        {
+            Character hero = Hero();
+            hero.Trains = 1;
+            Body(hero, 9300, player: true);
+            Body(Guard(9301), 9300, player: false);
+
+            Assert.Contains(TrainVerb.DurabilityUp, Typed(hero, "/train hp"));
+            Assert.Equal(310, hero.MaxHealth);
+            Assert.Contains(TrainVerb.NoSessions, Typed(hero, "/train hp"));
+        }
+
+        [Fact]
+        public void EatingUsesUpTheFoodAndAFountainQuenchesThirst()
+        {
+            Character hero = Hero();
+            hero.Conditions = new[] { 0, 0, 0, 0 };
+            Body(hero, 9300, player: true);
+            Item bread = ItemCatalog.Create(9301);
+            hero.Inventory.Add(bread);
+            Ground.Put(ItemCatalog.Create(9302), hero.X, hero.Y);
+
+            Assert.Contains(Typed(hero, "/eat bread"), line => line.Contains("a loaf of bread"));
+            Assert.DoesNotContain(bread, hero.Inventory);
+            Assert.True(hero.Conditions[(int)Condition.Hunger] > 0);
+            Assert.Contains(Typed(hero, "/drink fountain"), line => line.Contains("a stone fountain"));
+            Assert.True(hero.Conditions[(int)Condition.Thirst] > 0);
+        }
+
+        [Fact]
+        public void PlainTextIsSpokenOnTheKingdomsChannelToAPlayerOfThatKingdomOnly()
+        {
+            Character hero = Hero();
+            Body(hero, 9300, player: true);
+            Character friend = new Character { Name = "Friend", Level = 20, Kingdom = Kingdom.Tier };
+            Body(friend, 9301, player: false);
+
+            Assert.Contains(Typed(friend, "hold the gate"), line => line.EndsWith(": hold the gate"));
+            hero.Kingdom = Kingdom.Kael;
+            Assert.DoesNotContain(Typed(friend, "hold the gate"), line => line.EndsWith(": hold the gate"));
         }
     }
 }

@@ -180,6 +180,79 @@ namespace SelroVan.Tests
             Assert.Empty(answers);
         }
 
+        [Fact]
+        public void QuitSavesTheCharacterOfflineAndReturnsToTheRoster()
+        {
+            LoadScene();
+            StartHost("carol", "secret1");
+            var rosters = new List<CharacterListResponse>();
+            NetworkClient.RegisterHandler<CharacterCreateResponse>(_ => { });
+            NetworkClient.RegisterHandler<CharacterListResponse>(rosters.Add);
+            NetworkClient.RegisterHandler<GameMessageEvent>(_ => { });
+            NetworkClient.Send(new CharacterCreateRequest { Name = "Quinn", Class = "warrior", Race = "tieran human" });
+            Frames(2);
+            NetworkClient.Send(new CharacterSelectRequest { Name = "Quinn" });
+            Frames(2);
+            NetworkClient.localPlayer.GetComponent<CharacterView>().Character.Silver = 777;
+            rosters.Clear();
+
+            NetworkClient.Send(new CommandRequest { Line = "/quit" });
+            Frames(2);
+
+            Assert.Null(NetworkClient.localPlayer);
+            Assert.Single(rosters);
+            Assert.True(manager.Store.Characters.TryLoad("Quinn", out CharacterRecord saved));
+            Assert.Equal(777, saved.Silver);
+            Assert.False(saved.Online);
+        }
+
+        [Fact]
+        public void FeedbackFromTheWindowIsFiledInTheStoreUnderItsKind()
+        {
+            LoadScene();
+            StartHost("dana", "secret1");
+            var answers = new List<FeedbackResponse>();
+            NetworkClient.RegisterHandler<CharacterCreateResponse>(_ => { });
+            NetworkClient.RegisterHandler<CharacterListResponse>(_ => { });
+            NetworkClient.RegisterHandler<FeedbackResponse>(answers.Add);
+            NetworkClient.Send(new CharacterCreateRequest { Name = "Fenna", Class = "warrior", Race = "tieran human" });
+            Frames(2);
+            NetworkClient.Send(new CharacterSelectRequest { Name = "Fenna" });
+            Frames(2);
+
+            NetworkClient.Send(new FeedbackRequest { Kind = 1, Body = "teh gate" });
+            Frames(2);
+
+            ReportRecord filed = Assert.Single(manager.Store.Reports.Load());
+            Assert.Equal("teh gate", filed.Body);
+            Assert.Equal("Fenna", filed.CharName);
+            Assert.Equal((int)SelroVan.Rules.Reports.ReportKind.Typo, filed.Kind);
+            Assert.Equal(filed.Id, Assert.Single(answers).Id);
+        }
+
+        [Fact]
+        public void EquippingFromTheInventoryWindowWearsTheItem()
+        {
+            LoadScene();
+            StartHost("erin", "secret1");
+            var heard = new List<string>();
+            NetworkClient.RegisterHandler<CharacterCreateResponse>(_ => { });
+            NetworkClient.RegisterHandler<CharacterListResponse>(_ => { });
+            NetworkClient.RegisterHandler<GameMessageEvent>(message => heard.Add(message.Text));
+            NetworkClient.Send(new CharacterCreateRequest { Name = "Edda", Class = "warrior", Race = "tieran human" });
+            Frames(2);
+            NetworkClient.Send(new CharacterSelectRequest { Name = "Edda" });
+            Frames(2);
+            SelroVan.Rules.Items.Item cap = SelroVan.Rules.Items.ItemCatalog.Create(51001);
+            NetworkClient.localPlayer.GetComponent<CharacterView>().Character.Inventory.Add(cap);
+
+            NetworkClient.Send(new InventoryEquipRequest { Handle = cap.InstanceId });
+            Frames(2);
+
+            Assert.True(cap.IsWorn);
+            Assert.Contains(heard, line => line.Contains("a leather cap"));
+        }
+
         private static string ShippedStreamingAssets([CallerFilePath] string here = "")
         {
             string root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", ".."));

@@ -34,16 +34,6 @@ namespace Mirror
             }
         }
 
-        /// <summary>Whether the object has been shown to the client in this process.</summary>
-        public bool isClient
-        {
-            get
-            {
-                NetworkIdentity identity = netIdentity;
-                return identity != null && identity.isClient && NetworkClient.active;
-            }
-        }
-
         /// <summary>Whether the client in this process owns the object.</summary>
         public bool isOwned
         {
@@ -51,16 +41,6 @@ namespace Mirror
             {
                 NetworkIdentity identity = netIdentity;
                 return identity != null && identity.isOwned;
-            }
-        }
-
-        /// <summary>Whether the object is the client's own player.</summary>
-        public bool isLocalPlayer
-        {
-            get
-            {
-                NetworkIdentity identity = netIdentity;
-                return identity != null && ReferenceEquals(NetworkClient.localPlayer, identity);
             }
         }
 

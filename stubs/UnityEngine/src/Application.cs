@@ -89,9 +89,6 @@ namespace UnityEngine
         /// <summary>Height in pixels.</summary>
         public static int height => 720;
 
-        /// <summary>Dots per inch.</summary>
-        public static float dpi => 96f;
-
         /// <summary>The part of the screen not covered by notches: all of it.</summary>
         public static Rect safeArea => new Rect(0f, 0f, width, height);
     }

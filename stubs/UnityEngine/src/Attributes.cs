@@ -67,21 +67,6 @@ namespace UnityEngine
         {
             m_Type0 = requiredComponent;
         }
-
-        /// <summary>Requires two components.</summary>
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        /// <summary>Requires three components.</summary>
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
     }
 
     /// <summary>Runs the script's messages before (negative) or after (positive) the others each frame.</summary>
@@ -111,10 +96,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
-        /// <summary>Runs the method after the scene loads.</summary>
-        public RuntimeInitializeOnLoadMethodAttribute() : this(RuntimeInitializeLoadType.AfterSceneLoad)
-        {
-        }
 
         /// <summary>Runs the method at the given time.</summary>
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType)

@@ -37,17 +37,6 @@ namespace UnityEngine
         /// <summary>Transparent black.</summary>
         public static Color clear => new Color(0f, 0f, 0f, 0f);
 
-        /// <summary>Parts multiplied one by one.</summary>
-        public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-        /// <summary>Scaled.</summary>
-        public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
-        /// <summary>Sum.</summary>
-        public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-        /// <summary>Same parts.</summary>
-        public static bool operator ==(Color x, Color y) => x.Equals(y);
-        /// <summary>Not the same parts.</summary>
-        public static bool operator !=(Color x, Color y) => !x.Equals(y);
-
         /// <summary>The colour in bytes.</summary>
         public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
 

@@ -29,9 +29,6 @@ namespace UnityEngine
         /// <summary>The first component of the type on the same object.</summary>
         public T GetComponent<T>() => ownerObject.GetComponent<T>();
 
-        /// <summary>The first component of the type on the same object.</summary>
-        public Component GetComponent(Type type) => ownerObject.GetComponent(type);
-
         /// <summary>Whether the object has a component of the type, and that component.</summary>
         public bool TryGetComponent<T>(out T component) => ownerObject.TryGetComponent(out component);
 

@@ -10,18 +10,6 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Waits the given seconds of game time.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        /// <summary>Waits the given seconds of game time.</summary>
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
-
     /// <summary>Waits until the end of the frame, after every LateUpdate.</summary>
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
@@ -79,7 +67,6 @@ namespace UnityEngine
         /// <summary>The enumerators being run, innermost last.</summary>
         internal readonly Stack<IEnumerator> frames = new Stack<IEnumerator>();
         internal object waitingOn;
-        internal float resumeAt;
         internal int yieldFrame;
         internal bool finished;
 

@@ -345,7 +345,6 @@ namespace UnityEngine
                 }
                 coroutine.waitingOn = yielded ?? NextFrame;
                 coroutine.yieldFrame = Time.frameCount;
-                if (yielded is WaitForSeconds wait) coroutine.resumeAt = Time.time + wait.seconds;
                 return;
             }
         }
@@ -362,7 +361,6 @@ namespace UnityEngine
                     bool ready;
                     if (endOfFrame) ready = waitingOn is WaitForEndOfFrame;
                     else if (waitingOn is WaitForEndOfFrame) ready = false;
-                    else if (waitingOn is WaitForSeconds) ready = Time.time >= coroutine.resumeAt;
                     else if (waitingOn is Coroutine inner) ready = inner.finished;
                     else ready = coroutine.yieldFrame < Time.frameCount;
                     if (ready) Step(coroutine);

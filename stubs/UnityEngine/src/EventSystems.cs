@@ -86,8 +86,6 @@ namespace UnityEngine.EventSystems
             Left = 0,
             /// <summary>The second button.</summary>
             Right = 1,
-            /// <summary>The wheel button.</summary>
-            Middle = 2,
         }
 
         /// <summary>Data for the event system.</summary>

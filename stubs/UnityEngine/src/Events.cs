@@ -20,9 +20,6 @@ namespace UnityEngine.Events
         /// <summary>Adds a listener.</summary>
         public void AddListener(UnityAction call) => listeners.Add(call);
 
-        /// <summary>Removes a listener.</summary>
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-
         /// <summary>Removes every listener added in code.</summary>
         public void RemoveAllListeners() => listeners.Clear();
 
@@ -44,9 +41,6 @@ namespace UnityEngine.Events
 
         /// <summary>Removes a listener.</summary>
         public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-
-        /// <summary>Removes every listener added in code.</summary>
-        public void RemoveAllListeners() => listeners.Clear();
 
         /// <summary>Calls every listener.</summary>
         public void Invoke(T0 arg0)

@@ -15,11 +15,6 @@ namespace UnityEngine
         private bool active = true;
         private Transform ownTransform;
 
-        /// <summary>A new active object named "New Game Object" at the scene's root.</summary>
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         /// <summary>A new active object at the scene's root.</summary>
         public GameObject(string name) : this(name, Array.Empty<Type>())
         {
@@ -42,9 +37,6 @@ namespace UnityEngine
 
         /// <summary>The object's transform.</summary>
         public Transform transform => ownTransform;
-
-        /// <summary>The object itself, as components name it.</summary>
-        public GameObject gameObject => this;
 
         /// <summary>The object's own activity flag.</summary>
         public bool activeSelf => active;

@@ -119,143 +119,26 @@ namespace UnityEngine.InputSystem
         /// <summary>The b key.</summary>
         public KeyControl bKey => Key("b");
 
-        /// <summary>The c key.</summary>
-        public KeyControl cKey => Key("c");
-
         /// <summary>The d key.</summary>
         public KeyControl dKey => Key("d");
-
-        /// <summary>The e key.</summary>
-        public KeyControl eKey => Key("e");
-
-        /// <summary>The f key.</summary>
-        public KeyControl fKey => Key("f");
-
-        /// <summary>The g key.</summary>
-        public KeyControl gKey => Key("g");
-
-        /// <summary>The h key.</summary>
-        public KeyControl hKey => Key("h");
 
         /// <summary>The i key.</summary>
         public KeyControl iKey => Key("i");
 
-        /// <summary>The j key.</summary>
-        public KeyControl jKey => Key("j");
-
         /// <summary>The k key.</summary>
         public KeyControl kKey => Key("k");
-
-        /// <summary>The l key.</summary>
-        public KeyControl lKey => Key("l");
-
-        /// <summary>The m key.</summary>
-        public KeyControl mKey => Key("m");
 
         /// <summary>The n key.</summary>
         public KeyControl nKey => Key("n");
 
-        /// <summary>The o key.</summary>
-        public KeyControl oKey => Key("o");
-
-        /// <summary>The p key.</summary>
-        public KeyControl pKey => Key("p");
-
         /// <summary>The q key.</summary>
         public KeyControl qKey => Key("q");
-
-        /// <summary>The r key.</summary>
-        public KeyControl rKey => Key("r");
 
         /// <summary>The s key.</summary>
         public KeyControl sKey => Key("s");
 
-        /// <summary>The t key.</summary>
-        public KeyControl tKey => Key("t");
-
-        /// <summary>The u key.</summary>
-        public KeyControl uKey => Key("u");
-
-        /// <summary>The v key.</summary>
-        public KeyControl vKey => Key("v");
-
         /// <summary>The w key.</summary>
         public KeyControl wKey => Key("w");
-
-        /// <summary>The x key.</summary>
-        public KeyControl xKey => Key("x");
-
-        /// <summary>The y key.</summary>
-        public KeyControl yKey => Key("y");
-
-        /// <summary>The z key.</summary>
-        public KeyControl zKey => Key("z");
-
-        /// <summary>The digit0 key.</summary>
-        public KeyControl digit0Key => Key("digit0");
-
-        /// <summary>The digit1 key.</summary>
-        public KeyControl digit1Key => Key("digit1");
-
-        /// <summary>The digit2 key.</summary>
-        public KeyControl digit2Key => Key("digit2");
-
-        /// <summary>The digit3 key.</summary>
-        public KeyControl digit3Key => Key("digit3");
-
-        /// <summary>The digit4 key.</summary>
-        public KeyControl digit4Key => Key("digit4");
-
-        /// <summary>The digit5 key.</summary>
-        public KeyControl digit5Key => Key("digit5");
-
-        /// <summary>The digit6 key.</summary>
-        public KeyControl digit6Key => Key("digit6");
-
-        /// <summary>The digit7 key.</summary>
-        public KeyControl digit7Key => Key("digit7");
-
-        /// <summary>The digit8 key.</summary>
-        public KeyControl digit8Key => Key("digit8");
-
-        /// <summary>The digit9 key.</summary>
-        public KeyControl digit9Key => Key("digit9");
-
-        /// <summary>The f1 key.</summary>
-        public KeyControl f1Key => Key("f1");
-
-        /// <summary>The f2 key.</summary>
-        public KeyControl f2Key => Key("f2");
-
-        /// <summary>The f3 key.</summary>
-        public KeyControl f3Key => Key("f3");
-
-        /// <summary>The f4 key.</summary>
-        public KeyControl f4Key => Key("f4");
-
-        /// <summary>The f5 key.</summary>
-        public KeyControl f5Key => Key("f5");
-
-        /// <summary>The f6 key.</summary>
-        public KeyControl f6Key => Key("f6");
-
-        /// <summary>The f7 key.</summary>
-        public KeyControl f7Key => Key("f7");
-
-        /// <summary>The f8 key.</summary>
-        public KeyControl f8Key => Key("f8");
-
-        /// <summary>The f9 key.</summary>
-        public KeyControl f9Key => Key("f9");
-
-        /// <summary>The f10 key.</summary>
-        public KeyControl f10Key => Key("f10");
-
-        /// <summary>The f11 key.</summary>
-        public KeyControl f11Key => Key("f11");
-
-        /// <summary>The f12 key.</summary>
-        public KeyControl f12Key => Key("f12");
 
         /// <summary>The space key.</summary>
         public KeyControl spaceKey => Key("space");
@@ -265,12 +148,6 @@ namespace UnityEngine.InputSystem
 
         /// <summary>The escape key.</summary>
         public KeyControl escapeKey => Key("escape");
-
-        /// <summary>The tab key.</summary>
-        public KeyControl tabKey => Key("tab");
-
-        /// <summary>The backspace key.</summary>
-        public KeyControl backspaceKey => Key("backspace");
 
         /// <summary>The leftArrow key.</summary>
         public KeyControl leftArrowKey => Key("leftArrow");
@@ -283,50 +160,5 @@ namespace UnityEngine.InputSystem
 
         /// <summary>The downArrow key.</summary>
         public KeyControl downArrowKey => Key("downArrow");
-
-        /// <summary>The leftShift key.</summary>
-        public KeyControl leftShiftKey => Key("leftShift");
-
-        /// <summary>The rightShift key.</summary>
-        public KeyControl rightShiftKey => Key("rightShift");
-
-        /// <summary>The leftCtrl key.</summary>
-        public KeyControl leftCtrlKey => Key("leftCtrl");
-
-        /// <summary>The rightCtrl key.</summary>
-        public KeyControl rightCtrlKey => Key("rightCtrl");
-
-        /// <summary>The leftAlt key.</summary>
-        public KeyControl leftAltKey => Key("leftAlt");
-
-        /// <summary>The rightAlt key.</summary>
-        public KeyControl rightAltKey => Key("rightAlt");
-
-        /// <summary>The delete key.</summary>
-        public KeyControl deleteKey => Key("delete");
-
-        /// <summary>The home key.</summary>
-        public KeyControl homeKey => Key("home");
-
-        /// <summary>The end key.</summary>
-        public KeyControl endKey => Key("end");
-
-        /// <summary>The pageUp key.</summary>
-        public KeyControl pageUpKey => Key("pageUp");
-
-        /// <summary>The pageDown key.</summary>
-        public KeyControl pageDownKey => Key("pageDown");
-
-        /// <summary>The minus key.</summary>
-        public KeyControl minusKey => Key("minus");
-
-        /// <summary>The equals key.</summary>
-        public KeyControl equalsKey => Key("equals");
-
-        /// <summary>The slash key.</summary>
-        public KeyControl slashKey => Key("slash");
-
-        /// <summary>The backquote key.</summary>
-        public KeyControl backquoteKey => Key("backquote");
     }
 }

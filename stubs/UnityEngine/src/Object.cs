@@ -84,9 +84,6 @@ namespace UnityEngine
         /// <summary>The opposite of ==.</summary>
         public static bool operator !=(Object left, Object right) => !(left == right);
 
-        /// <summary>True for a live object.</summary>
-        public static implicit operator bool(Object value) => !IsGone(value);
-
         /// <summary>Destroys the object at the end of the frame.</summary>
         public static void Destroy(Object obj) => Destroy(obj, 0f);
 

@@ -40,8 +40,6 @@ namespace Unity.Profiling
     [Flags]
     public enum ProfilerRecorderOptions
     {
-        /// <summary>Nothing special.</summary>
-        None = 0,
         /// <summary>Adds up the samples of a frame.</summary>
         SumAllSamplesInFrame = 16,
         /// <summary>Overwrites the oldest sample when full.</summary>
@@ -49,7 +47,7 @@ namespace Unity.Profiling
     }
 
     /// <summary>Reads a profiler counter; the stand-in has none, so a recorder is never valid.</summary>
-    public struct ProfilerRecorder : IDisposable
+    public struct ProfilerRecorder
     {
         /// <summary>Whether the recorder is bound to a counter.</summary>
         public bool Valid => false;
@@ -61,10 +59,6 @@ namespace Unity.Profiling
         public static ProfilerRecorder StartNew(ProfilerCategory category, string statName, int capacity, ProfilerRecorderOptions options)
             => new ProfilerRecorder();
 
-        /// <inheritdoc/>
-        public void Dispose()
-        {
-        }
     }
 }
 

@@ -1,15 +1,5 @@
-// Stand-in for the Unity engine, written from this tree's callers: UnityEngine.Rendering and the
-// 2D renderer's pixel-perfect camera from UnityEngine.Rendering.Universal. Nothing is drawn.
-namespace UnityEngine.Rendering
-{
-    /// <summary>Sorts the renderers under it as one group.</summary>
-    public sealed class SortingGroup : Behaviour
-    {
-        /// <summary>The group's order; higher is drawn over lower.</summary>
-        public int sortingOrder { get; set; }
-    }
-}
-
+// Stand-in for the Unity engine, written from this tree's callers: the 2D renderer's
+// pixel-perfect camera from UnityEngine.Rendering.Universal. Nothing is drawn.
 namespace UnityEngine.Rendering.Universal
 {
     /// <summary>Keeps a 2D camera on whole pixels of a reference resolution.</summary>

@@ -18,7 +18,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         [SerializeField] private float orthographicSizeValue = 5f;
-        [SerializeField] private bool orthographicValue = true;
 
         /// <summary>The first enabled camera on an active object.</summary>
         public static Camera main
@@ -37,9 +36,6 @@ namespace UnityEngine
 
         /// <summary>Half the view's height in world units.</summary>
         public float orthographicSize { get => orthographicSizeValue; set => orthographicSizeValue = value; }
-
-        /// <summary>Whether the view is orthographic.</summary>
-        public bool orthographic { get => orthographicValue; set => orthographicValue = value; }
 
         /// <summary>Width over height.</summary>
         public float aspect => (float)Screen.width / Screen.height;
@@ -71,8 +67,6 @@ namespace UnityEngine
     {
         /// <summary>Over the screen, in pixels.</summary>
         ScreenSpaceOverlay = 0,
-        /// <summary>In front of a camera, in pixels.</summary>
-        ScreenSpaceCamera = 1,
         /// <summary>In the world.</summary>
         WorldSpace = 2,
     }
@@ -121,11 +115,7 @@ namespace UnityEngine
     /// <summary>A component that would draw something.</summary>
     public class Renderer : Component
     {
-        [SerializeField] private bool enabledFlag = true;
         [SerializeField] private int sortingOrderValue;
-
-        /// <summary>Whether it would draw.</summary>
-        public bool enabled { get => enabledFlag; set => enabledFlag = value; }
 
         /// <summary>The order among renderers; higher is drawn over lower.</summary>
         public int sortingOrder { get => sortingOrderValue; set => sortingOrderValue = value; }
@@ -196,12 +186,6 @@ namespace UnityEngine
 
         /// <summary>The sprite's rectangle in the texture, in pixels.</summary>
         public Rect rect => rectValue;
-
-        /// <summary>The pivot in pixels from the rectangle's corner.</summary>
-        public Vector2 pivot => pivotValue;
-
-        /// <summary>Texture pixels per world unit.</summary>
-        public float pixelsPerUnit => pixelsPerUnitValue;
 
         /// <summary>The sprite's box in world units around its pivot.</summary>
         public Bounds bounds

@@ -59,8 +59,6 @@ namespace TMPro
     /// <summary>What happens to text that does not fit.</summary>
     public enum TextOverflowModes
     {
-        /// <summary>It runs out of the rect.</summary>
-        Overflow = 0,
         /// <summary>It ends in an ellipsis.</summary>
         Ellipsis = 1,
         /// <summary>It is cut off.</summary>
@@ -184,8 +182,6 @@ namespace TMPro
         {
             /// <summary>One line; Enter submits.</summary>
             SingleLine,
-            /// <summary>Several lines; Enter submits.</summary>
-            MultiLineSubmit,
             /// <summary>Several lines; Enter starts a new line.</summary>
             MultiLineNewline,
         }

@@ -9,13 +9,6 @@ namespace UnityEngine.Tilemaps
     {
     }
 
-    /// <summary>A tile showing a sprite; one made in code is a blank placeholder.</summary>
-    public class Tile : TileBase
-    {
-        /// <summary>The sprite the tile shows.</summary>
-        public Sprite sprite;
-    }
-
     /// <summary>A grid of tiles.</summary>
     public sealed class Tilemap : Component
     {

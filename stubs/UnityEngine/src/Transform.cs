@@ -99,9 +99,6 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>Moves this transform under the parent, keeping its world position.</summary>
-        public void SetParent(Transform parent) => SetParent(parent, true);
-
         /// <summary>Moves this transform under the parent; keeps its world position when asked.</summary>
         public void SetParent(Transform parent, bool worldPositionStays)
         {

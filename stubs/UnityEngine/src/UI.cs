@@ -79,10 +79,6 @@ namespace UnityEngine.UI
             Simple,
             /// <summary>Corners kept, middle stretched.</summary>
             Sliced,
-            /// <summary>Repeated.</summary>
-            Tiled,
-            /// <summary>Partly filled.</summary>
-            Filled,
         }
 
         [SerializeField] private Sprite spriteValue;
@@ -109,10 +105,6 @@ namespace UnityEngine.UI
             None,
             /// <summary>Tints the target graphic.</summary>
             ColorTint,
-            /// <summary>Swaps the target graphic's sprite.</summary>
-            SpriteSwap,
-            /// <summary>Plays an animation.</summary>
-            Animation,
         }
 
         [SerializeField] private bool interactableValue = true;
@@ -182,14 +174,8 @@ namespace UnityEngine.UI
         /// <summary>Which way the bar's value grows.</summary>
         public enum Direction
         {
-            /// <summary>Left to right.</summary>
-            LeftToRight,
-            /// <summary>Right to left.</summary>
-            RightToLeft,
             /// <summary>Bottom to top.</summary>
             BottomToTop,
-            /// <summary>Top to bottom.</summary>
-            TopToBottom,
         }
 
         [SerializeField] private Direction directionValue;
@@ -216,8 +202,6 @@ namespace UnityEngine.UI
         /// <summary>How far the content may move.</summary>
         public enum MovementType
         {
-            /// <summary>Anywhere.</summary>
-            Unrestricted,
             /// <summary>Past the edges, springing back.</summary>
             Elastic,
             /// <summary>Never past the edges.</summary>

@@ -59,12 +59,8 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         /// <summary>Negation.</summary>
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-        /// <summary>Parts multiplied one by one.</summary>
-        public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
         /// <summary>Scaled.</summary>
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        /// <summary>Scaled.</summary>
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         /// <summary>Divided.</summary>
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         /// <summary>Equal to within a very small distance.</summary>
@@ -105,11 +101,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        /// <summary>A vector with z = 0.</summary>
-        public Vector3(float x, float y) : this(x, y, 0f)
-        {
-        }
-
         /// <summary>(0, 0, 0).</summary>
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         /// <summary>(1, 1, 1).</summary>
@@ -121,16 +112,6 @@ namespace UnityEngine
         public float sqrMagnitude => x * x + y * y + z * z;
         /// <summary>The length.</summary>
         public float magnitude => (float)Math.Sqrt(sqrMagnitude);
-
-        /// <summary>The vector scaled to length one, or zero for a very short vector.</summary>
-        public Vector3 normalized
-        {
-            get
-            {
-                float length = magnitude;
-                return length > 1e-5f ? this / length : zero;
-            }
-        }
 
         /// <summary>The distance between two points.</summary>
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
@@ -147,14 +128,8 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         /// <summary>Difference.</summary>
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        /// <summary>Negation.</summary>
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         /// <summary>Scaled.</summary>
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        /// <summary>Scaled.</summary>
-        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-        /// <summary>Divided.</summary>
-        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         /// <summary>Equal to within a very small distance.</summary>
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
         /// <summary>Not equal.</summary>
@@ -208,8 +183,8 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion
     {
-        /// <summary>The parts of the rotation.</summary>
-        public float x, y, z, w;
+        /// <summary>The rotation's scalar part (1 for no rotation).</summary>
+        public float w;
 
         /// <summary>No rotation.</summary>
         public static Quaternion identity => new Quaternion { w = 1f };
@@ -228,11 +203,6 @@ namespace UnityEngine
             yValue = y;
             widthValue = width;
             heightValue = height;
-        }
-
-        /// <summary>A rectangle from its corner and size.</summary>
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
-        {
         }
 
         /// <summary>A rectangle from its edges.</summary>
@@ -256,8 +226,6 @@ namespace UnityEngine
         public float yMax => yValue + heightValue;
         /// <summary>The lower left corner.</summary>
         public Vector2 min => new Vector2(xMin, yMin);
-        /// <summary>The upper right corner.</summary>
-        public Vector2 max => new Vector2(xMax, yMax);
         /// <summary>The size.</summary>
         public Vector2 size => new Vector2(widthValue, heightValue);
         /// <summary>The middle.</summary>
@@ -265,9 +233,6 @@ namespace UnityEngine
 
         /// <summary>Whether the point lies inside (the upper edges excluded).</summary>
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-
-        /// <summary>Whether the point lies inside (the upper edges excluded).</summary>
-        public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
 
         /// <summary>Whether the rectangles share some area.</summary>
         public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;

@@ -8,6 +8,7 @@ namespace SelroVan.Rules.Tables;
 /// </summary>
 public static class SkillRatingTable
 {
+    /// <summary>The rating of <paramref name="skillName"/> for the class; 0 when the class never learns it.</summary>
     public static int For(string className, string skillName)
     {
         if (!ClassSkillLevels.TryGetLevel(className, skillName, out int level))

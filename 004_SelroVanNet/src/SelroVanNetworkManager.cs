@@ -72,8 +72,11 @@ namespace SelroVan.Net
         /// </summary>
         public IStore Store { get; private set; }
 
-        /// <summary>the command line this process was started with</summary>
-        public CommandLineOptions Options { get; private set; } = new CommandLineOptions();
+        /// <summary>
+        /// the command line this process was started with, read in Awake; a run started another
+        /// way (a test's) sets its own before Start
+        /// </summary>
+        public CommandLineOptions Options { get; set; } = new CommandLineOptions();
 
         /// <summary>the subclass this manager uses, so client-side methods can read its settings</summary>
         private AccountAuthenticator AccountAuth { get { return authenticator as AccountAuthenticator; } }

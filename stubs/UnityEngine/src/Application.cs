@@ -9,22 +9,8 @@ namespace UnityEngine
     /// <summary>The running program.</summary>
     public static class Application
     {
-        private static string dataDirectory;
-
-        /// <summary>
-        /// The game's data folder: Assets under the working directory. The stand-in lets it be set,
-        /// so a test can run the game in a folder of its own.
-        /// </summary>
-        public static string dataPath
-        {
-            get
-            {
-                if (dataDirectory == null)
-                    dataDirectory = Path.Combine(Directory.GetCurrentDirectory(), "Assets").Replace('\\', '/');
-                return dataDirectory;
-            }
-            set => dataDirectory = value;
-        }
+        /// <summary>The game's data folder: Assets under the working directory.</summary>
+        public static string dataPath => Path.Combine(Directory.GetCurrentDirectory(), "Assets").Replace('\\', '/');
 
         /// <summary>The files that ship with the game: dataPath/StreamingAssets.</summary>
         public static string streamingAssetsPath => dataPath + "/StreamingAssets";

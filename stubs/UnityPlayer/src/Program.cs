@@ -27,12 +27,7 @@ namespace UnityPlayer
 
         private static int Main()
         {
-            var prefabs = new GameObject("Prefabs");
-            EngineLoop.LoadScene(() =>
-            {
-                prefabs.SetActive(false);
-                Scene.Build(prefabs.transform);
-            });
+            Scene.Load();
 
             var reader = new Thread(ReadInput) { IsBackground = true, Name = "standard input" };
             reader.Start();

@@ -11,10 +11,23 @@ using UnityEngine.EventSystems;
 namespace UnityPlayer
 {
     /// <summary>The objects the game's scene holds.</summary>
-    internal static class Scene
+    public static class Scene
     {
         /// <summary>
-        /// ===== THE SCENE IS BUILT HERE =====
+        /// Loads the scene as the engine does: the objects are built under an inactive prefab
+        /// holder, then woken.
+        /// </summary>
+        public static void Load()
+        {
+            var prefabs = new GameObject("Prefabs");
+            EngineLoop.LoadScene(() =>
+            {
+                prefabs.SetActive(false);
+                Build(prefabs.transform);
+            });
+        }
+
+        /// <summary>
         /// Creates the scene's objects and sets their fields. Every Awake and OnEnable runs after
         /// this returns, as when the engine loads a scene, so fields set here are there in Awake.
         /// A prefab is an object kept under the inactive <paramref name="prefabs"/> holder:

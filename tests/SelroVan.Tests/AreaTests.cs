@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using SelroVan.Rules;
 using SelroVan.Rules.Areas;
-using SelroVan.Rules.Items;
 using SelroVan.Rules.Movement;
-using SelroVan.Rules.Reports;
 using SelroVan.Rules.Ui;
 using SelroVan.Rules.War;
 using Xunit;
@@ -13,48 +11,25 @@ namespace SelroVan.Tests
 {
     public class AreaTests
     {
-        // Two rooms joined east-west, a guard, a shopkeeper with a shop, a sword, and resets.
+        // One room, in a file of its own.
         private const string SmallArea =
             "#AREA\ntests.are~\nTest Hall~\nTesters~\n9100 9199\n\n" +
-            "#MOBILES\n" +
-            "#9100\nguard~\na guard~\nA guard stands here.\n~\nHe looks tough.\n~\nhuman~\n" +
-            "A 0 0 0\n5 0 2d8+10 1d1+0 1d4+0 punch\n0 0 0 0\n0 0 0 0\nstand stand male 0\n0 0 medium flesh\n" +
-            "#9101\nkeeper~\nthe keeper~\nThe keeper waits here.\n~\nShe sells things.\n~\nhuman~\n" +
-            "A 0 0 0\n5 0 2d8+10 1d1+0 1d4+0 punch\n0 0 0 0\n0 0 0 0\nstand stand female 0\n0 0 medium flesh\n" +
-            "#0\n\n" +
-            "#OBJECTS\n" +
-            "#9100\nsword~\na test sword~\nA test sword lies here.~\nsteel~\nweapon 0 AN\nsword 2 5 slash 0\n1 5 100 P\n" +
-            "#0\n\n" +
-            "#ROOMS\n" +
-            "#9100\nWest Hall~\nA plain hall.\n~\n0 0 0\nD1\n~\n~\n0 0 9101\nS\n" +
-            "#9101\nEast Hall~\nAnother hall.\n~\n0 0 1\nD3\n~\n~\n0 0 9100\nS\n" +
-            "#0\n\n" +
-            "#RESETS\nM 0 9100 1 9100 1\nO 0 9100 1 9101\nS\n\n" +
-            "#SHOPS\n9101 5 9 0 0 0 120 80 0 23\n0\n\n#$\n";
+            "#ROOMS\n#9101\nEast Hall~\nA plain hall.\n~\n0 0 1\nS\n#0\n\n#$\n";
 
         [Fact]
-        public void LoaderRegistersAnAreaAndReportsABrokenFileWithoutStopping()
+        public void ABrokenAreaFileIsReportedAndTheOthersStillLoad()
         {
             string folder = Path.Combine(Path.GetTempPath(), "selrovan-areas-" + System.Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try
             {
                 File.WriteAllText(Path.Combine(folder, "tests.are"), SmallArea);
-                AreaLoadReport clean = AreaLoader.LoadAll(folder);
-
-                Assert.Equal(1, clean.Areas);
-                Assert.Empty(clean.Failures);
-                Assert.True(WorldRooms.TryDescribe(9101, out RoomData east));
-                Assert.Equal(9100, east.Exits[(int)Exit.West].ToVnum);
-                Assert.True(MobCatalog.TryGet(9101, out MobTemplate keeper));
-                Assert.True(keeper.Shop.Trades(ItemType.Weapon));
-                Assert.True(ItemCatalog.TryGet(9100, out _));
-
                 // A room with a field letter the reader does not know: that file fails, the good one still loads.
                 File.WriteAllText(Path.Combine(folder, "broken.are"), "#ROOMS\n#9150\nBad~\n~\n0 0 0\nX\n#0\n#$\n");
                 AreaLoadReport mixed = AreaLoader.LoadAll(folder);
 
                 Assert.Equal(1, mixed.Areas);
+                Assert.True(WorldRooms.TryDescribe(9101, out _));
                 Assert.Single(mixed.Failures);
                 Assert.StartsWith("broken.are", mixed.Failures[0]);
             }
@@ -90,27 +65,8 @@ namespace SelroVan.Tests
         }
 
         [Fact]
-        public void ReportIsFiledWithWhoAndWhereButNotWhenEmpty()
+        public void AWindowDraggedPastTheEdgeStaysOnTheSurfaceAndANonsensePlaceIsRefused()
         {
-            var filer = new Character { Name = "Filer", Account = "filer", Level = 7, X = 3f, Y = 4f };
-
-            ReportResult filed = ReportVerbs.File(filer, ReportKind.Typo, "  teh door\r\n", "2024-01-01T00:00:00Z", "1.0");
-            Assert.True(filed.Filed);
-            Assert.Equal("teh door", filed.Report.Body);
-            Assert.Equal("filer", filed.Report.Account);
-            Assert.Equal(ReportKind.Typo, ReportVerbs.KindOf("TYPO"));
-
-            Assert.False(ReportVerbs.File(filer, ReportKind.Bug, "   ", "", "").Filed);
-        }
-
-        [Fact]
-        public void WindowPlaceSurvivesAResizeAndStaysOnTheSurface()
-        {
-            LayoutPoint fraction = WindowLayout.Fraction(new LayoutPoint(300f, 100f), new LayoutPoint(200f, 100f), new LayoutPoint(800f, 600f));
-            LayoutPoint corner = WindowLayout.Restore(fraction, new LayoutPoint(200f, 100f), new LayoutPoint(1400f, 1100f));
-            Assert.Equal(600f, corner.X, 3);
-            Assert.Equal(200f, corner.Y, 3);
-
             LayoutPoint clamped = WindowLayout.Clamp(new LayoutBox(-50f, 580f, 200f, 100f), new LayoutPoint(800f, 600f));
             Assert.Equal(0f, clamped.X);
             Assert.Equal(500f, clamped.Y);

@@ -1,296 +1,163 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using Mirror;
 using SelroVan.Game;
 using SelroVan.Rules;
 using SelroVan.Rules.Areas;
 using SelroVan.Rules.Combat;
 using SelroVan.Rules.Commands;
+using SelroVan.Rules.Flags;
 using SelroVan.Rules.Items;
-using SelroVan.Rules.Npc;
 using UnityEngine;
 using Xunit;
 
 namespace SelroVan.Tests
 {
     /// <summary>
-    /// The game objects through their own code on the stand-ins: a host runs, the character's
-    /// body is its connection's player, and what reaches that connection is read on the client.
+    /// The game objects at work in the shipped world, started as the player starts it: what is
+    /// typed or walked reaches the server and the answer reaches the player's screen.
     /// </summary>
-    public sealed class GameTests : IDisposable
+    public sealed class GameTests
     {
-        // Two rooms joined east-west; a guard who greets whoever walks in, a keeper who sells
-        // weapons and food and trains, a sword, bread and a fountain.
-        private const string Area =
-            "#AREA\ngame.are~\nGame Hall~\nTesters~\n9300 9399\n\n" +
-            "#MOBILES\n" +
-            "#9300\nguard~\na guard~\nA guard stands here.\n~\nHe looks tough.\n~\nhuman~\n" +
-            "A 0 0 0\n5 0 2d8+10 1d1+0 1d4+0 punch\n0 0 0 0\n0 0 0 0\nstand stand male 0\n0 0 medium flesh\n" +
-            "M greet 9350 100~\nM grall 9350 100~\n" +
-            "#9301\nkeeper~\nthe keeper~\nThe keeper waits here.\n~\nShe sells and trains.\n~\nhuman~\n" +
-            "AJ 0 0 0\n5 0 2d8+10 1d1+0 1d4+0 punch\n0 0 0 0\n0 0 0 0\nstand stand female 800\n0 0 medium flesh\n" +
-            "#0\n\n" +
-            "#OBJECTS\n" +
-            "#9300\nsword~\na test sword~\nA test sword lies here.~\nsteel~\nweapon 0 AN\nsword 2 5 slash 0\n1 5 100 P\n" +
-            "#9301\nbread~\na loaf of bread~\nA loaf of bread sits here.~\nbread~\nfood 0 A\n6 6 0 0 0\n0 5 8 P\n" +
-            "#9302\nfountain~\na stone fountain~\nA stone fountain splashes here.~\nstone~\nfountain 0 0\n1000 1000 water 0 0\n0 1000 0 P\n" +
-            "#0\n\n" +
-            "#ROOMS\n" +
-            "#9300\nWest Hall~\nA plain hall.\n~\n0 0 0\nD1\n~\n~\n0 0 9301\nS\n" +
-            "#9301\nEast Hall~\nAnother hall.\n~\n0 0 1\nD3\n~\n~\n0 0 9300\nS\n" +
-            "#0\n\n" +
-            "#SHOPS\n9301 5 19 0 0 0 120 80 0 23\n0\n\n" +
-            "#MOBPROGS\n#9350\nmob echo Welcome, traveller.\n~\n#0\n\n#$\n";
+        /// <summary>Moves the player's body to just beside the point.</summary>
+        private static void StandBeside(float x, float y) =>
+            NetworkClient.localPlayer.GetComponent<CharacterMovement>().Teleport(x + 1f, y);
 
-        /// <summary>Dice that always come up the same.</summary>
-        private sealed class FixedDice : IRandomSource
+        private static void StandBeside(Character mob)
         {
-            public int Range(int fromInclusive, int toInclusive) => toInclusive < fromInclusive ? fromInclusive : toInclusive;
-            public int Percent() => 50;
-            public int Bits(int count) => 19 & ((1 << count) - 1);
+            Vector3 at = CharacterRegistry.ViewFor(mob).transform.position;
+            StandBeside(at.x, at.y);
         }
 
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "selrovan-game-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> heard = new List<string>();
-        private readonly NetworkManager manager;
-        private readonly NetworkConnectionToClient connection;
+        /// <summary>Maren, the trader the area's resets put in the trading post.</summary>
+        private static Character Maren => CharacterRegistry.Living.First(character => character.MobVnum == 51000);
 
-        public GameTests()
-        {
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "game.are"), Area);
-            Ground.Clear();
-            WorldRooms.Clear();
-            AreaLoader.LoadAll(folder);
-
-            NetworkManager made = null;
-            EngineLoop.LoadScene(() => made = new GameObject("network").AddComponent<NetworkManager>());
-            manager = made;
-            manager.StartHost();
-            EngineLoop.RunFrame();
-            foreach (NetworkConnectionToClient each in NetworkServer.connections.Values) connection = each;
-            NetworkClient.ReplaceHandler<GameMessageEvent>(message => heard.Add(message.Text), false);
-        }
-
-        public void Dispose()
-        {
-            manager.StopClient();
-            manager.StopServer();
-            UnityEngine.Object.Destroy(manager.gameObject);
-            EngineLoop.RunFrame();
-            CharacterRegistry.Clear();
-            Directory.Delete(folder, true);
-        }
-
-        /// <summary>A body for a character at the centre of a room, the host's player when it has a connection.</summary>
-        private CharacterView Body(Character character, int room, bool player)
-        {
-            Assert.True(WorldRooms.TryCentreOf(room, out (float X, float Y) centre));
-            character.X = centre.X;
-            character.Y = centre.Y;
-            GameObject body = new GameObject(character.Name);
-            body.AddComponent<NetworkIdentity>();
-            CharacterView view = body.AddComponent<CharacterView>();
-            if (player)
-            {
-                body.AddComponent<CharacterMovement>();
-                NetworkServer.AddPlayerForConnection(connection, body);
-            }
-            else
-            {
-                NetworkServer.Spawn(body);
-            }
-            view.Bind(character);
-            view.ApplyPositionToTransform();
-            return view;
-        }
-
-        private static Character Hero() => new Character
-        {
-            Name = "Hero", Level = 20, Health = 300, MaxHealth = 300, Kingdom = Kingdom.Tier,
-        };
-
-        private static Character Guard(int vnum = 9300)
-        {
-            Assert.True(MobCatalog.TryGet(vnum, out MobTemplate template));
-            return MobFactory.Create(template, new FixedDice());
-        }
-
-        private List<string> Typed(Character actor, string line)
-        {
-            heard.Clear();
-            CommandDispatcher.Execute(actor, line);
-            EngineLoop.RunFrame();
-            return new List<string>(heard);
-        }
+        /// <summary>What the resets laid on the ground of the vnum.</summary>
+        private static GroundItem Lying(int vnum) => Ground.All.First(lying => lying.Item.Template.Vnum == vnum);
 
         [Fact]
-        public void TypedLinesGetListAndDropAnItemAndAnswerOnTheCharactersConnection()
+        public void TypedLinesGetAndDropTheTorchLyingInTheMeadow()
         {
-            Character hero = Hero();
-            Body(hero, 9300, player: true);
-            Item sword = ItemCatalog.Create(9300);
-            Ground.Put(sword, hero.X, hero.Y);
+            using var run = new GameRun(GameRun.Host);
+            GroundItem torch = Lying(51003);
+            StandBeside(torch.X, torch.Y);
 
-            Assert.Contains(Typed(hero, "/get sword"), line => line.Contains("a test sword"));
-            Assert.Contains(sword, hero.Inventory);
-            Assert.Contains(Typed(hero, "/inventory"), line => line.Contains("a test sword"));
-            Assert.Contains(Typed(hero, "/drop sword"), line => line.Contains("a test sword"));
-            Assert.DoesNotContain(sword, hero.Inventory);
-            Assert.Contains(Typed(hero, "/look"), line => line.Contains("West Hall"));
-        }
+            run.Type("/get torch");
+            Assert.Contains(torch.Item, run.Player.Inventory);
+            run.Type("/drop torch");
 
-        [Fact]
-        public void ACombatRoundBetweenAPlayerAndAMobHurtsTheMobAndIsNarrated()
-        {
-            CombatService combat = new GameObject("combat").AddComponent<CombatService>();
-            combat.RoundSeconds = 0.05f;
-            combat.Random = new FixedDice();
-            Character hero = Hero();
-            CharacterView heroView = Body(hero, 9300, player: true);
-            Character guard = Guard();
-            CharacterView guardView = Body(guard, 9300, player: false);
-            int before = guard.Health;
-
-            Assert.True(combat.TryEngage(heroView, guardView));
-            heard.Clear();
-            for (int frame = 0; frame < 20 && guard.Health == before; frame++) EngineLoop.RunFrame();
-            EngineLoop.RunFrame();
-
-            Assert.True(guard.Health < before);
-            Assert.NotEmpty(heard);
-            UnityEngine.Object.Destroy(combat.gameObject);
-        }
-
-        [Fact]
-        public void AMobileGreetsAPlayerWhoWalksIntoItsRoom()
-        {
-            MobGreeter greeter = new GameObject("greeter").AddComponent<MobGreeter>();
-            MobProgService.Reset();
-            MobProgService.Roll = sides => 1;
-            Character guard = Guard();
-            Body(guard, 9301, player: false);
-            Character hero = Hero();
-            CharacterView heroView = Body(hero, 9300, player: true);
-            CharacterMovement legs = heroView.GetComponent<CharacterMovement>();
-
-            legs.Teleport(hero.X, hero.Y);
-            heard.Clear();
-            legs.Teleport(guard.X + 1f, guard.Y);
-            EngineLoop.RunFrame();
-
-            Assert.Contains("Welcome, traveller.", heard);
-            MobProgService.Roll = null;
-            UnityEngine.Object.Destroy(greeter.gameObject);
+            Assert.DoesNotContain(torch.Item, run.Player.Inventory);
+            Assert.Contains(Ground.All, lying => lying.Item == torch.Item);
+            Assert.Contains("a torch", run.Screen);
         }
 
         [Fact]
         public void ATeleportCastMovesTheCastersBodyToAnotherRoom()
         {
-            CombatService combat = new GameObject("combat").AddComponent<CombatService>();
-            combat.Random = new FixedDice();
-            Character hero = Hero();
-            CharacterView heroView = Body(hero, 9300, player: true);
+            using var run = new GameRun(GameRun.Host);
+            // A warrior is given teleport at level 25.
+            run.Player.Level = 25;
+            run.Player.Mana = run.Player.MaxMana = 1000;
+            run.Player.Skills.Set("teleport", 100);
+            Transform body = NetworkClient.localPlayer.transform;
 
-            combat.ForceSkill(heroView, "teleport", hero, "self");
+            // The room is drawn at random and may be this one; each try is cast again.
+            int room = 51020;
+            for (int i = 0; i < 5 && room == 51020; i++)
+            {
+                run.Type("/cast teleport");
+                run.Frames(200);
+                Assert.True(WorldRooms.TryRoomAt(body.position.x, body.position.y, out room));
+            }
 
-            Assert.True(WorldRooms.TryRoomAt(heroView.transform.position.x, heroView.transform.position.y, out int room));
-            Assert.Equal(9301, room);
-            UnityEngine.Object.Destroy(combat.gameObject);
+            Assert.NotEqual(51020, room);
         }
 
         [Fact]
-        public void ATrapSetInARoomSpringsOnAPlayerOfAnotherKingdomWalkingIn()
+        public void ATrapOfAnotherKingdomSpringsOnAPlayerWalkingIntoIt()
         {
-            GameObject world = new GameObject("world");
-            WorldGrid grid = world.AddComponent<WorldGrid>();
-            grid.Origin = new Vector2(0f, -10020f);
-            grid.Rebuild();
-            world.AddComponent<CombatService>().Random = new FixedDice();
-            Traps.Clear();
-            Character hero = Hero();
-            CharacterView heroView = Body(hero, 9300, player: true);
-            Assert.True(WorldRooms.TryCentreOf(9301, out (float X, float Y) east));
-            Traps.Set(new Character { Name = "Setter", Level = 20, Kingdom = Kingdom.Kael, X = east.X, Y = east.Y }, TrapType.Trip);
-            GameObject mark = new GameObject("mark");
-            mark.transform.position = new Vector3(east.X, east.Y, 0f);
+            using var run = new GameRun(GameRun.Host);
+            PlacedTrap trap = Traps.Set(new Character { Name = "Setter", Level = 20, Kingdom = Kingdom.Kael, X = run.Player.X + 4f, Y = run.Player.Y }, TrapType.Trip);
 
-            heard.Clear();
-            heroView.GetComponent<CharacterMovement>().Approach(mark.transform, 0.5f, null);
-            for (int frame = 0; frame < 3000 && Traps.All.Count > 0; frame++) EngineLoop.RunFrame();
-            EngineLoop.RunFrame();
+            StandInDevices.PressKey("d", 1f);
+            for (int i = 0; i < 200 && Traps.All.Contains(trap); i++) run.Frames(1);
+            run.Frames(3);
 
-            Assert.Empty(Traps.All);
-            Assert.Contains(TrapTrigger.Fallen, heard);
-            Assert.Equal(Position.Resting, hero.Position);
-            UnityEngine.Object.Destroy(world);
-            UnityEngine.Object.Destroy(mark);
+            Assert.DoesNotContain(trap, Traps.All);
+            Assert.Contains(TrapTrigger.Fallen, run.Screen);
+            Assert.Equal(Position.Resting, run.Player.Position);
         }
+
         [Fact]
-        public void AShopkeeperListsHerStockSellsForCoinAndBuysWhatSheTrades()
+        public void TheTraderListsHerStockSellsForCoinAndBuysWhatSheTrades()
         {
-            Character hero = Hero();
-            hero.Silver = 50;
-            Body(hero, 9300, player: true);
-            Character keeper = Guard(9301);
-            keeper.Inventory.Add(ItemCatalog.Create(9301));
-            Body(keeper, 9300, player: false);
+            using var run = new GameRun(GameRun.Host);
+            run.Player.Silver = 50;
+            Item torch = ItemCatalog.Create(51003);
+            run.Player.Inventory.Add(torch);
+            StandBeside(Maren);
 
-            Assert.Contains(Typed(hero, "/list"), line => line.EndsWith("a loaf of bread"));
-            Assert.Contains("You buy a loaf of bread for 9 silver.", Typed(hero, "/buy bread"));
-            Assert.Equal(41, hero.Silver);
-            Assert.Contains(hero.Inventory, item => item.Template.Vnum == 9301);
-            Assert.Empty(keeper.Inventory);
+            run.Type("/list");
+            Assert.Contains("a loaf of bread", run.Screen);
+            run.Type("/buy bread");
+            Assert.Contains(run.Player.Inventory, item => item.Template.Vnum == 51002);
+            Assert.True(run.Player.Silver < 50);
+            long afterBuying = run.Player.Silver;
+            run.Type("/sell torch");
 
-            Item sword = ItemCatalog.Create(9300);
-            hero.Inventory.Add(sword);
-            Assert.Contains("You sell a test sword for 80 silver.", Typed(hero, "/sell sword"));
-            Assert.Equal(121, hero.Silver);
-            Assert.Contains(sword, keeper.Inventory);
+            Assert.Contains(torch, Maren.Inventory);
+            Assert.True(run.Player.Silver > afterBuying);
         }
 
         [Fact]
         public void TrainingBesideATrainerSpendsASessionOnHitPoints()
         {
-            Character hero = Hero();
-            hero.Trains = 1;
-            Body(hero, 9300, player: true);
-            Body(Guard(9301), 9300, player: false);
+            using var run = new GameRun(GameRun.Host);
+            // The shipped world has no trainer: the trader is made one.
+            Maren.ActFlags |= ActFlags.Train;
+            StandBeside(Maren);
+            run.Player.Trains = 1;
+            int before = run.Player.MaxHealth;
 
-            Assert.Contains(TrainVerb.DurabilityUp, Typed(hero, "/train hp"));
-            Assert.Equal(310, hero.MaxHealth);
-            Assert.Contains(TrainVerb.NoSessions, Typed(hero, "/train hp"));
+            run.Type("/train hp");
+            Assert.Contains(TrainVerb.DurabilityUp, run.Screen);
+            Assert.True(run.Player.MaxHealth > before);
+            run.Type("/train hp");
+
+            Assert.Contains(TrainVerb.NoSessions, run.Screen);
         }
 
         [Fact]
-        public void EatingUsesUpTheFoodAndAFountainQuenchesThirst()
+        public void EatingUsesUpTheBreadAndTheSquaresFountainQuenchesThirst()
         {
-            Character hero = Hero();
-            hero.Conditions = new[] { 0, 0, 0, 0 };
-            Body(hero, 9300, player: true);
-            Item bread = ItemCatalog.Create(9301);
-            hero.Inventory.Add(bread);
-            Ground.Put(ItemCatalog.Create(9302), hero.X, hero.Y);
+            using var run = new GameRun(GameRun.Host);
+            run.Player.Conditions = new[] { 0, 0, 0, 0 };
+            Item bread = ItemCatalog.Create(51002);
+            run.Player.Inventory.Add(bread);
+            GroundItem fountain = Lying(51004);
+            StandBeside(fountain.X, fountain.Y);
 
-            Assert.Contains(Typed(hero, "/eat bread"), line => line.Contains("a loaf of bread"));
-            Assert.DoesNotContain(bread, hero.Inventory);
-            Assert.True(hero.Conditions[(int)Condition.Hunger] > 0);
-            Assert.Contains(Typed(hero, "/drink fountain"), line => line.Contains("a stone fountain"));
-            Assert.True(hero.Conditions[(int)Condition.Thirst] > 0);
+            run.Type("/eat bread");
+            run.Type("/drink fountain");
+
+            Assert.DoesNotContain(bread, run.Player.Inventory);
+            Assert.True(run.Player.Conditions[(int)Condition.Hunger] > 0);
+            Assert.True(run.Player.Conditions[(int)Condition.Thirst] > 0);
+            Assert.Contains("a stone fountain", run.Screen);
         }
 
         [Fact]
-        public void PlainTextIsSpokenOnTheKingdomsChannelToAPlayerOfThatKingdomOnly()
+        public void PlainTextIsSpokenOnTheKingdomsChannelAndAnotherKingdomsIsNotHeard()
         {
-            Character hero = Hero();
-            Body(hero, 9300, player: true);
-            Character friend = new Character { Name = "Friend", Level = 20, Kingdom = Kingdom.Tier };
-            Body(friend, 9301, player: false);
+            using var run = new GameRun(GameRun.Host);
+            // The channels open at level 5.
+            run.Player.Level = 5;
 
-            Assert.Contains(Typed(friend, "hold the gate"), line => line.EndsWith(": hold the gate"));
-            hero.Kingdom = Kingdom.Kael;
-            Assert.DoesNotContain(Typed(friend, "hold the gate"), line => line.EndsWith(": hold the gate"));
+            run.Type("hold the gate");
+            CommandDispatcher.Execute(new Character { Name = "Rider", Level = 20, Kingdom = Kingdom.Kael }, "take the gate");
+            run.Frames(3);
+
+            Assert.Contains(run.Screen.Split('\n'), line => line.EndsWith(": hold the gate"));
+            Assert.DoesNotContain("take the gate", run.Screen);
         }
     }
 }

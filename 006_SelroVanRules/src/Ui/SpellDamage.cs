@@ -85,6 +85,18 @@ namespace SelroVan.Rules.Ui
             }
         }
 
+        /// <summary>
+        /// One cast's damage at this level, before the soft cap: anywhere from the roll's low
+        /// end to its high end. Null when the spell has no roll here.
+        /// </summary>
+        public static int? Roll(string? skillName, int level, IRandomSource random)
+        {
+            var roll = Rolls(skillName, level);
+            if (roll == null) return null;
+            // As in Offset, the fields named number and size hold the low and high ends.
+            return random.Range(roll.Value.number, roll.Value.size);
+        }
+
         /// <summary>Whether the spell has a roll the panel can print.</summary>
         public static bool Has(string? skillName, int level) => For(skillName, level) != null;
 

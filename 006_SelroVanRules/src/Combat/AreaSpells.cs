@@ -1,6 +1,8 @@
 using SelroVan.Rules.Areas;
+using SelroVan.Rules.Commands;
 using SelroVan.Rules.Flags;
 using SelroVan.Rules.Messaging;
+using SelroVan.Rules.Tables;
 using System.Collections.Generic;
 using static SelroVan.Rules.Areas.RoomFlags;
 
@@ -71,7 +73,14 @@ public static class AreaSpells
             return outcome;
         }
 
-        return Shake(user, attempt.Target, attempt.Nearby, attempt.Level, attempt.Random);
+        // The blast centres on the target only within the spell's reach, and on the caster otherwise.
+        Character? target = attempt.Target;
+        if (target != null && !SkillRanges.Within(SkillRangeVerb.BandOf(SpellTable.Find(TremorSkill)!.Value), Distance(user, target)))
+        {
+            target = null;
+        }
+
+        return Shake(user, target, attempt.Nearby, attempt.Level, attempt.Random);
     }
 
     /// <summary>
@@ -132,6 +141,13 @@ public static class AreaSpells
         outcome.Killed = dead;
 
         return outcome;
+    }
+
+    private static float Distance(Character from, Character to)
+    {
+        float dx = to.X - from.X;
+        float dy = to.Y - from.Y;
+        return (float)System.Math.Sqrt(dx * dx + dy * dy);
     }
 
     private static AddressedMessage To(Character? who, string line)

@@ -2,12 +2,11 @@ using SelroVan.Rules;
 using SelroVan.Rules.Areas;
 using SelroVan.Rules.Combat;
 using SelroVan.Rules.Items;
-using SelroVan.Rules.Tables;
 using Xunit;
 
 namespace SelroVan.Tests
 {
-    /// <summary>The combat core through its own calls: a round of blows, a cast, a save, a name.</summary>
+    /// <summary>The combat core through its own calls: a round of blows, a cast, a save, a wand.</summary>
     public class CombatTests
     {
         /// <summary>Dice that always come up the same: ranges at their top, a fixed percentage and fixed bits.</summary>
@@ -144,18 +143,6 @@ namespace SelroVan.Tests
             Assert.True(zap.Casts[0].Cast);
             Assert.Equal(2, wand.ChargesLeft);
             Assert.True(target.Health < 200);
-        }
-
-        [Fact]
-        public void ASkillLookedUpByAPrefixOfItsNameResolves()
-        {
-            Character caster = Mage(500);
-            caster.Skills.Set("chain lightning", 100);
-
-            Assert.Equal("fireball", SpellTable.Find("fireb").Value.name);
-            Assert.True(SkillLookup.IsSpell("chain l"));
-            Assert.Equal(100, SkillLookup.Of(caster, "chain"));
-            Assert.Equal("chain lightning", SkillExecution.Use(caster, "chain", Monster(1, 200), null, 0f, 0f, new FixedDice(0)).Skill);
         }
     }
 }

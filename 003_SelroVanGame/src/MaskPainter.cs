@@ -327,7 +327,7 @@ namespace SelroVan.Game
         public static string AreasDirectory() { return DecorSpawner.AreasDirectory(); }
 
         /// Put every sub-area's mask and fittings back the way their own files say —
-        /// each `.props` in the areas directory.
+        /// each `.props` in the areas directory — and the masks onto the world grid.
         [Server]
         public void Reload()
         {
@@ -340,6 +340,18 @@ namespace SelroVan.Game
                 // been cleared above and stays empty.
                 try { WorldRooms.AddProps(PropsReader.Read(File.ReadAllText(path), Path.GetFileName(path), 7)); }
                 catch (System.Exception caught) { Debug.LogWarning($"[SelroVan][world] mask revert: {Path.GetFileName(path)}: {caught.Message}"); }
+            }
+
+            // Each mask's walls and floors go on the world grid; a default cell keeps the room's own.
+            WorldGrid world = WorldGrid.Active;
+            if (world == null) return;
+            foreach (KeyValuePair<int, CellOverride[,]> room in WorldRooms.Masks)
+            {
+                if (room.Value == null || !WorldRooms.TryOriginOf(room.Key, out (float X, float Y) origin)) continue;
+                for (int x = 0; x < room.Value.GetLength(0); x++)
+                    for (int y = 0; y < room.Value.GetLength(1); y++)
+                        if (room.Value[x, y] != CellOverride.Default)
+                            Apply(world.Grid, world.Grid.CellAt(origin.X + x, origin.Y + y), room.Value[x, y] == CellOverride.Floor);
             }
         }
     }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using SelroVan.Rules.Areas;
 using SelroVan.Rules.Movement;
 using UnityEngine;
 
@@ -75,14 +77,25 @@ namespace SelroVan.Game
         [Tooltip("Whether characters may move diagonally. Off gives ROM's four compass directions.")]
         public bool AllowDiagonal = true;
 
+        /// <summary>
+        /// The loaded areas' maps, painted over the terrain at every build: each room's ground takes
+        /// its sector, and its walls and every cell no room covers are blocked.
+        /// </summary>
+        public readonly List<WorldMap> Areas = new List<WorldMap>();
+
         private void Build()
         {
             grid = new WalkGrid(Width, Height, CellSize, Origin.x, Origin.y)
             {
                 AllowDiagonal = AllowDiagonal,
             };
-            // Every cell is reset to walkable first; walls are then painted over it.
-            grid.Fill(new GridPoint(0, 0), new GridPoint(Width - 1, Height - 1), DefaultSector, blocked: false);
+            // Every cell is reset to walkable first, or to void that cannot be entered when the
+            // areas' maps are painted over it; walls are then painted over it.
+            grid.Fill(new GridPoint(0, 0), new GridPoint(Width - 1, Height - 1), DefaultSector, blocked: Areas.Count > 0);
+            foreach (WorldMap map in Areas)
+            {
+                Paint(map);
+            }
             foreach (BlockedRect wall in Walls)
             {
                 // Walls keep DefaultSector and differ only in being blocked. Corners are
@@ -92,8 +105,35 @@ namespace SelroVan.Game
         }
 
         /// <summary>
-        /// Builds the grid again from the extent, terrain and walls set here, dropping every
-        /// cell painted on it since.
+        /// Paints each room of an area's map where the world placed that room: the map's centre
+        /// cell of the room goes on the grid's cell under the room's centre.
+        /// </summary>
+        private void Paint(WorldMap map)
+        {
+            foreach (KeyValuePair<int, ValueTuple<int, int>> room in map.RoomOrigins)
+            {
+                if (!WorldRooms.TryCentreOf(room.Key, out ValueTuple<float, float> centre)
+                    || !map.TryCentreOf(room.Key, out ValueTuple<int, int> mapCentre))
+                {
+                    continue;
+                }
+                GridPoint at = grid.CellAt(centre.Item1, centre.Item2);
+                for (int y = room.Value.Item2; y < room.Value.Item2 + map.RoomSize; y++)
+                {
+                    for (int x = room.Value.Item1; x < room.Value.Item1 + map.RoomSize; x++)
+                    {
+                        GridPoint cell = new GridPoint(at.X + x - mapCentre.Item1, at.Y + y - mapCentre.Item2);
+                        // Wall cells carry sector -1 on the map and keep DefaultSector here.
+                        int sector = map.SectorAt(x, y);
+                        grid.Fill(cell, cell, sector < 0 ? DefaultSector : (SectorType)sector, blocked: !map.IsWalkable(x, y));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds the grid again from the extent, terrain, walls and areas' maps set here, dropping
+        /// every cell painted on it since.
         /// </summary>
         public void Rebuild()
         {

@@ -277,6 +277,30 @@ namespace SelroVan.Net
                 foreach (string failure in areaLoaded.Failures ?? new List<string>())
                     UnityEngine.Debug.LogWarning("[SelroVan] Area load: " + failure);
 
+                // The rooms bound the walk grid: each area's map is painted where its rooms were
+                // placed, then the saved masks and scenery are read in before the first spawn.
+                if (WorldGrid.Active != null)
+                {
+                    WorldGrid.Active.Areas.Clear();
+                    foreach (string path in Directory.Exists(AreasDirectory()) ? Directory.GetFiles(AreasDirectory(), AreaLoader.Pattern) : new string[0])
+                    {
+                        try
+                        {
+                            AreaFile area = AreaReader.Read(File.ReadAllText(path), Path.GetFileName(path));
+                            AreaExclusions.Apply(area);
+                            if (!AreaLibraries.IsLibrary(area.FileName))
+                                WorldGrid.Active.Areas.Add(WorldMap.Build(area, RoomLayout.Build(area), WorldMap.DefaultRoomSize));
+                        }
+                        catch (Exception)
+                        {
+                            // The area load has already reported a file that cannot be read.
+                        }
+                    }
+                    WorldGrid.Active.Rebuild();
+                }
+                if (MaskPainter.Active != null && Directory.Exists(AreasDirectory()))
+                    MaskPainter.Active.Reload();
+
                 // The store is opened after the area load, so a failure in the area load never
                 // leaves a store open. Any failure from here on reaches the catch, which closes
                 // the store.

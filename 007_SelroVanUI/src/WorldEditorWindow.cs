@@ -165,6 +165,8 @@ namespace SelroVan.UI
             // Construct must run after the art fields are set, because BuildCorner and BuildPanel
             // read iconArt, buttonArt and frameArt while they create their children.
             window.Construct();
+            // AddComponent ran Awake before the buttons existed.
+            window.Awake();
             return window;
         }
 

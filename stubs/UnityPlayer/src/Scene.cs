@@ -1,12 +1,16 @@
 // Stand-in for the Unity engine, written from this tree's callers: the start program's scene, the
 // objects the game's scene would hold. The engine reads them from the scene file; here they are
 // made in code.
+using System;
+using System.Collections.Generic;
 using Mirror;
 using SelroVan.Game;
 using SelroVan.Net;
+using SelroVan.Rules.Items;
 using SelroVan.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Tilemaps;
 
 namespace UnityPlayer
 {
@@ -86,6 +90,26 @@ namespace UnityPlayer
             world.AddComponent<MobGreeter>();
             world.AddComponent<PortalWatcher>();
             world.AddComponent<StairwellWatcher>();
+
+            // The art libraries, with blank placeholder art: the one piece of scenery the world
+            // editor places (with no art of its own, its swatch shows its key and a placed piece
+            // keeps the decor prefab's sprite), an icon for every kind of item, the ground's
+            // tilemap, and the projectiles skills fire.
+            var art = new GameObject("Art");
+            var blank = Sprite.Create(new Texture2D(32, 32, TextureFormat.RGBA32, false), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f), 32f);
+            art.AddComponent<DecorArtLibrary>().SetArt(new[]
+            {
+                new DecorArtLibrary.Entry { key = "ruins.arch.temple", tab = "Temple ruins" },
+            });
+            var icons = new List<ItemArtLibrary.Entry>();
+            foreach (string type in Enum.GetNames(typeof(ItemType)))
+                icons.Add(new ItemArtLibrary.Entry { key = type.ToLowerInvariant(), sprite = blank });
+            art.AddComponent<ItemArtLibrary>().SetArt(icons.ToArray());
+            art.AddComponent<TileLibrary>().Ground = new GameObject("Ground").AddComponent<Tilemap>();
+            art.AddComponent<ProjectileLayer>().SetArt(new[]
+            {
+                new ProjectileLayer.ProjectileArt { key = ProjectileLayer.DefaultKey, sprite = blank },
+            });
 
             // The network manager with its transport, authenticator and interest management.
             var network = new GameObject("NetworkManager");

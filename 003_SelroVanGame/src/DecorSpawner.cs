@@ -249,6 +249,11 @@ namespace SelroVan.Game
                 list.Add(piece);
             }
 
+            // An area whose rooms hold a painted mask has something to say too, pieces or not.
+            foreach (int room in WorldRooms.Masks.Keys)
+                if (WorldRooms.TryAreaOf(room, out string area) && !byArea.ContainsKey(area))
+                    byArea[area] = new List<DecorView>();
+
             // An area that has a props file, but which now has no scenery,
             // must still be written -- its emptiness is a change and the file
             // has to say so, or a deleted piece would be back on the next

@@ -1,0 +1,95 @@
+using System.IO;
+using Mirror;
+using SelroVan.Game;
+using SelroVan.Rules.Areas;
+using SelroVan.Rules.Movement;
+using UnityEngine;
+using Xunit;
+
+namespace SelroVan.Tests
+{
+    /// <summary>The world's walls and scenery: the rooms on the walk grid, the saved props, the world editor.</summary>
+    public sealed class WorldTests
+    {
+        // One piece of temple ruins and one wall cell in the West Gate, as the editor saves them.
+        private const string Props = "#PROPSDATA\ncrossroads.are~\n1~\n#0\n\n#ROOM 51020\n#MASK\n.......\n.......\n.......\n"
+            + ".......\n.......\n...#...\n.......\n~\n#DECOR\nruins.arch.temple 3 5\n~\n#END\n\n#0\n";
+
+        [Fact]
+        public void TheTradingPostIsWalledWhereItHasNoExit()
+        {
+            using var run = new GameRun(GameRun.Host);
+            WalkGrid grid = WorldGrid.Active.Grid;
+            WorldRooms.TryCentreOf(51001, out (float X, float Y) post);
+
+            Assert.True(grid.IsWalkable(post.X, post.Y + 3f));
+            Assert.False(grid.IsWalkable(post.X, post.Y + 4f));
+            Assert.True(grid.IsWalkable(post.X, post.Y - 5f));
+        }
+
+        [Fact]
+        public void SavedSceneryAndMasksAreInTheWorldFromTheStart()
+        {
+            using var run = Started(Props, staff: false);
+            WorldRooms.TryOriginOf(51020, out (float X, float Y) gate);
+
+            Assert.Single(DecorSpawner.Active.Live);
+            Assert.False(WorldGrid.Active.Grid.IsWalkable(gate.X + 3f, gate.Y + 1f));
+        }
+
+        [Fact]
+        public void StaffOpenTheEditorAndChooseAPieceFromThePalette()
+        {
+            using var run = Started("", staff: true);
+            StandInDevices.Click("E", false);
+            run.Frames(2);
+            StandInDevices.Click("Create", false);
+            run.Frames(2);
+            StandInDevices.Click("ruins.arch.temple", false);
+            run.Frames(2);
+
+            Assert.Contains("'ruins.arch.temple' chosen. Click the world to place it.", run.Screen);
+        }
+
+        [Fact]
+        public void AWallPaintedWithNoSceneryIsSaved()
+        {
+            using var run = Started("", staff: true);
+            WorldRooms.TryOriginOf(51020, out (float X, float Y) gate);
+            NetworkClient.localPlayer.GetComponent<WorldEditInput>().CmdPaintMask(gate.X + 3f, gate.Y + 1f, false);
+            StandInDevices.Click("E", false);
+            run.Frames(2);
+            StandInDevices.Click("Save", false);
+            run.Frames(2);
+
+            Assert.Contains("Saved: 0 piece(s) across 1 file(s).", run.Screen);
+        }
+
+        [Fact]
+        public void RevertPutsTheSavedMaskAndTheRoomsWallsBackOnTheGrid()
+        {
+            using var run = Started(Props, staff: true);
+            WorldRooms.TryOriginOf(51020, out (float X, float Y) gate);
+            NetworkClient.localPlayer.GetComponent<WorldEditInput>().CmdPaintMask(gate.X + 3f, gate.Y + 1f, true);
+            StandInDevices.Click("E", false);
+            run.Frames(2);
+            StandInDevices.Click("Revert", false);
+            run.Frames(2);
+
+            Assert.False(WorldGrid.Active.Grid.IsWalkable(gate.X + 3f, gate.Y + 1f));
+            Assert.False(WorldGrid.Active.Grid.IsWalkable(gate.X + 3f, gate.Y + 7f));
+        }
+
+        /// <summary>A host with the props file beside the area when given; staff: its account is the implementor, raised to staff.</summary>
+        private static GameRun Started(string props, bool staff)
+        {
+            var run = new GameRun();
+            if (staff) File.WriteAllText(Path.Combine(run.Folder, "selrovan-server.cfg"), "implementor = alice\n");
+            if (props.Length > 0)
+                File.WriteAllText(Path.Combine(run.Folder, "Assets", "StreamingAssets", "selrovan", "areas", "crossroads.props"), props);
+            run.Start(GameRun.Host);
+            if (staff) run.Type("/advance alice 75");
+            return run;
+        }
+    }
+}

@@ -89,11 +89,18 @@ namespace UnityEngine
     /// <summary>Screenshots; nothing is drawn, so the file holds a blank image.</summary>
     public static class ScreenCapture
     {
-        /// <summary>Writes a blank screen-sized PNG image to the file.</summary>
+        /// <summary>Writes a blank screen-sized PNG image to the file; a file that cannot be written is logged, not thrown.</summary>
         public static void CaptureScreenshot(string filename)
         {
             var blank = new Texture2D(Screen.width, Screen.height, TextureFormat.RGBA32, false);
-            File.WriteAllBytes(filename, blank.EncodePng());
+            try
+            {
+                File.WriteAllBytes(filename, blank.EncodePng());
+            }
+            catch (Exception failed) when (failed is IOException || failed is UnauthorizedAccessException)
+            {
+                Debug.LogError("Failed to store screen shot (" + filename + "): " + failed.Message);
+            }
         }
     }
 

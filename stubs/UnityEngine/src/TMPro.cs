@@ -77,7 +77,8 @@ namespace TMPro
     /// <summary>Text in a rect.</summary>
     public abstract class TMP_Text : MaskableGraphic
     {
-        private static readonly Regex Tags = new Regex("<[^<>]*>", RegexOptions.Compiled);
+        // The rich text tags this tree writes; TextMeshPro shows any other angle brackets as text.
+        private static readonly Regex Tags = new Regex("</?(color|mark|noparse)(=[^<>]*)?>", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         [SerializeField] private string textValue = "";
         [SerializeField] private TMP_FontAsset fontValue = TMP_FontAsset.Placeholder;
@@ -120,7 +121,7 @@ namespace TMPro
         /// <summary>The most lines shown.</summary>
         public int maxVisibleLines { get => maxVisibleLinesValue; set => maxVisibleLinesValue = value; }
 
-        /// <summary>The text as shown: rich text tags removed.</summary>
+        /// <summary>The text as shown: its rich text tags removed.</summary>
         internal string Shown => Tags.Replace(textValue ?? "", "");
 
         private float GlyphWidth => fontSizeValue * 0.5f;

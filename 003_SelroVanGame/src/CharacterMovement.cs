@@ -46,7 +46,11 @@ namespace SelroVan.Game
         {
             if (!isOwned) { return; }
 
-            ReadLocalInput(out float x, out float y);
+            ReadLocalInput(out float keyX, out float keyY);
+            // The phone's pad, while it asks for a direction, stands in for the keyboard.
+            Vector2 wanted = PhoneControls.Combine(new Vector2(keyX, keyY), PhoneControls.Direction);
+            float x = wanted.x;
+            float y = wanted.y;
 
             // A changed direction is sent at once; an unchanged held direction is only resent when
             // the heartbeat interval has passed.

@@ -189,8 +189,9 @@ namespace SelroVan.UI
 
             if (eventData.button == PointerEventData.InputButton.Right)
             {
-                // Right-click equips whatever the row is; canEquip is not checked here.
-                InventoryWindow.Equip(Handle);
+                // Right-click opens the item's menu at the pointer; its rows come from the
+                // server, and its Equip row equips.
+                ItemContextMenu.Open(Handle, eventData.position);
                 return;
             }
 

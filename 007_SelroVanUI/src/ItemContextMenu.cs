@@ -411,16 +411,21 @@ namespace SelroVan.UI
             KeepOnScreen(rect, width, height);
         }
 
-        private void KeepOnScreen(RectTransform rect, float width, float height)
+        /// <summary>
+        /// Keep a rect hung from its parent's top-left corner on the parent: one that would
+        /// cross the right or the bottom edge opens the other way from where it was put.
+        /// </summary>
+        internal static void KeepOnScreen(RectTransform rect, float width, float height)
         {
-            RectTransform container = (RectTransform)blocker.parent;
+            RectTransform container = (RectTransform)rect.parent;
             Vector2 p = rect.anchoredPosition;
 
             // The x value runs right from the left edge. A menu that would cross the right edge is
-            // moved to open leftward from the pointer.
+            // moved to open leftward from the pointer, or from the edge for a point beyond it (a
+            // tip beside a row that runs off the screen).
             if (p.x + width > container.rect.width)
             {
-                p.x -= width;
+                p.x = Mathf.Min(p.x, container.rect.width) - width;
             }
             // The y value is 0 at the top and negative downward. A menu that would cross the
             // bottom is moved up by its height so it ends at the pointer. Neither flip re-checks

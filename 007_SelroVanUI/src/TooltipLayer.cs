@@ -38,7 +38,7 @@ namespace SelroVan.UI
         {
             UiFactory.Stretch((RectTransform)transform);
             panel = UiFactory.Rect("Tip", transform);
-            panel.anchorMin = panel.anchorMax = new Vector2(0f, 0f);
+            panel.anchorMin = panel.anchorMax = new Vector2(0f, 1f);
             panel.pivot = new Vector2(0f, 1f);
             // The tip never takes the pointer, or it would steal the hover it answers.
             UiFactory.Panel(panel, UiFactory.Backing).raycastTarget = false;
@@ -56,7 +56,7 @@ namespace SelroVan.UI
             if (Active == this) Active = null;
         }
 
-        /// <summary>Shows the text beside the anchor's right edge, on behalf of the owner.</summary>
+        /// <summary>Shows the text beside the anchor's right edge, kept on the screen, on behalf of the owner.</summary>
         public void Show(string detail, RectTransform anchor, object owner)
         {
             if (panel == null || string.IsNullOrEmpty(detail)) return;
@@ -76,6 +76,9 @@ namespace SelroVan.UI
                 float right = anchor.rect.width * (1f - anchor.pivot.x) + Gap;
                 float up = anchor.rect.height * (1f - anchor.pivot.y);
                 panel.position = new Vector3(top.x + right, top.y + up, top.z);
+                // Hung from the layer's top-left corner, it is kept on the screen as the item
+                // menu is.
+                ItemContextMenu.KeepOnScreen(panel, Width, height);
             }
             panel.SetAsLastSibling();
             panel.gameObject.SetActive(true);

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
-using System.Linq;
 using Mirror;
 using SelroVan.Game;
 using SelroVan.Net;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Ui;
-using SelroVan.UI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace SelroVan.Tests
@@ -16,7 +13,7 @@ namespace SelroVan.Tests
     public sealed class UiTests
     {
         [Fact]
-        public void InventoryWindowListsTheCarriedItemAndEquipsOnRightClick()
+        public void InventoryWindowListsTheCarriedItemAndItsRightClickMenuEquips()
         {
             using var run = new GameRun(GameRun.Host);
             Item cap = ItemCatalog.Create(51001);
@@ -26,8 +23,11 @@ namespace SelroVan.Tests
             run.Frames(3);
             Assert.Contains("a leather cap", run.Screen);
 
-            InventoryRowView row = Object.FindObjectsByType<InventoryRowView>(FindObjectsSortMode.None).Single(view => view.Handle == cap.InstanceId);
-            row.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Right });
+            // A right click opens the item's menu; its Equip row equips.
+            Assert.True(StandInDevices.Click("a leather cap", true));
+            run.Frames(3);
+            Assert.False(cap.IsWorn);
+            Assert.True(StandInDevices.Click("Equip", false));
             run.Frames(3);
             Assert.True(cap.IsWorn);
         }

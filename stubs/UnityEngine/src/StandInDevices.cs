@@ -12,7 +12,8 @@ using UnityEngine.UI;
 namespace UnityEngine
 {
     /// <summary>
-    /// Presses keys, types into the focused field, clicks on visible text and reads the screen.
+    /// Presses keys, types into the focused field, clicks on visible text or a point of the world,
+    /// and reads the screen.
     /// Each action takes effect from the next frame.
     /// </summary>
     public static class StandInDevices
@@ -91,16 +92,48 @@ namespace UnityEngine
                     break;
                 }
             }
+            Press(system, target, data);
+            return true;
+        }
+
+        /// <summary>
+        /// Clicks (left, or right) on the point of the world, in world units, in the next frame:
+        /// the pointer moves to where the main camera shows the point, and the event system
+        /// delivers the click to the topmost interface element there, or to none. False when the
+        /// point is off the screen or the scene has no camera or event system.
+        /// </summary>
+        public static bool ClickAt(Vector2 world, bool right)
+        {
+            EventSystem system = EventSystem.current;
+            Camera camera = Camera.main;
+            if (system == null || camera == null) return false;
+            Vector2 point = camera.WorldToScreenPoint(world);
+            if (!new Rect(0f, 0f, Screen.width, Screen.height).Contains(point)) return false;
+            var data = new PointerEventData(system)
+            {
+                position = point,
+                button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left,
+            };
+            var hits = new List<RaycastResult>();
+            system.RaycastAll(data, hits);
+            Press(system, hits.Count > 0 ? hits[0].gameObject : null, data);
+            return true;
+        }
+
+        /// <summary>The pointer moves to the event's position and its button clicks the target, or nothing.</summary>
+        private static void Press(EventSystem system, GameObject target, PointerEventData data)
+        {
             Mouse mouse = Mouse.current;
-            mouse.position.value = point;
-            (right ? mouse.rightButton : mouse.leftButton).PressNextFrame(1);
-            GameObject clicked = target;
+            mouse.position.value = data.position;
+            (data.button == PointerEventData.InputButton.Right ? mouse.rightButton : mouse.leftButton).PressNextFrame(1);
+            bool onNothing = target == null;
             EventSystem.Queue(() =>
             {
-                if (clicked == null || system == null) return;
-                system.Click(clicked, data);
+                // A target gone before the click lands takes nothing; a click on nothing still
+                // moves the pointer off what it was over and clears the selection.
+                if ((target == null && !onNothing) || system == null) return;
+                system.Click(target, data);
             });
-            return true;
         }
 
         /// <summary>Every visible text element's text, top of the screen first.</summary>

@@ -6,6 +6,8 @@
 //   type <text>             the text typed into the focused field, then Enter
 //   click <text>            a left click on the visible element showing the text
 //   rightclick <text>       a right click on it
+//   clickat <x> <y>         a left click on the point x, y of the world, in world units
+//   rightclickat <x> <y>    a right click on it
 //   wait <seconds>          frames run for the seconds
 //   screen                  every visible text element, printed
 //   quit                    the game quits
@@ -95,6 +97,15 @@ namespace UnityPlayer
                 case "rightclick":
                     if (StandInDevices.Click(rest, verb == "rightclick")) return 1;
                     return Refuse(line, "no visible element shows that text");
+                case "clickat":
+                case "rightclickat":
+                {
+                    string[] parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (parts.Length != 2 || !TryParseNumber(parts[0], out float x) || !TryParseNumber(parts[1], out float y))
+                        return Refuse(line, "use: " + verb + " <x> <y>");
+                    if (StandInDevices.ClickAt(new Vector2(x, y), verb == "rightclickat")) return 1;
+                    return Refuse(line, "that point is off the screen");
+                }
                 case "wait":
                     if (TryParseSeconds(rest, out float waited)) return Frames(waited);
                     return Refuse(line, "use: wait <seconds>");
@@ -114,6 +125,9 @@ namespace UnityPlayer
 
         private static bool TryParseSeconds(string text, out float seconds)
             => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) && seconds >= 0f;
+
+        private static bool TryParseNumber(string text, out float number)
+            => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
 
         private static int Frames(float seconds) => Math.Max(1, (int)Math.Ceiling(seconds / Time.deltaTime - 1e-4));
 

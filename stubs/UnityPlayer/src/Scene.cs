@@ -40,11 +40,13 @@ namespace UnityPlayer
             camera.AddComponent<Camera>();
 
             camera.AddComponent<CameraFollow>();
+            camera.AddComponent<PhoneWorldFrame>();
 
             new GameObject("EventSystem", typeof(EventSystem));
 
             // The prefabs: the player's body, the body every mobile and bot is given, and the
-            // networked objects for ground piles and scenery.
+            // networked objects for ground piles and scenery. Their renderers draw blank
+            // placeholders of the art's size: a figure 32 by 48 pixels, an item or a piece 32 square.
             GameObject player = Prefab(prefabs, "Player");
             player.AddComponent<NetworkIdentity>();
             player.AddComponent<CharacterView>();
@@ -56,6 +58,7 @@ namespace UnityPlayer
             player.AddComponent<ShopInput>();
             player.AddComponent<WorldEditInput>();
             player.AddComponent<CharacterSprite>();
+            player.GetComponent<SpriteRenderer>().sprite = Placeholder(32, 48);
 
             GameObject mob = Prefab(prefabs, "Mob");
             mob.AddComponent<NetworkIdentity>();
@@ -63,17 +66,18 @@ namespace UnityPlayer
             mob.AddComponent<NetworkTransformBase>();
             mob.AddComponent<NpcBehaviour>();
             mob.AddComponent<CharacterSprite>();
+            mob.GetComponent<SpriteRenderer>().sprite = Placeholder(32, 48);
 
             GameObject groundItem = Prefab(prefabs, "Ground Item");
             groundItem.AddComponent<NetworkIdentity>();
             groundItem.AddComponent<GroundItemTag>();
             groundItem.AddComponent<GroundItemArt>();
-            groundItem.AddComponent<SpriteRenderer>();
+            groundItem.AddComponent<SpriteRenderer>().sprite = Placeholder(32, 32);
 
             GameObject decor = Prefab(prefabs, "Decor");
             decor.AddComponent<NetworkIdentity>();
             decor.AddComponent<DecorView>();
-            decor.AddComponent<SpriteRenderer>();
+            decor.AddComponent<SpriteRenderer>().sprite = Placeholder(32, 32);
 
             // The world the server runs: the grid the crossroads area is placed on, combat, the
             // ground and the scenery, and the watchers over rooms, portals and stairs.
@@ -111,6 +115,16 @@ namespace UnityPlayer
             var prefab = new GameObject(name);
             prefab.transform.SetParent(prefabs, false);
             return prefab;
+        }
+
+        /// <summary>
+        /// A blank sprite in place of art, the size in pixels the art would have at the game's 32
+        /// pixels a world unit, centred on its object.
+        /// </summary>
+        private static Sprite Placeholder(int width, int height)
+        {
+            var texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
+            return Sprite.Create(texture, new Rect(0f, 0f, width, height), new Vector2(0.5f, 0.5f), 32f);
         }
     }
 }

@@ -100,7 +100,7 @@ namespace UnityPlayer
             // keeps the decor prefab's sprite), an icon for every kind of item, the ground's
             // tilemap, and the projectiles skills fire.
             var art = new GameObject("Art");
-            var blank = Sprite.Create(new Texture2D(32, 32, TextureFormat.RGBA32, false), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f), 32f);
+            Sprite blank = Placeholder(32, 32);
             art.AddComponent<DecorArtLibrary>().SetArt(new[]
             {
                 new DecorArtLibrary.Entry { key = "ruins.arch.temple", tab = "Temple ruins" },

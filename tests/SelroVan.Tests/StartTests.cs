@@ -1,0 +1,98 @@
+using System.IO;
+using System.Linq;
+using Mirror;
+using SelroVan.Game;
+using SelroVan.Rules;
+using SelroVan.Rules.Areas;
+using SelroVan.Rules.Items;
+using SelroVan.Rules.War;
+using Xunit;
+
+namespace SelroVan.Tests
+{
+    /// <summary>What the server sets up at its start and saves at its end, tried as the player starts it.</summary>
+    public sealed class StartTests
+    {
+        /// <summary>Moves the local player to the centre of a room, as staff moves do.</summary>
+        private static void MoveTo(GameRun run, int room)
+        {
+            Assert.True(WorldRooms.TryCentreOf(room, out (float X, float Y) centre));
+            CommandDispatcher.Relocate(NetworkClient.localPlayer.GetComponent<CharacterView>(), centre.X, centre.Y);
+            run.Frames(1);
+        }
+
+        /// <summary>A run whose alice account is the implementor.</summary>
+        private static GameRun StaffRun(params string[] commandLine)
+        {
+            var run = new GameRun();
+            File.WriteAllText(Path.Combine(run.Folder, "selrovan-server.cfg"), "implementor = alice\n");
+            run.Start(commandLine);
+            return run;
+        }
+
+        [Fact]
+        public void AQuitKeepsTheBankAndTheWarLedgerForTheNextStart()
+        {
+            using var run = new GameRun(GameRun.Host);
+            MoveTo(run, 51002);
+            run.Player.Silver = 250;
+            run.Type("/deposit 100 silver");
+            Warscore.RecordKill(Kingdom.Tier, Kingdom.Kael, 10);
+            run.Stop();
+
+            run.Start(GameRun.Host);
+            run.Type("/balance");
+
+            Assert.Contains("Money: 1 gold, 0 silver", run.Screen);
+            Assert.Equal(150, run.Player.Silver);
+            Assert.Equal(1, Warscore.Of(Kingdom.Tier).Killed);
+        }
+
+        [Fact]
+        public void ALookAlikeAccountNameIsAlicesAccountAndAsksHerPassword()
+        {
+            using var run = new GameRun(GameRun.Host);
+            run.Stop();
+
+            string[] shouting = GameRun.Host.ToArray();
+            shouting[3] = "ALICE";
+            shouting[5] = "another1";
+            run.Start(shouting);
+
+            Assert.Null(NetworkClient.localPlayer);
+            Assert.Contains("Account name or password is incorrect.", run.Screen);
+        }
+
+        [Fact]
+        public void TheSpellsFindTheFixedObjectsAndCreaturesTheyMake()
+        {
+            string[] mage = GameRun.Host.ToArray();
+            mage[9] = "mage";
+            using var run = StaffRun(mage);
+            run.Type("/advance alice 50");
+            run.Type("/set skill alice all 100");
+            run.Player.Mana = run.Player.MaxMana = 1000;
+
+            run.Type("/cast create rose");
+            run.Frames(120);
+            run.Type("/cast servant");
+            run.Frames(600);
+
+            Assert.Contains(run.Player.Inventory, item => item.ToString() == "a red rose");
+            Assert.Contains(CharacterRegistry.Living, mob => mob.MobVnum == SummonedMobs.ServantVnum && mob.Master == run.Player);
+            Assert.True(ItemCatalog.TryGet(25, out ItemTemplate portal));
+            Assert.Equal(ItemType.Portal, portal.Type);
+            Assert.True(ItemCatalog.TryGet(BodyPartItems.BrainsVnum, out _));
+        }
+
+        [Fact]
+        public void AReportIsStampedUnknownWhenTheBuiltRulesAreNotThere()
+        {
+            using var run = new GameRun(GameRun.Host);
+
+            run.Type("/typo the sign is spelled wrong");
+
+            Assert.EndsWith("(unknown)", Assert.Single(run.Manager.Store.Reports.Load()).Build);
+        }
+    }
+}

@@ -263,6 +263,8 @@ namespace SelroVan.Net
                 MoneyItems.RegisterAll();
                 LightItems.RegisterAll();
                 CreationItems.RegisterAll();
+                BodyPartItems.RegisterAll();
+                SummonedMobs.RegisterAll();
                 // Ground and WorldRooms are static. They are cleared before loading, so a server
                 // restarted in the same process does not keep the last run's rooms or piles.
                 Ground.Clear();
@@ -304,6 +306,10 @@ namespace SelroVan.Net
 
                 // every inventory verb ends in one place, which tells exactly that character
                 InventoryChanged.Push = PushInventoryFor;
+
+                // the rules reach the world's people and things through Population
+                SelroVan.Rules.World.Population.Everyone = () => CharacterRegistry.Living;
+                SelroVan.Rules.World.Population.Items = LocatedItems;
 
                 CommandDispatcher.TopPlayers = TopPlayersFromStore;
 
@@ -1178,6 +1184,18 @@ namespace SelroVan.Net
             SendInventory(view.connectionToClient);
         }
 
+        /// <summary>
+        /// Every item on the ground and every item a living character carries, where it is.
+        /// </summary>
+        private static IEnumerable<SelroVan.Rules.World.LocatedItem> LocatedItems()
+        {
+            foreach (GroundItem lying in Ground.All)
+                yield return new SelroVan.Rules.World.LocatedItem { Item = lying.Item, X = lying.X, Y = lying.Y };
+            foreach (Character carrier in CharacterRegistry.Living)
+                foreach (Item item in carrier.Inventory)
+                    yield return new SelroVan.Rules.World.LocatedItem { Item = item, Carrier = carrier, X = carrier.X, Y = carrier.Y };
+        }
+
         private static Character CharacterFor(NetworkConnectionToClient conn)
         {
             // A connection with no identity has no character yet, for example while at character
@@ -1784,9 +1802,11 @@ namespace SelroVan.Net
             {
                 try
                 {
-                    built = File.GetLastWriteTimeUtc(
-                        Path.Combine(Application.dataPath, "Managed", "SelroVan.Rules.dll"))
-                        .ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+                    string rules = Path.Combine(Application.dataPath, "Managed", "SelroVan.Rules.dll");
+                    // A missing file reads as written in 1601 rather than throwing.
+                    built = File.Exists(rules)
+                        ? File.GetLastWriteTimeUtc(rules).ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture)
+                        : "unknown";
                 }
                 catch (Exception)
                 {
@@ -2209,6 +2229,8 @@ namespace SelroVan.Net
             Banks.Clear();
 
             InventoryChanged.Push = null;
+            SelroVan.Rules.World.Population.Everyone = null;
+            SelroVan.Rules.World.Population.Items = null;
             CharacterRegistry.Clear();
             CharacterView.ForgetAllLabels();
 
@@ -2225,11 +2247,12 @@ namespace SelroVan.Net
         public override void OnApplicationQuit()
         {
             // Saves run only while the server is active. After a normal StopServer the store is
-            // already closed, and the writes below do nothing.
+            // already closed, and the writes below do nothing. The store is closed after the base
+            // call, which stops the server, so the shutdown save still finds it open.
             if (NetworkServer.active) SaveAllOnline("quit");
             WriteReportPage();
-            CloseStore();
             base.OnApplicationQuit();
+            CloseStore();
         }
 
         /// <summary>

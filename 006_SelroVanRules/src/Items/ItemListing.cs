@@ -142,10 +142,9 @@ public static class ItemListing
         if ((template.ExtraFlags & ItemExtraFlags.Unglow) != 0) text.Append("(Black) ");
         if ((template.ExtraFlags & ItemExtraFlags.Hum) != 0) text.Append("(Humming) ");
 
-        // Reads the template's description, so an instance's override is not shown here; an empty
-        // one falls back to the keyword.
-        text.Append(!string.IsNullOrEmpty(template.ShortDescription)
-            ? template.ShortDescription
+        // An empty description falls back to the keyword.
+        text.Append(!string.IsNullOrEmpty(item.ShortDescription)
+            ? item.ShortDescription
             : template.Name);
         return text.ToString();
     }

@@ -3,7 +3,7 @@
 -- Timestamps are round-trip UTC text. Keys match the ON CONFLICT clauses of the store.
 
 CREATE TABLE accounts (
-    name          TEXT    NOT NULL PRIMARY KEY,
+    name          TEXT    NOT NULL COLLATE NOCASE PRIMARY KEY,
     password_hash TEXT    NOT NULL,
     created       TEXT    NOT NULL,
     last_login    TEXT    NOT NULL,

@@ -497,8 +497,8 @@ namespace SelroVan.Game
             // beside the destination's body.
             Vector3 to = destination.transform.position;
             // One unit to the side of the destination's body so the two are not stacked on the
-            // same spot; the spot is not checked for walkability.
-            Relocate(moved, to.x + 1f, to.y);
+            // same spot; Relocate finds the clear spot nearest to it.
+            Relocate(moved, to.x + 1f, to.y, foundTile: false);
             Announce(Near(result.Mover), result.Mover, string.Format(arriving, result.Mover.Name));
 
             // Only transfer and teleport tell the one moved who did it; goto moves the actor, who

@@ -4,15 +4,12 @@ using SelroVan.Rules.Groups;
 namespace SelroVan.Rules.Combat
 {
     /// <summary>
-    /// Who may fight whom. Kingdoms are at war with each other; within a kingdom the newest
-    /// players are left alone; staff and anyone standing in a safe room are out of reach; a
-    /// charmed follower will not turn on its master; and a blast spares the caster's own side.
+    /// Who may fight whom. Kingdoms are at war with each other; staff and anyone standing in a
+    /// safe room are out of reach; a charmed follower will not turn on its master; and a blast
+    /// spares the caster's own side.
     /// </summary>
     public static class Hostility
     {
-        /// <summary>Players of this level or below are not to be attacked by their own kingdom.</summary>
-        public const int NewbieLevel = 6;
-
         /// <summary>
         /// Players of two different kingdoms. Monsters, and anyone of no kingdom, are nobody's
         /// enemy.
@@ -41,13 +38,6 @@ namespace SelroVan.Rules.Combat
             if (ReferenceEquals(attacker.Master, victim) && Charming.IsCharmed(attacker)) return false;
 
             if (InSafeRoom(victim) || InSafeRoom(attacker)) return false;
-
-            // A kingdom's newest players are protected from their own kingdom.
-            if (!attacker.IsNpc && !victim.IsNpc
-                && attacker.Kingdom == victim.Kingdom && victim.Level <= NewbieLevel)
-            {
-                return false;
-            }
 
             return true;
         }

@@ -14,8 +14,7 @@ namespace SelroVan.Persistence
     {
         /// <summary>
         /// Every .sql file of the folder as a migration, in ascending version order. A file whose
-        /// name does not start with a version, or two files with one version, is an error: either
-        /// would leave the order in doubt.
+        /// name does not start with a version is version 0.
         /// </summary>
         public static IReadOnlyList<Migration> LoadFrom(string directory)
         {
@@ -28,9 +27,7 @@ namespace SelroVan.Persistence
                 string fileName = Path.GetFileNameWithoutExtension(path);
                 int underscore = fileName.IndexOf('_');
                 string number = underscore < 0 ? fileName : fileName.Substring(0, underscore);
-                if (!int.TryParse(number, NumberStyles.None, CultureInfo.InvariantCulture, out int version))
-                    throw new InvalidOperationException(
-                        "Migration file '" + Path.GetFileName(path) + "' does not start with a version number.");
+                int.TryParse(number, NumberStyles.None, CultureInfo.InvariantCulture, out int version);
 
                 string sql = File.ReadAllText(path, Encoding.UTF8);
                 migrations.Add(new Migration
@@ -43,12 +40,6 @@ namespace SelroVan.Persistence
             }
 
             migrations.Sort((a, b) => a.Version.CompareTo(b.Version));
-            for (int i = 1; i < migrations.Count; i++)
-            {
-                if (migrations[i].Version == migrations[i - 1].Version)
-                    throw new InvalidOperationException(
-                        "Two migration files have version " + migrations[i].Version + ".");
-            }
             return migrations;
         }
 

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using Mirror;
+using SelroVan.Game;
 using SelroVan.Rules;
 using SelroVan.Rules.Areas;
 using SelroVan.Rules.Combat;
@@ -104,23 +107,28 @@ namespace SelroVan.Tests
         [Fact]
         public void WakeReachesOnlyASleeperInTheSameRoom()
         {
-            WorldRooms.Register(AreaReader.Read(LookArea, "look.are"));
-            Assert.True(WorldRooms.TryCentreOf(990400, out (float, float) here));
-            Assert.True(WorldRooms.TryCentreOf(990401, out (float, float) annex));
-            Character waker = new Character { Name = "Waker", X = here.Item1, Y = here.Item2 };
-            Character dozer = new Character { Name = "Dozer", X = annex.Item1, Y = annex.Item2, Position = Position.Sleeping };
-            SelroVan.Rules.World.Population.Everyone = () => new[] { waker, dozer };
-            try
-            {
-                Assert.Equal("They aren't here.", PositionVerbs.Wake(waker, "dozer").Actor);
-                dozer.X = here.Item1;
-                dozer.Y = here.Item2;
-                Assert.Equal("You wake Dozer.", PositionVerbs.Wake(waker, "dozer").Actor);
-            }
-            finally
-            {
-                SelroVan.Rules.World.Population.Everyone = null;
-            }
+            using var run = new GameRun(GameRun.Host);
+            CharacterRegistry.Living.Single(mob => mob.MobVnum == 51000).Position = Position.Sleeping;
+
+            run.Type("/wake maren");
+            Assert.Contains("They aren't here.", run.Screen);
+            Assert.True(WorldRooms.TryCentreOf(51001, out (float X, float Y) shop));
+            CommandDispatcher.Relocate(NetworkClient.localPlayer.GetComponent<CharacterView>(), shop.X, shop.Y);
+            run.Type("/wake maren");
+            Assert.Contains("You wake Maren the trader.", run.Screen);
+        }
+
+        [Fact]
+        public void DroppedCoinsAreListedByTheirCount()
+        {
+            using var run = new GameRun(GameRun.Host);
+            run.Player.Silver = 25;
+
+            run.Type("/drop 10 silver");
+            run.Type("/look");
+
+            Assert.Contains("     10 silver coins", run.Screen);
+            Assert.DoesNotContain("%d", run.Screen);
         }
 
         /// <summary>Dice that always roll their top.</summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using SelroVan.Rules;
 using SelroVan.Rules.Admin;
 using SelroVan.Rules.Areas;
+using SelroVan.Rules.Combat;
 using SelroVan.Rules.Flags;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Npc;
@@ -9,7 +10,7 @@ using Xunit;
 
 namespace SelroVan.Tests
 {
-    /// <summary>The slips issue 5 names, each held to the result the callers expect.</summary>
+    /// <summary>Slips in the rules, each held to the result the callers expect.</summary>
     public class RulesSlipTests
     {
         private const string Area =
@@ -64,6 +65,15 @@ namespace SelroVan.Tests
             List<string> found = InspectVerbs.FindObjects("sword");
 
             Assert.Contains(found, line => line.Contains("a gleaming blade"));
+        }
+
+        [Fact]
+        public void ANewPlayerMayBeAttackedByItsOwnKingdom()
+        {
+            Character attacker = new Character { Name = "Attacker", Kingdom = Kingdom.Tier, Level = 3 };
+            Character victim = new Character { Name = "Victim", Kingdom = Kingdom.Tier, Level = 3, Health = 20 };
+
+            Assert.True(Hostility.CanAttack(attacker, victim));
         }
 
         [Fact]

@@ -59,6 +59,17 @@ namespace SelroVan.Tests
         }
 
         [Fact]
+        public void AMigrationFileWithoutAVersionInItsNameIsStillApplied()
+        {
+            string copy = Path.Combine(folder, "migrations");
+            Directory.CreateDirectory(copy);
+            File.Copy(Path.Combine(ShippedMigrations(), "0001_initial.sql"), Path.Combine(copy, "0001_initial.sql"));
+            File.WriteAllText(Path.Combine(copy, "extra.sql"), "CREATE TABLE extra (id INTEGER);\n");
+            using (var other = new SqliteStore(Path.Combine(folder, "other.db"), copy))
+                Assert.Equal(2, other.Migrate());
+        }
+
+        [Fact]
         public void AnAccountSavesAndLoads()
         {
             var created = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc);

@@ -64,6 +64,24 @@ namespace SelroVan.Tests
         }
 
         [Fact]
+        public void GotoLandsInsideTheRoomWhenTheSpotBesideTheTargetIsNoRoom()
+        {
+            using var run = StaffRun(GameRun.Host);
+            CharacterView maren = CharacterRegistry.All.Single(view => view.Character != null && view.Character.MobVnum == 51000);
+            Assert.True(WorldRooms.TryCentreOf(51001, out (float X, float Y) centre));
+            // Maren at the east edge of the Trading Post, so a step east of her is no room.
+            float x = centre.X;
+            while (WorldRooms.TryRoomAt(x + 0.25f, centre.Y, out int inside) && inside == 51001) x += 0.25f;
+            CommandDispatcher.Relocate(maren, x - 0.5f, centre.Y);
+            run.Frames(1);
+
+            run.Type("/goto maren");
+
+            Assert.True(WorldRooms.TryRoomAt(run.Player.X, run.Player.Y, out int landed));
+            Assert.Equal(51001, landed);
+        }
+
+        [Fact]
         public void TheSpellsFindTheFixedObjectsAndCreaturesTheyMake()
         {
             string[] mage = GameRun.Host.ToArray();

@@ -263,6 +263,8 @@ namespace SelroVan.Net
                 MoneyItems.RegisterAll();
                 LightItems.RegisterAll();
                 CreationItems.RegisterAll();
+                BodyPartItems.RegisterAll();
+                SummonedMobs.RegisterAll();
                 // Ground and WorldRooms are static. They are cleared before loading, so a server
                 // restarted in the same process does not keep the last run's rooms or piles.
                 Ground.Clear();
@@ -276,6 +278,30 @@ namespace SelroVan.Net
                 // A null Failures list is treated as empty.
                 foreach (string failure in areaLoaded.Failures ?? new List<string>())
                     UnityEngine.Debug.LogWarning("[SelroVan] Area load: " + failure);
+
+                // The rooms bound the walk grid: each area's map is painted where its rooms were
+                // placed, then the saved masks and scenery are read in before the first spawn.
+                if (WorldGrid.Active != null)
+                {
+                    WorldGrid.Active.Areas.Clear();
+                    foreach (string path in Directory.Exists(AreasDirectory()) ? Directory.GetFiles(AreasDirectory(), AreaLoader.Pattern) : new string[0])
+                    {
+                        try
+                        {
+                            AreaFile area = AreaReader.Read(File.ReadAllText(path), Path.GetFileName(path));
+                            AreaExclusions.Apply(area);
+                            if (!AreaLibraries.IsLibrary(area.FileName))
+                                WorldGrid.Active.Areas.Add(WorldMap.Build(area, RoomLayout.Build(area), WorldMap.DefaultRoomSize));
+                        }
+                        catch (Exception)
+                        {
+                            // The area load has already reported a file that cannot be read.
+                        }
+                    }
+                    WorldGrid.Active.Rebuild();
+                }
+                if (MaskPainter.Active != null && Directory.Exists(AreasDirectory()))
+                    MaskPainter.Active.Reload();
 
                 // The store is opened after the area load, so a failure in the area load never
                 // leaves a store open. Any failure from here on reaches the catch, which closes
@@ -304,6 +330,10 @@ namespace SelroVan.Net
 
                 // every inventory verb ends in one place, which tells exactly that character
                 InventoryChanged.Push = PushInventoryFor;
+
+                // the rules reach the world's people and things through Population
+                SelroVan.Rules.World.Population.Everyone = () => CharacterRegistry.Living;
+                SelroVan.Rules.World.Population.Items = LocatedItems;
 
                 CommandDispatcher.TopPlayers = TopPlayersFromStore;
 
@@ -1178,6 +1208,18 @@ namespace SelroVan.Net
             SendInventory(view.connectionToClient);
         }
 
+        /// <summary>
+        /// Every item on the ground and every item a living character carries, where it is.
+        /// </summary>
+        private static IEnumerable<SelroVan.Rules.World.LocatedItem> LocatedItems()
+        {
+            foreach (GroundItem lying in Ground.All)
+                yield return new SelroVan.Rules.World.LocatedItem { Item = lying.Item, X = lying.X, Y = lying.Y };
+            foreach (Character carrier in CharacterRegistry.Living)
+                foreach (Item item in carrier.Inventory)
+                    yield return new SelroVan.Rules.World.LocatedItem { Item = item, Carrier = carrier, X = carrier.X, Y = carrier.Y };
+        }
+
         private static Character CharacterFor(NetworkConnectionToClient conn)
         {
             // A connection with no identity has no character yet, for example while at character
@@ -1784,9 +1826,11 @@ namespace SelroVan.Net
             {
                 try
                 {
-                    built = File.GetLastWriteTimeUtc(
-                        Path.Combine(Application.dataPath, "Managed", "SelroVan.Rules.dll"))
-                        .ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+                    string rules = Path.Combine(Application.dataPath, "Managed", "SelroVan.Rules.dll");
+                    // A missing file reads as written in 1601 rather than throwing.
+                    built = File.Exists(rules)
+                        ? File.GetLastWriteTimeUtc(rules).ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture)
+                        : "unknown";
                 }
                 catch (Exception)
                 {
@@ -2209,6 +2253,8 @@ namespace SelroVan.Net
             Banks.Clear();
 
             InventoryChanged.Push = null;
+            SelroVan.Rules.World.Population.Everyone = null;
+            SelroVan.Rules.World.Population.Items = null;
             CharacterRegistry.Clear();
             CharacterView.ForgetAllLabels();
 
@@ -2225,11 +2271,12 @@ namespace SelroVan.Net
         public override void OnApplicationQuit()
         {
             // Saves run only while the server is active. After a normal StopServer the store is
-            // already closed, and the writes below do nothing.
+            // already closed, and the writes below do nothing. The store is closed after the base
+            // call, which stops the server, so the shutdown save still finds it open.
             if (NetworkServer.active) SaveAllOnline("quit");
             WriteReportPage();
-            CloseStore();
             base.OnApplicationQuit();
+            CloseStore();
         }
 
         /// <summary>

@@ -1,12 +1,16 @@
 // Stand-in for the Unity engine, written from this tree's callers: the start program's scene, the
 // objects the game's scene would hold. The engine reads them from the scene file; here they are
 // made in code.
+using System;
+using System.Collections.Generic;
 using Mirror;
 using SelroVan.Game;
 using SelroVan.Net;
+using SelroVan.Rules.Items;
 using SelroVan.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Tilemaps;
 
 namespace UnityPlayer
 {
@@ -40,11 +44,13 @@ namespace UnityPlayer
             camera.AddComponent<Camera>();
 
             camera.AddComponent<CameraFollow>();
+            camera.AddComponent<PhoneWorldFrame>();
 
             new GameObject("EventSystem", typeof(EventSystem));
 
             // The prefabs: the player's body, the body every mobile and bot is given, and the
-            // networked objects for ground piles and scenery.
+            // networked objects for ground piles and scenery. Their renderers draw blank
+            // placeholders of the art's size: a figure 32 by 48 pixels, an item or a piece 32 square.
             GameObject player = Prefab(prefabs, "Player");
             player.AddComponent<NetworkIdentity>();
             player.AddComponent<CharacterView>();
@@ -56,6 +62,7 @@ namespace UnityPlayer
             player.AddComponent<ShopInput>();
             player.AddComponent<WorldEditInput>();
             player.AddComponent<CharacterSprite>();
+            player.GetComponent<SpriteRenderer>().sprite = Placeholder(32, 48);
 
             GameObject mob = Prefab(prefabs, "Mob");
             mob.AddComponent<NetworkIdentity>();
@@ -63,17 +70,18 @@ namespace UnityPlayer
             mob.AddComponent<NetworkTransformBase>();
             mob.AddComponent<NpcBehaviour>();
             mob.AddComponent<CharacterSprite>();
+            mob.GetComponent<SpriteRenderer>().sprite = Placeholder(32, 48);
 
             GameObject groundItem = Prefab(prefabs, "Ground Item");
             groundItem.AddComponent<NetworkIdentity>();
             groundItem.AddComponent<GroundItemTag>();
             groundItem.AddComponent<GroundItemArt>();
-            groundItem.AddComponent<SpriteRenderer>();
+            groundItem.AddComponent<SpriteRenderer>().sprite = Placeholder(32, 32);
 
             GameObject decor = Prefab(prefabs, "Decor");
             decor.AddComponent<NetworkIdentity>();
             decor.AddComponent<DecorView>();
-            decor.AddComponent<SpriteRenderer>();
+            decor.AddComponent<SpriteRenderer>().sprite = Placeholder(32, 32);
 
             // The world the server runs: the grid the crossroads area is placed on, combat, the
             // ground and the scenery, and the watchers over rooms, portals and stairs.
@@ -86,6 +94,26 @@ namespace UnityPlayer
             world.AddComponent<MobGreeter>();
             world.AddComponent<PortalWatcher>();
             world.AddComponent<StairwellWatcher>();
+
+            // The art libraries, with blank placeholder art: the one piece of scenery the world
+            // editor places (with no art of its own, its swatch shows its key and a placed piece
+            // keeps the decor prefab's sprite), an icon for every kind of item, the ground's
+            // tilemap, and the projectiles skills fire.
+            var art = new GameObject("Art");
+            Sprite blank = Placeholder(32, 32);
+            art.AddComponent<DecorArtLibrary>().SetArt(new[]
+            {
+                new DecorArtLibrary.Entry { key = "ruins.arch.temple", tab = "Temple ruins" },
+            });
+            var icons = new List<ItemArtLibrary.Entry>();
+            foreach (string type in Enum.GetNames(typeof(ItemType)))
+                icons.Add(new ItemArtLibrary.Entry { key = type.ToLowerInvariant(), sprite = blank });
+            art.AddComponent<ItemArtLibrary>().SetArt(icons.ToArray());
+            art.AddComponent<TileLibrary>().Ground = new GameObject("Ground").AddComponent<Tilemap>();
+            art.AddComponent<ProjectileLayer>().SetArt(new[]
+            {
+                new ProjectileLayer.ProjectileArt { key = ProjectileLayer.DefaultKey, sprite = blank },
+            });
 
             // The network manager with its transport, authenticator and interest management.
             var network = new GameObject("NetworkManager");
@@ -111,6 +139,16 @@ namespace UnityPlayer
             var prefab = new GameObject(name);
             prefab.transform.SetParent(prefabs, false);
             return prefab;
+        }
+
+        /// <summary>
+        /// A blank sprite in place of art, the size in pixels the art would have at the game's 32
+        /// pixels a world unit, centred on its object.
+        /// </summary>
+        private static Sprite Placeholder(int width, int height)
+        {
+            var texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
+            return Sprite.Create(texture, new Rect(0f, 0f, width, height), new Vector2(0.5f, 0.5f), 32f);
         }
     }
 }

@@ -18,14 +18,14 @@ namespace SelroVan.Tests
     /// </summary>
     public sealed class GameTests
     {
-        /// <summary>Moves the player's body to just beside the point.</summary>
-        private static void StandBeside(float x, float y) =>
-            NetworkClient.localPlayer.GetComponent<CharacterMovement>().Teleport(x + 1f, y);
+        /// <summary>Moves the player's body to the point.</summary>
+        private static void StandBy(float x, float y) =>
+            NetworkClient.localPlayer.GetComponent<CharacterMovement>().Teleport(x, y);
 
-        private static void StandBeside(Character mob)
+        private static void StandBy(Character mob)
         {
             Vector3 at = CharacterRegistry.ViewFor(mob).transform.position;
-            StandBeside(at.x, at.y);
+            StandBy(at.x, at.y);
         }
 
         /// <summary>Maren, the trader the area's resets put in the trading post.</summary>
@@ -39,7 +39,7 @@ namespace SelroVan.Tests
         {
             using var run = new GameRun(GameRun.Host);
             GroundItem torch = Lying(51003);
-            StandBeside(torch.X, torch.Y);
+            StandBy(torch.X, torch.Y);
 
             run.Type("/get torch");
             Assert.Contains(torch.Item, run.Player.Inventory);
@@ -94,7 +94,7 @@ namespace SelroVan.Tests
             run.Player.Silver = 50;
             Item torch = ItemCatalog.Create(51003);
             run.Player.Inventory.Add(torch);
-            StandBeside(Maren);
+            StandBy(Maren);
 
             run.Type("/list");
             Assert.Contains("a loaf of bread", run.Screen);
@@ -114,7 +114,7 @@ namespace SelroVan.Tests
             using var run = new GameRun(GameRun.Host);
             // The shipped world has no trainer: the trader is made one.
             Maren.ActFlags |= ActFlags.Train;
-            StandBeside(Maren);
+            StandBy(Maren);
             run.Player.Trains = 1;
             int before = run.Player.MaxHealth;
 
@@ -134,7 +134,7 @@ namespace SelroVan.Tests
             Item bread = ItemCatalog.Create(51002);
             run.Player.Inventory.Add(bread);
             GroundItem fountain = Lying(51004);
-            StandBeside(fountain.X, fountain.Y);
+            StandBy(fountain.X, fountain.Y);
 
             run.Type("/eat bread");
             run.Type("/drink fountain");

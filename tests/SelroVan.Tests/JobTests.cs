@@ -21,17 +21,18 @@ namespace SelroVan.Tests
         private static Character First(int vnum) =>
             CharacterRegistry.Living.First(character => character.MobVnum == vnum);
 
-        /// <summary>Moves the player's body beside the mobile.</summary>
-        private static void StandBeside(Character mob)
+        /// <summary>Moves the player's body to where the mobile stands.</summary>
+        private static void StandBy(Character mob)
         {
             Vector3 at = CharacterRegistry.ViewFor(mob).transform.position;
-            NetworkClient.localPlayer.GetComponent<CharacterMovement>().Teleport(at.x + 1f, at.y);
+            NetworkClient.localPlayer.GetComponent<CharacterMovement>().Teleport(at.x, at.y);
         }
 
-        /// <summary>Beside the mobile, the space key attacks it; frames run until it is dead.</summary>
+        /// <summary>Selected as a click selects it, the space key attacks the mobile; frames run until it is dead.</summary>
         private static void Kill(GameRun run, Character mob)
         {
-            StandBeside(mob);
+            StandBy(mob);
+            NetworkClient.localPlayer.GetComponent<PlayerCombatInput>().CmdSelectTarget(CharacterRegistry.ViewFor(mob).netIdentity);
             StandInDevices.PressKey("space", 0f);
             for (int i = 0; i < 2000 && !mob.IsDead; i++) run.Frames(1);
             run.Frames(3);
@@ -88,7 +89,7 @@ namespace SelroVan.Tests
             run.Player.Mana = run.Player.MaxMana = 1000;
             run.Player.Skills.Set("charm person", 100);
             Character rabbit = First(51001);
-            StandBeside(rabbit);
+            StandBy(rabbit);
             // As a click on it does, the rabbit is selected.
             NetworkClient.localPlayer.GetComponent<PlayerCombatInput>().CmdSelectTarget(CharacterRegistry.ViewFor(rabbit).netIdentity);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SelroVan.Rules;
+using SelroVan.Rules.Areas;
 using SelroVan.Rules.Combat;
 using SelroVan.Rules.Groups;
 using SelroVan.Rules.Items;
@@ -850,6 +851,9 @@ namespace SelroVan.Game
         {
             if (victim == null) return;
 
+            // Whoever dies or is purged stops following, and whoever followed them stops too.
+            Following.Died(victim, CharacterRegistry.Living);
+
             // Removed again here because Extract is the common end of both Slay and OnKilled.
             nextRoundAt.Remove(victim);
             nextRegenAt.Remove(victim);
@@ -887,17 +891,42 @@ namespace SelroVan.Game
             }
         }
 
-        /// <summary>Puts the victim's corpse on the ground where they fell.</summary>
+        /// <summary>
+        /// The death cry sounds, and the victim's corpse is put on the ground where they fell.
+        /// </summary>
         private void LeaveCorpse(Character killer, Character victim, CharacterView victimView)
         {
             if (victim == null) return;
 
-            Item corpse = Corpse.Make(victim, killer, Random);
-            if (corpse == null) return;
-
             // Without a view the corpse falls at the world origin.
             Vector3 where = victimView != null ? victimView.transform.position : Vector3.zero;
+            SoundDeathCry(killer, victim, where);
+
+            Item corpse = Corpse.Make(victim, killer, Random);
+            if (corpse == null) return;
             Ground.Put(corpse, where.x, where.y);
+        }
+
+        /// <summary>
+        /// The victim's death cry: those near hear its line, those in the rooms its exits lead to
+        /// hear the far-off one, and a body part it leaves falls where the victim fell.
+        /// </summary>
+        private void SoundDeathCry(Character killer, Character victim, Vector3 where)
+        {
+            DeathCry.Result cry = DeathCry.Cry(victim, killer, Random);
+            CommandDispatcher.Announce(CommandDispatcher.Near(victim), victim, cry.ToRoom);
+            if (cry.Part != null) Ground.Put(cry.Part, where.x, where.y);
+
+            if (!WorldRooms.TryRoomAt(where.x, where.y, out int here)
+                || !WorldRooms.TryDescribe(here, out RoomData room)) return;
+            var beside = new HashSet<int>();
+            foreach (ExitData exit in room.Exits)
+                if (exit != null && exit.ToVnum != here) beside.Add(exit.ToVnum);
+            var farOff = new List<Character>();
+            foreach (Character listener in CharacterRegistry.Living)
+                if (WorldRooms.TryRoomAt(listener.X, listener.Y, out int there) && beside.Contains(there))
+                    farOff.Add(listener);
+            CommandDispatcher.Announce(farOff, victim, cry.FarOff);
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using SelroVan.Rules.Combat;
 using SelroVan.Rules.Groups;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Messaging;
+using SelroVan.Rules.Npc;
 using SelroVan.Rules.Progression;
 using Mirror;
 using UnityEngine;
@@ -496,6 +497,9 @@ namespace SelroVan.Game
             // SetFighting may refuse, in which case no fight is joined and nothing is pushed.
             if (!CombatState.SetFighting(attacker, target, -1)) return false;
 
+            // A player starting a fight with a mobile sets off its kill program.
+            if (!attacker.IsNpc) MobProgService.Fire(target, MobTrigger.Kill, attacker);
+
             // No message of its own: the next round opens the exchange, and a
             // line here would be a duplicate before it.
             attackerView.PushProjection();
@@ -892,7 +896,8 @@ namespace SelroVan.Game
         }
 
         /// <summary>
-        /// The death cry sounds, and the victim's corpse is put on the ground where they fell.
+        /// A dying mobile's death program runs, the death cry sounds, and the victim's corpse
+        /// is put on the ground where they fell.
         /// </summary>
         private void LeaveCorpse(Character killer, Character victim, CharacterView victimView)
         {
@@ -900,6 +905,7 @@ namespace SelroVan.Game
 
             // Without a view the corpse falls at the world origin.
             Vector3 where = victimView != null ? victimView.transform.position : Vector3.zero;
+            MobProgService.Fire(victim, MobTrigger.Death, killer);
             SoundDeathCry(killer, victim, where);
 
             Item corpse = Corpse.Make(victim, killer, Random);
@@ -1006,6 +1012,11 @@ namespace SelroVan.Game
             Retaliate(victimView: targetView, attackerView: attackerView);
             CheckFlee(targetView, round.TotalDamage);
             CallForHelp(attackerView, targetView);
+
+            // A fighting mobile runs its fight program each round, and its hit-point program
+            // when that did not run.
+            if (!MobProgService.Fire(attacker, MobTrigger.Fight, target))
+                MobProgService.Fire(attacker, MobTrigger.HitPointCount, target);
         }
 
         /// <summary>

@@ -13,6 +13,10 @@ namespace SelroVan.Game
     /// and its greet-all program otherwise.
     ///
     /// A mobile arrives: its own entry program fires.
+    ///
+    /// A player leaves by a side of a room: every living mobile in that
+    /// room with programs fires its exit program for that side if it can
+    /// see them, and its exit-all program otherwise.
     /// </summary>
     [AddComponentMenu("SelroVan/Mob Greeter")]
     public class MobGreeter : MonoBehaviour
@@ -21,8 +25,8 @@ namespace SelroVan.Game
         /// Subscribing in OnEnable and unsubscribing in OnDisable keeps a disabled or destroyed
         /// greeter from still hearing a static event, and from greeting twice after re-enabling.
         /// </summary>
-        private void OnEnable() { RoomTransitions.Entered += Greet; }
-        private void OnDisable() { RoomTransitions.Entered -= Greet; }
+        private void OnEnable() { RoomTransitions.Entered += Greet; RoomTransitions.Left += Farewell; }
+        private void OnDisable() { RoomTransitions.Entered -= Greet; RoomTransitions.Left -= Farewell; }
 
         private static void Greet(Character arriving, int room)
         {
@@ -62,6 +66,41 @@ namespace SelroVan.Game
                 else
                 {
                     MobProgService.Fire(mob, MobTrigger.GreetAll, arriving);
+                }
+            }
+        }
+
+        /// <summary>A player left one room for another: the exit programs of the room left.</summary>
+        private static void Farewell(Character leaving, int from, int to)
+        {
+            // Only a player leaving by one of the room's exits sets off exit programs; the side
+            // is the exit's door number, which the program's figure names.
+            if (leaving is null || leaving.IsNpc || !WorldRooms.TryDescribe(from, out RoomData left))
+            {
+                return;
+            }
+            int side = System.Array.FindIndex(left.Exits, exit => exit != null && exit.ToVnum == to);
+            if (side < 0)
+            {
+                return;
+            }
+
+            foreach (Character mob in CharacterRegistry.Living)
+            {
+                if (mob is null || !mob.IsNpc || !MobProgLibrary.Has(mob.MobVnum))
+                {
+                    continue;
+                }
+                if (!WorldRooms.TryRoomAt(mob.X, mob.Y, out int others) || others != from)
+                {
+                    continue;
+                }
+                // As with greeting, the exit program needs a mobile at its post that sees the
+                // player; the exit-all program is tried whenever that one did not run.
+                if (!(MobTriggers.HearsSpeech(mob) && Visible(mob, leaving)
+                      && MobProgService.Fire(mob, MobTrigger.Exit, leaving, amount: side)))
+                {
+                    MobProgService.Fire(mob, MobTrigger.ExitAll, leaving, amount: side);
                 }
             }
         }

@@ -50,15 +50,15 @@ namespace SelroVan.Game
 
         /// <summary>
         /// Try the trigger on one mobile.  Skipped silently for players,
-        /// dead mobiles and mobiles with no program at that trigger.  Only
-        /// the first program that fires runs.
+        /// dead mobiles (but for their death program) and mobiles with no
+        /// program at that trigger.  Only the first program that fires runs.
         /// </summary>
         public static bool Fire(Character mob, MobTrigger trigger,
                                 Character actor = null, Character victim = null,
                                 string heard = null, int amount = 0,
                                 Item given = null)
         {
-            if (mob is null || !mob.IsNpc || !mob.IsAlive)
+            if (mob is null || !mob.IsNpc || (!mob.IsAlive && trigger != MobTrigger.Death))
             {
                 return false;
             }

@@ -113,6 +113,17 @@ namespace SelroVan.Game
                 return;
             }
 
+            // A delay a program set counts down by pulses and runs the delay program when it runs
+            // out; on any other pulse the random program may run.
+            if (self.MobProgDelay > 0 && --self.MobProgDelay <= 0)
+            {
+                MobProgService.Fire(self, MobTrigger.Delay);
+            }
+            else
+            {
+                MobProgService.Fire(self, MobTrigger.Random);
+            }
+
             // Aggression comes first; a monster that aggresses does not also wander on that pulse.
             if (TryAggress(self, random))
             {

@@ -22,13 +22,20 @@ namespace SelroVan.Game
         /// </summary>
         public static event Action<Character, int> Entered;
 
+        /// <summary>
+        /// Someone walked out of a room into another.  Fired once per
+        /// crossing, before Entered, with the room left and the room entered.
+        /// </summary>
+        public static event Action<Character, int, int> Left;
+
         /// <summary>No room recorded yet.</summary>
         public const int Nowhere = int.MinValue;
 
-        /// <summary>Drops every listener of Entered.</summary>
+        /// <summary>Drops every listener of Entered and Left.</summary>
         public static void Clear()
         {
             Entered = null;
+            Left = null;
         }
 
         /// <summary>
@@ -68,6 +75,7 @@ namespace SelroVan.Game
             }
             if (raise)
             {
+                Left?.Invoke(character, previous, room);
                 Entered?.Invoke(character, room);
             }
         }

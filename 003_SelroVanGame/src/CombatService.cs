@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using SelroVan.Rules;
+using SelroVan.Rules.Areas;
 using SelroVan.Rules.Combat;
 using SelroVan.Rules.Groups;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Messaging;
+using SelroVan.Rules.Npc;
 using SelroVan.Rules.Progression;
 using Mirror;
 using UnityEngine;
@@ -495,6 +497,9 @@ namespace SelroVan.Game
             // SetFighting may refuse, in which case no fight is joined and nothing is pushed.
             if (!CombatState.SetFighting(attacker, target, -1)) return false;
 
+            // A player starting a fight with a mobile sets off its kill program.
+            if (!attacker.IsNpc) MobProgService.Fire(target, MobTrigger.Kill, attacker);
+
             // No message of its own: the next round opens the exchange, and a
             // line here would be a duplicate before it.
             attackerView.PushProjection();
@@ -850,6 +855,9 @@ namespace SelroVan.Game
         {
             if (victim == null) return;
 
+            // Whoever dies or is purged stops following, and whoever followed them stops too.
+            Following.Died(victim, CharacterRegistry.Living);
+
             // Removed again here because Extract is the common end of both Slay and OnKilled.
             nextRoundAt.Remove(victim);
             nextRegenAt.Remove(victim);
@@ -887,17 +895,44 @@ namespace SelroVan.Game
             }
         }
 
-        /// <summary>Puts the victim's corpse on the ground where they fell.</summary>
+        /// <summary>
+        /// A dying mobile's death program runs, the death cry sounds, and the victim's corpse
+        /// is put on the ground where they fell.
+        /// </summary>
         private void LeaveCorpse(Character killer, Character victim, CharacterView victimView)
         {
             if (victim == null) return;
 
-            Item corpse = Corpse.Make(victim, killer, Random);
-            if (corpse == null) return;
-
             // Without a view the corpse falls at the world origin.
             Vector3 where = victimView != null ? victimView.transform.position : Vector3.zero;
+            MobProgService.Fire(victim, MobTrigger.Death, killer);
+            SoundDeathCry(killer, victim, where);
+
+            Item corpse = Corpse.Make(victim, killer, Random);
+            if (corpse == null) return;
             Ground.Put(corpse, where.x, where.y);
+        }
+
+        /// <summary>
+        /// The victim's death cry: those near hear its line, those in the rooms its exits lead to
+        /// hear the far-off one, and a body part it leaves falls where the victim fell.
+        /// </summary>
+        private void SoundDeathCry(Character killer, Character victim, Vector3 where)
+        {
+            DeathCry.Result cry = DeathCry.Cry(victim, killer, Random);
+            CommandDispatcher.Announce(CommandDispatcher.Near(victim), victim, cry.ToRoom);
+            if (cry.Part != null) Ground.Put(cry.Part, where.x, where.y);
+
+            if (!WorldRooms.TryRoomAt(where.x, where.y, out int here)
+                || !WorldRooms.TryDescribe(here, out RoomData room)) return;
+            var beside = new HashSet<int>();
+            foreach (ExitData exit in room.Exits)
+                if (exit != null && exit.ToVnum != here) beside.Add(exit.ToVnum);
+            var farOff = new List<Character>();
+            foreach (Character listener in CharacterRegistry.Living)
+                if (WorldRooms.TryRoomAt(listener.X, listener.Y, out int there) && beside.Contains(there))
+                    farOff.Add(listener);
+            CommandDispatcher.Announce(farOff, victim, cry.FarOff);
         }
 
         /// <summary>
@@ -977,6 +1012,11 @@ namespace SelroVan.Game
             Retaliate(victimView: targetView, attackerView: attackerView);
             CheckFlee(targetView, round.TotalDamage);
             CallForHelp(attackerView, targetView);
+
+            // A fighting mobile runs its fight program each round, and its hit-point program
+            // when that did not run.
+            if (!MobProgService.Fire(attacker, MobTrigger.Fight, target))
+                MobProgService.Fire(attacker, MobTrigger.HitPointCount, target);
         }
 
         /// <summary>

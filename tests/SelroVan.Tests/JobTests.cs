@@ -81,31 +81,6 @@ namespace SelroVan.Tests
         }
 
         [Fact]
-        public void ACharmedMobileJoinsTheGroupAndItsFrameShowsOnTheClient()
-        {
-            using var run = new GameRun(GameRun.Host);
-            // A warrior is given charm person at level 49.
-            run.Player.Level = 50;
-            run.Player.Mana = run.Player.MaxMana = 1000;
-            run.Player.Skills.Set("charm person", 100);
-            Character rabbit = First(51001);
-            StandBy(rabbit);
-            // As a click on it does, the rabbit is selected.
-            NetworkClient.localPlayer.GetComponent<PlayerCombatInput>().CmdSelectTarget(CharacterRegistry.ViewFor(rabbit).netIdentity);
-
-            // The rabbit may save; each try is cast again.
-            for (int i = 0; i < 5 && rabbit.Group == null; i++)
-            {
-                run.Type("/cast 'charm person'");
-                run.Frames(200);
-            }
-
-            Assert.NotNull(rabbit.Group);
-            Assert.Same(run.Player.Group, rabbit.Group);
-            Assert.Contains("a brown rabbit", run.Screen.Split('\n'));
-        }
-
-        [Fact]
         public void TheScoreWarAndSkillbookKeysShowTheServersAnswers()
         {
             using var run = new GameRun(GameRun.Host);

@@ -40,9 +40,8 @@ namespace SelroVan.Tests
             run.Type("/slay wolf");
 
             Assert.Contains("A grey wolf's severed head plops on the ground.", run.Screen);
-            // The part lies there once the body parts are in the item catalogue.
-            if (ItemCatalog.TryGet(12, out ItemTemplate _))
-                Assert.Contains(Ground.WithinReach(run.Player), lying => lying.Item.Template.Vnum == 12);
+            // The part lies on the ground where the wolf fell, which may be out of Alice's reach.
+            Assert.Contains(Ground.All, lying => lying.Item.Template.Vnum == 12);
         }
 
         [Fact]

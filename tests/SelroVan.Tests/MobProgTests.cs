@@ -28,12 +28,15 @@ namespace SelroVan.Tests
             "#9902\nmob echo The sentry staggers.\n~\n#9903\nmob echo A horn answers from the walls.\n~\n" +
             "#9904\nmob gecho The sentry calls after $n.\n~\n#0\n\n#$\n";
 
-        /// <summary>Dice at the bottom of every range, so every blow misses and a fight lasts.</summary>
+        /// <summary>
+        /// Dice at the bottom of every range, so every blow misses and a fight lasts, and bits that
+        /// never let an idle mobile wander off.
+        /// </summary>
         private sealed class LowDice : IRandomSource
         {
             public int Range(int fromInclusive, int toInclusive) => fromInclusive;
             public int Percent() => 50;
-            public int Bits(int count) => 0;
+            public int Bits(int count) => 1;
         }
 
         private readonly GameRun run = new GameRun();
@@ -99,6 +102,8 @@ namespace SelroVan.Tests
         public void AttackingTheSentrySetsOffItsKillProgramThenItsHitPointAndDelayPrograms()
         {
             run.Type("/load mob 9900");
+            // The sentry stays within reach until its first blow makes it fight back.
+            CombatService.Active.Random = new LowDice();
             StandInDevices.PressKey("space", 0f);
             FramesUntil(600, "The sentry shouts: to arms, Alice!", "The sentry staggers.", "A horn answers from the walls.");
 

@@ -2173,6 +2173,14 @@ namespace SelroVan.Net
             // A missing prefab or mobile returns false, so the caller does not count a body.
             if (prefab == null || pending.Mobile == null) return false;
 
+            // A body scattered onto a room's wall stands on the nearest clear spot instead.
+            if (WorldGrid.Active != null && SelroVan.Rules.Movement.Placement.TryClearNear(WorldGrid.Active.Grid,
+                    pending.X, pending.Y, out pending.X, out pending.Y, SelroVan.Rules.Movement.Footprint.RadiusOf(pending.Mobile)))
+            {
+                pending.Mobile.X = pending.X;
+                pending.Mobile.Y = pending.Y;
+            }
+
             var go = UnityEngine.Object.Instantiate(prefab, new Vector3(pending.X, pending.Y, 0f), Quaternion.identity);
             go.name = pending.Mobile.Name;
 

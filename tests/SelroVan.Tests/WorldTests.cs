@@ -28,6 +28,15 @@ namespace SelroVan.Tests
         }
 
         [Fact]
+        public void EveryMobileTheResetsPlaceStandsClearOfTheWalls()
+        {
+            using var run = new GameRun("--server");
+
+            foreach (CharacterView view in CharacterRegistry.All)
+                Assert.True(WorldGrid.Active.Grid.IsAreaClear(view.Character.X, view.Character.Y, Footprint.RadiusOf(view.Character)), view.Character.Name);
+        }
+
+        [Fact]
         public void SavedSceneryAndMasksAreInTheWorldFromTheStart()
         {
             using var run = Started(Props, staff: false);

@@ -16,9 +16,7 @@ namespace SelroVan.Tests
         [Fact]
         public void LeftClickOnAMobileInTheWorldSelectsIt()
         {
-            using var run = new GameRun();
-            File.WriteAllText(Path.Combine(run.Folder, "selrovan-server.cfg"), "implementor = alice\n");
-            run.Start(GameRun.Host);
+            using var run = GameRun.Staff(GameRun.Host);
             run.Type("/transfer wolf");
             run.Frames(60);
 

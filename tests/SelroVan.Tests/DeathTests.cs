@@ -23,10 +23,7 @@ namespace SelroVan.Tests
         /// <summary>A host whose account is the implementor's, so its character has the staff commands.</summary>
         private static GameRun Staff(string character, string className)
         {
-            var run = new GameRun();
-            File.WriteAllText(Path.Combine(run.Folder, "selrovan-server.cfg"), "implementor = alice\n");
-            run.Start("--host", "--autologin", "--account", "alice", "--password", "secret1",
-                      "--character", character, "--class", className, "--race", "tieran human");
+            GameRun run = GameRun.Staff(GameRun.HostAs(character, className));
             CombatService.Active.Random = new FixedDice();
             return run;
         }

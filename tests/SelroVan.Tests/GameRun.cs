@@ -26,6 +26,19 @@ namespace SelroVan.Tests
             "--character", "Alice", "--class", "warrior", "--race", "tieran human",
         };
 
+        /// <summary>The host's command line for another character of alice's, created with the class.</summary>
+        public static string[] HostAs(string character, string className) =>
+            Host.Take(6).Concat(new[] { "--character", character, "--class", className, "--race", "tieran human" }).ToArray();
+
+        /// <summary>A run whose config names alice the implementor, started with the command line.</summary>
+        public static GameRun Staff(params string[] commandLine)
+        {
+            var run = new GameRun();
+            File.WriteAllText(Path.Combine(run.Folder, "selrovan-server.cfg"), "implementor = alice\n");
+            run.Start(commandLine);
+            return run;
+        }
+
         private readonly string previousDirectory = Directory.GetCurrentDirectory();
         private bool stopped;
 

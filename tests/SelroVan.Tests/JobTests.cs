@@ -136,9 +136,7 @@ namespace SelroVan.Tests
         [Fact]
         public void StaffLoadAMobileBesideThemAndAnObjectIntoTheirPack()
         {
-            using var run = new GameRun();
-            File.WriteAllText(Path.Combine(run.Folder, "selrovan-server.cfg"), "implementor = alice\n");
-            run.Start(GameRun.Host);
+            using var run = GameRun.Staff(GameRun.Host);
 
             run.Type("/load mob 51002");
             run.Type("/load obj 51003");

@@ -27,10 +27,7 @@ namespace SelroVan.Tests
         /// </summary>
         private static GameRun Staff()
         {
-            var run = new GameRun();
-            File.WriteAllText(Path.Combine(run.Folder, "selrovan-server.cfg"), "implementor = alice\n");
-            run.Start("--host", "--autologin", "--account", "alice", "--password", "secret1",
-                "--character", "Alice", "--class", "druid", "--race", "tieran human");
+            GameRun run = GameRun.Staff(GameRun.HostAs("Alice", "druid"));
             run.Type("/advance alice 50");
             run.Type("/set skill alice all 100");
             run.Player.Mana = run.Player.MaxMana = 5000;

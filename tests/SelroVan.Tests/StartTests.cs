@@ -21,15 +21,6 @@ namespace SelroVan.Tests
             run.Frames(1);
         }
 
-        /// <summary>A run whose alice account is the implementor.</summary>
-        private static GameRun StaffRun(params string[] commandLine)
-        {
-            var run = new GameRun();
-            File.WriteAllText(Path.Combine(run.Folder, "selrovan-server.cfg"), "implementor = alice\n");
-            run.Start(commandLine);
-            return run;
-        }
-
         [Fact]
         public void AQuitKeepsTheBankAndTheWarLedgerForTheNextStart()
         {
@@ -66,7 +57,7 @@ namespace SelroVan.Tests
         [Fact]
         public void GotoLandsInsideTheRoomWhenTheSpotBesideTheTargetIsNoRoom()
         {
-            using var run = StaffRun(GameRun.Host);
+            using var run = GameRun.Staff(GameRun.Host);
             CharacterView maren = CharacterRegistry.All.Single(view => view.Character != null && view.Character.MobVnum == 51000);
             Assert.True(WorldRooms.TryCentreOf(51001, out (float X, float Y) centre));
             // Maren at the east edge of the Trading Post, so a step east of her is no room.
@@ -84,9 +75,7 @@ namespace SelroVan.Tests
         [Fact]
         public void TheSpellsFindTheFixedObjectsAndCreaturesTheyMake()
         {
-            string[] mage = GameRun.Host.ToArray();
-            mage[9] = "mage";
-            using var run = StaffRun(mage);
+            using var run = GameRun.Staff(GameRun.HostAs("Alice", "mage"));
             run.Type("/advance alice 50");
             run.Type("/set skill alice all 100");
             run.Player.Mana = run.Player.MaxMana = 1000;

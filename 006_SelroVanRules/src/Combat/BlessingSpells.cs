@@ -49,43 +49,38 @@ namespace SelroVan.Rules.Combat
         /// <summary>A sixth of the level on hit and damage rolls, for a third of the level in ticks.</summary>
         private static SkillOutcome Frenzy(SkillAttempt attempt)
         {
-            SkillOutcome outcome = SkillOutcomes.New();
-            Character caster = attempt.User;
-            Character target = attempt.Target;
-            if (caster == null || target == null) return outcome;
-
-            int type = SpellTable.IndexOf(FrenzySkill);
-            if (Affects.IsAffected(target, type))
-            {
-                outcome.Messages.Add(To(caster, Act.Render(AlreadyFrenzied, caster, target, caster)));
-                return outcome;
-            }
-
-            Lay(target, type, attempt.Level, attempt.Level / 3, AffFlags.None,
+            return LayOnce(attempt, FrenzySkill, AlreadyFrenzied, HolyWrath, attempt.Level / 3,
                 (ApplyLocation.HitRoll, attempt.Level / 6), (ApplyLocation.DamRoll, attempt.Level / 6));
-            outcome.Messages.Add(To(target, HolyWrath));
-            outcome.Succeeded = true;
-            return outcome;
         }
 
         /// <summary>An eighth of the level on the hit roll and off the saving throw, for six ticks and one a level.</summary>
         private static SkillOutcome Bless(SkillAttempt attempt)
+        {
+            return LayOnce(attempt, BlessSkill, AlreadyBlessed, FeelRighteous, 6 + attempt.Level,
+                (ApplyLocation.HitRoll, attempt.Level / 8), (ApplyLocation.SavingSpell, -(attempt.Level / 8)));
+        }
+
+        /// <summary>
+        /// The spell's affect laid on the target, who is told <paramref name="told"/>; a target
+        /// already under it is left as it is, and the caster told <paramref name="already"/>.
+        /// </summary>
+        private static SkillOutcome LayOnce(SkillAttempt attempt, string skill, string already, string told, int ticks,
+            params (ApplyLocation Location, int Modifier)[] modifiers)
         {
             SkillOutcome outcome = SkillOutcomes.New();
             Character caster = attempt.User;
             Character target = attempt.Target;
             if (caster == null || target == null) return outcome;
 
-            int type = SpellTable.IndexOf(BlessSkill);
+            int type = SpellTable.IndexOf(skill);
             if (Affects.IsAffected(target, type))
             {
-                outcome.Messages.Add(To(caster, Act.Render(AlreadyBlessed, caster, target, caster)));
+                outcome.Messages.Add(To(caster, Act.Render(already, caster, target, caster)));
                 return outcome;
             }
 
-            Lay(target, type, attempt.Level, 6 + attempt.Level, AffFlags.None,
-                (ApplyLocation.HitRoll, attempt.Level / 8), (ApplyLocation.SavingSpell, -(attempt.Level / 8)));
-            outcome.Messages.Add(To(target, FeelRighteous));
+            Lay(target, type, attempt.Level, ticks, AffFlags.None, modifiers);
+            outcome.Messages.Add(To(target, told));
             outcome.Succeeded = true;
             return outcome;
         }

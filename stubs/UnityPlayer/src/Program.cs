@@ -124,7 +124,7 @@ namespace UnityPlayer
         }
 
         private static bool TryParseSeconds(string text, out float seconds)
-            => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) && seconds >= 0f;
+            => TryParseNumber(text, out seconds) && seconds >= 0f;
 
         private static bool TryParseNumber(string text, out float number)
             => float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number);

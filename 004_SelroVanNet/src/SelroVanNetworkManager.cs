@@ -290,8 +290,16 @@ namespace SelroVan.Net
                         {
                             AreaFile area = AreaReader.Read(File.ReadAllText(path), Path.GetFileName(path));
                             AreaExclusions.Apply(area);
-                            if (!AreaLibraries.IsLibrary(area.FileName))
-                                WorldGrid.Active.Areas.Add(WorldMap.Build(area, RoomLayout.Build(area), WorldMap.DefaultRoomSize));
+                            if (AreaLibraries.IsLibrary(area.FileName)) continue;
+                            // Every floor of a layout starts at its square (0,0), so each floor is
+                            // mapped from its own rooms and no floor's walls land on another's.
+                            RoomLayout layout = RoomLayout.Build(area);
+                            foreach (int floor in new HashSet<int>(layout.FloorOf.Values))
+                            {
+                                AreaFile rooms = new AreaFile { FileName = area.FileName };
+                                rooms.Rooms.AddRange(area.Rooms.FindAll(room => layout.FloorOf.TryGetValue(room.Vnum, out int on) && on == floor));
+                                WorldGrid.Active.Areas.Add(WorldMap.Build(rooms, layout, WorldMap.DefaultRoomSize));
+                            }
                         }
                         catch (Exception)
                         {

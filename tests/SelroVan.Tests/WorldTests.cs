@@ -89,6 +89,39 @@ namespace SelroVan.Tests
             Assert.False(WorldGrid.Active.Grid.IsWalkable(gate.X + 3f, gate.Y + 7f));
         }
 
+        [Fact]
+        public void AFloorJoinedOnlyByStairsIsWalkedUpAndDown()
+        {
+            // The Trading Post's up stair leads to a loft the placement list sets on a square of its own.
+            using var run = new GameRun();
+            string areas = Path.Combine(run.Folder, "Assets", "StreamingAssets", "selrovan", "areas");
+            string post = Path.Combine(areas, "crossroads.are");
+            File.WriteAllText(post, File.ReadAllText(post).Replace("0 D 0\nD2\n~\n~\n0 -1 51000\nS\n",
+                "0 D 0\nD2\n~\n~\n0 -1 51000\nD4\n~\n~\n0 -1 51006\nS\n#51006\nThe Loft~\nA low loft.\n~\n0 D 0\nD5\n~\n~\n0 -1 51001\nS\n"));
+            File.AppendAllText(Path.Combine(areas, "placement.lst"), "crossroads.are:51006 2 5\n");
+            run.Start(GameRun.Host);
+
+            Walk(run, ("d", 3f), ("w", 3f), ("a", 0.5f));
+            WorldRooms.TryRoomAt(run.Player.X, run.Player.Y, out int upstairs);
+            Walk(run, ("w", 1f), ("s", 1.5f));
+            WorldRooms.TryRoomAt(run.Player.X, run.Player.Y, out int downstairs);
+
+            Assert.Equal((51006, 51001), (upstairs, downstairs));
+            Assert.Contains("You climb the stairs.", run.Screen);
+            Assert.Contains("You go down the stairs.", run.Screen);
+        }
+
+        /// <summary>Holds each key for its seconds in turn, as the player's hold does, then waits a second.</summary>
+        private static void Walk(GameRun run, params (string Key, float Seconds)[] steps)
+        {
+            foreach ((string key, float seconds) in steps)
+            {
+                StandInDevices.PressKey(key, seconds);
+                run.Frames((int)(seconds / Time.fixedDeltaTime));
+            }
+            run.Frames(50);
+        }
+
         /// <summary>A host with the props file beside the area when given; staff: its account is the implementor, raised to staff.</summary>
         private static GameRun Started(string props, bool staff)
         {

@@ -75,13 +75,19 @@ namespace SelroVan.Game
                 return;
             }
 
+            // A second view whose character was already registered was never added, so it
+            // has nothing to remove and must not touch the first view's entry.
+            CharacterView registered;
+            if (!byCharacter.TryGetValue(view.Character, out registered) || !ReferenceEquals(registered, view))
+            {
+                return;
+            }
+
             // Raised before removal, so handlers can still look the character up with ViewFor
             // while they run.
             Leaving?.Invoke(view.Character);
 
-            // Removes by character as well, so a second view whose character was already
-            // registered has nothing to remove from the list, yet it drops the first view's
-            // dictionary entry.
+            // Removes from both the list and the dictionary entry for this view's character.
             views.Remove(view);
             byCharacter.Remove(view.Character);
         }

@@ -454,8 +454,7 @@ namespace SelroVan.Game
 
         private void BlockFor(DecorView view)
         {
-            // Passable art (such as a door) never claims a cell, and so UnblockFor finds no claim
-            // for it either.
+            // Passable art (such as a door) never claims a cell, and UnblockFor skips it alike.
             if (view == null || DecorArtLibrary.IsPassable(view.ArtKey)) return;
 
             var grid = WorldGrid.Active != null ? WorldGrid.Active.Grid : null;
@@ -482,7 +481,7 @@ namespace SelroVan.Game
 
         private void UnblockFor(DecorView view)
         {
-            if (view == null) return;
+            if (view == null || DecorArtLibrary.IsPassable(view.ArtKey)) return;
 
             var grid = WorldGrid.Active != null ? WorldGrid.Active.Grid : null;
             if (grid == null) return;

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Mirror;
 using SelroVan.Game;
 using SelroVan.Rules.Areas;
@@ -58,6 +59,20 @@ namespace SelroVan.Tests
             run.Frames(2);
 
             Assert.Contains("'ruins.arch.temple' chosen. Click the world to place it.", run.Screen);
+        }
+
+        [Fact]
+        public void DeletingADoorOnTheCellOfBlockingSceneryLeavesTheCellBlocked()
+        {
+            using var run = Started(Props.Replace("ruins.arch.temple 3 5\n", "ruins.arch.temple 3 5\nplain.door 3 5\n"), staff: true);
+            DecorView arch = DecorSpawner.Active.Live.First(piece => piece.ArtKey == "ruins.arch.temple");
+            DecorView door = DecorSpawner.Active.Live.First(piece => piece.ArtKey == "plain.door");
+
+            NetworkClient.localPlayer.GetComponent<WorldEditInput>().CmdDeleteDecor(door.netIdentity);
+            run.Frames(2);
+
+            Assert.DoesNotContain(door, DecorSpawner.Active.Live);
+            Assert.False(WorldGrid.Active.Grid.IsWalkable(arch.transform.position.x, arch.transform.position.y));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace SelroVan.Game
@@ -63,7 +64,7 @@ namespace SelroVan.Game
 			Split(message, out var category, out var text);
 			// The -5 pads level and category to five columns, e.g. "INFO  unity hello"; longer
 			// categories push the text right.
-			return $"{utc.ToString(TimeFormat)} {level,-5} {category,-5} {text}";
+			return $"{utc.ToString(TimeFormat, CultureInfo.InvariantCulture)} {level,-5} {category,-5} {text}";
 		}
 
 		/// <summary>
@@ -134,7 +135,7 @@ namespace SelroVan.Game
 				// The finished line is passed as an argument to "{0}", so braces in the text are
 				// not read as format items again.
 				inner.LogFormat(logType, context, "{0}",
-					$"{utc.ToString(TimeFormat)} {level,-5} {category,-5} {text}");
+					$"{utc.ToString(TimeFormat, CultureInfo.InvariantCulture)} {level,-5} {category,-5} {text}");
 			}
 
 			public void LogException(Exception exception, UnityEngine.Object context)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using SelroVan.Persistence;
 using Mirror;
@@ -199,8 +200,14 @@ namespace SelroVan.Net
             Debug.Log("[SelroVan] Refused login from " + Describe(conn) + ": "
                       + (reasonForLog ?? reasonForPlayer));
             // The response is sent before ServerReject so the player still receives the reason
-            // before the connection is dropped.
+            // before the connection is dropped; the drop waits a frame so the queued response is flushed.
             conn.Send(new LoginResponse { Success = false, Message = reasonForPlayer });
+            StartCoroutine(RejectNextFrame(conn));
+        }
+
+        private IEnumerator RejectNextFrame(NetworkConnectionToClient conn)
+        {
+            yield return null;
             ServerReject(conn);
         }
 

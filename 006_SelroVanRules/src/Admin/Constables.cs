@@ -56,9 +56,8 @@ namespace SelroVan.Rules.Admin
         public static bool MayUse(Character who)
         {
             if (who == null || who.IsNpc) return false;
-            // Only a plain constable passes here; a head constable (2) without trust above 70 is
-            // refused.
-            return Interpreter.TrustOf(who) > 70 || who.Constable == Constable;
+            // A plain constable or a head constable passes here.
+            return Interpreter.TrustOf(who) > 70 || who.Constable == Constable || who.Constable == Head;
         }
 
         /// <summary>
@@ -109,9 +108,8 @@ namespace SelroVan.Rules.Admin
 
             result.Target = target;
 
-            // Anyone not a plain constable, including a head constable, is set to plain constable
-            // rather than released.
-            if (target.Constable != Constable)
+            // Anyone not a constable or head constable is set to plain constable.
+            if (target.Constable != Constable && target.Constable != Head)
             {
                 target.Constable = Constable;
 
@@ -125,7 +123,7 @@ namespace SelroVan.Rules.Admin
                 return result;
             }
 
-            // Only a plain constable reaches here, and loses the rank entirely.
+            // Only a constable or head constable reaches here, and loses the rank entirely.
             target.Constable = None;
 
             result.ToTarget.Add(ToldDemoted);

@@ -150,7 +150,7 @@ namespace SelroVan.Rules.Admin
                 said.Add(Suicide);
                 return new StaffResult { Outcome = StaffOutcome.Refused, Said = said };
             }
-            if (!victim.IsNpc && victim.Level >= Interpreter.TrustOf(actor))
+            if (!victim.IsNpc && Interpreter.TrustOf(victim) >= Interpreter.TrustOf(actor))
             {
                 said.Add(Failed);
                 return new StaffResult { Outcome = StaffOutcome.Refused, Said = said };

@@ -329,7 +329,7 @@ public static class CommandTable
 
         new CommandInfo("gecho", Position.Dead, 71),
         new CommandInfo("holylight", Position.Dead, 71),
-        new CommandInfo("incognito", Position.Dead, 2),
+        new CommandInfo("incognito", Position.Dead, 71),
         new CommandInfo("invis", Position.Dead, 71),
         new CommandInfo("log", Position.Dead, 74),
         new CommandInfo("memory", Position.Dead, 71),

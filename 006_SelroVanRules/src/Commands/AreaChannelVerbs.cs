@@ -74,7 +74,7 @@ namespace SelroVan.Rules.Commands
                 Outcome = AreaChannelOutcome.Speak,
                 Text = text,
                 Actor = "You yell '" + text + "'",
-                Bystander = "{0} yells '" + text + "'"
+                Bystander = "{0} yells '" + text.Replace("{", "{{").Replace("}", "}}") + "'"
             };
         }
 
@@ -130,7 +130,7 @@ namespace SelroVan.Rules.Commands
                 Outcome = AreaChannelOutcome.Speak,
                 Text = text,
                 Actor = "You shout '" + text + "'",
-                Bystander = "{0} shouts '" + text + "'"
+                Bystander = "{0} shouts '" + text.Replace("{", "{{").Replace("}", "}}") + "'"
             };
         }
 

@@ -55,7 +55,7 @@ namespace SelroVan.Rules.Commands
                 Verb = verb,
                 Text = words,
                 Actor = $"You {verb} '{words}'",
-                Bystander = "{0} " + verb + "s '" + words + "'",
+                Bystander = "{0} " + verb + "s '" + words.Replace("{", "{{").Replace("}", "}}") + "'",
             };
         }
 

@@ -186,11 +186,13 @@ public static class TellVerb
 
         result.ToTarget = lineForTarget;
 
-        // Ignored tells keep both lines but are flagged Silenced. The target's reply link is left
+        // Ignored tells keep only the speaker's line and are flagged Silenced. The target's reply link is left
         // alone so they cannot reply to the ignored speaker.
         if (Ignoring.Ignores(target, speaker))
         {
             result.Silenced = true;
+
+            result.ToTarget = null;
 
             return result;
         }

@@ -258,8 +258,8 @@ namespace SelroVan.Rules.Items
             }
             int strength = character.CurrentStat(Stat.Strength);
             int bonusIndex = AttributeBonusTables.ClampIndex(strength);
-            int capacity = AttributeBonusTables.StrApp[bonusIndex].wieldCapacity;
-            // Integer halving: a capacity of 15 allows an off-hand weight of up to 7.
+            int capacity = AttributeBonusTables.StrApp[bonusIndex].wieldCapacity * 10;
+            // Integer halving: a capacity of 15 from the table allows an off-hand weight of up to 75.
             return template.Weight <= capacity / 2 ? WearError.None : WearError.TooHeavyForOffHand;
         }
 

@@ -166,6 +166,7 @@ public static class InventoryListing
 
         // Sorts a copy so the container's own Contents order is left unchanged.
         List<Item> inside = new List<Item>(container.Contents);
+        inside.RemoveAll(entry => entry == null || entry.Template == null);
         Sort(inside);
         foreach (Item item in inside)
         {

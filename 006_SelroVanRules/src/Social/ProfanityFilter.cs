@@ -112,7 +112,7 @@ public static class ProfanityFilter
             int end = i;
             // For example 'damn--' ends as 'damn', so the dashes are not starred. A token made
             // only of joiners cannot occur, because it must open on a StartsToken character.
-            while (end > start && !StartsToken(line[end - 1]))
+            while (end > start && (!StartsToken(line[end - 1]) || line[end - 1] == '!'))
                 end--;
 
             // Too long to be read, the whole run is passed over and left as written; i already

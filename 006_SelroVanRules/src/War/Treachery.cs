@@ -129,7 +129,7 @@ namespace SelroVan.Rules.War
 
             // The kingdom test is repeated here because the kingdoms may have changed since the
             // warning.
-            if (warned && !victim.IsNpc && killer.Kingdom == victim.Kingdom)
+            if (warned && !victim.IsNpc && !IsOutlaw(victim) && killer.Kingdom == victim.Kingdom)
             {
                 // The pending mark is swapped for the permanent one, so one warning brands only
                 // once.

@@ -45,7 +45,7 @@ namespace SelroVan.UI
 
         public static bool IsOpen
         {
-            get { return instance != null && instance.panel != null && instance.panel.gameObject.activeSelf; }
+            get { return instance != null && instance.panel != null && instance.panel.gameObject.activeInHierarchy; }
         }
 
         /// <summary>Create the menu inside the given canvas root.</summary>
@@ -192,6 +192,7 @@ namespace SelroVan.UI
 
         private void OnEnable()
         {
+            instance = this;
             BeginSession();
         }
 

@@ -32,6 +32,8 @@ namespace SelroVan.UI
         Canvas canvas;
         PixelPerfectCanvas pixels;
         readonly List<Mark> pool = new List<Mark>();
+        /// Marks handed out so far this frame.
+        int drawn;
         /// Built once and shared; drawn white so each mark's tint colours it.
         Sprite ring;
 
@@ -66,6 +68,7 @@ namespace SelroVan.UI
             }
 
             var shown = 0;
+            drawn = 0;
             foreach (var mark in traps)
                 if (Draw(mark, Camera.main)) shown++;
 
@@ -79,7 +82,7 @@ namespace SelroVan.UI
             // would be mirrored.
             if (point.z <= 0f) return false;   // behind the camera
 
-            var made = Take(pool.Count);
+            var made = Take(drawn++);
             // Screen pixels are divided by the canvas scale to give canvas units; any scale below
             // 1 is treated as 1.
             var scale = pixels != null ? pixels.Scale : 1f;
@@ -107,13 +110,12 @@ namespace SelroVan.UI
         }
 
         /// <summary>
-        /// The argument goes unused; the first inactive mark in the pool is reused, and a new one
-        /// is spawned only when none is free.
+        /// The argument is the mark's place in this frame's order; the mark at that place in the
+        /// pool is reused, and a new one is spawned only when the pool is too short.
         /// </summary>
         Mark Take(int _)
         {
-            foreach (var made in pool)
-                if (!made.Root.gameObject.activeSelf) return made;
+            if (_ < pool.Count) return pool[_];
             return Spawn();
         }
 

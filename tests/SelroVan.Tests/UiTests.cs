@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using Mirror;
 using SelroVan.Game;
 using SelroVan.Net;
+using SelroVan.Rules;
+using SelroVan.Rules.Combat;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Ui;
 using UnityEngine;
@@ -58,6 +60,32 @@ namespace SelroVan.Tests
             NetworkClient.Send(new InventoryActionRequest { Handle = bread.InstanceId, Action = (byte)ItemAction.Drop });
             run.Frames(2);
             Assert.DoesNotContain(bread, run.Player.Inventory);
+        }
+
+        [Fact]
+        public void AKnownTrapsRingFollowsItAsTheKeeperWalks()
+        {
+            using var run = new GameRun(GameRun.Host);
+            // Staff see every trap within sight.
+            run.Player.Level = 71;
+            Traps.Set(new Character { Name = "Setter", Level = 20, Kingdom = run.Player.Kingdom, X = run.Player.X, Y = run.Player.Y + 4f }, TrapType.Trip);
+            run.Frames(30);
+            Vector2 before = ShownRing().anchoredPosition;
+
+            // The camera follows the keeper, so the trap's ring must move across the screen.
+            StandInDevices.PressKey("d", 1f);
+            run.Frames(60);
+
+            Assert.NotEqual(before, ShownRing().anchoredPosition);
+        }
+
+        private static RectTransform ShownRing()
+        {
+            Transform layer = Assert.Single(Object.FindObjectsByType<SelroVan.UI.TrapLayer>(FindObjectsSortMode.None)).transform;
+            var shown = new List<RectTransform>();
+            for (int i = 0; i < layer.childCount; i++)
+                if (layer.GetChild(i).gameObject.activeSelf) shown.Add((RectTransform)layer.GetChild(i));
+            return Assert.Single(shown);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace SelroVan.UI
                 return;
             }
 
-            if (!asked)
+            if (!asked && tracked.Count > 0)
             {
                 asked = true;
                 NetworkClient.Send(new WindowLayoutRequest());

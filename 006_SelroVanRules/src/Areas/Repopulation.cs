@@ -145,7 +145,7 @@ namespace SelroVan.Rules.Areas
 
                         WearLocation where = (WearLocation)reset.Arg3;
                         // Wear locations outside 0..19 are ignored.
-                        if ((int)where < 0 || (int)where >= 20) break;
+                        if ((int)where < 0 || (int)where >= Character.WearLocationCount) break;
 
                         // One item per wear location.
                         if (last.WornAt(where) != null) break;

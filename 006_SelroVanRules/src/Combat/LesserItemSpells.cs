@@ -325,7 +325,7 @@ namespace SelroVan.Rules.Combat
                     string.Format(DropBeforeBurn, item.ShortDescription)));
                 hit = true;
             }
-            for (int slot = 0; slot < 20; slot++)
+            for (int slot = 0; slot < Character.WearLocationCount; slot++)
             {
                 Item item = victim.WornAt((WearLocation)slot);
                 if (item == null || !Vulnerable(item, victim, attempt)) continue;

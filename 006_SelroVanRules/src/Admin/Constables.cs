@@ -57,7 +57,7 @@ namespace SelroVan.Rules.Admin
         {
             if (who == null || who.IsNpc) return false;
             // A plain constable or a head constable passes here.
-            return Interpreter.TrustOf(who) > 70 || who.Constable == Constable || who.Constable == Head;
+            return Interpreter.TrustOf(who) > Character.MortalMaxLevel || who.Constable == Constable || who.Constable == Head;
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace SelroVan.Rules.Admin
         public static bool MayActOn(Character who, Character target)
         {
             if (who == null || target == null) return false;
-            if (Interpreter.TrustOf(who) > 70) return true;
+            if (Interpreter.TrustOf(who) > Character.MortalMaxLevel) return true;
             // Kingdoms are compared directly, so an actor with trust of 70 or less may act only
             // within his own kingdom.
             return who.Kingdom == target.Kingdom;

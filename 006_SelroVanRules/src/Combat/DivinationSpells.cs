@@ -74,7 +74,7 @@ public static class DivinationSpells
         // A blank argument matches nothing, so it always ends in the nothing-found line.
         string name = (attempt.Argument ?? "").Trim();
         // A trust above 70 takes the immortal branch, with its higher cap and room numbers.
-        bool immortal = Interpreter.TrustOf(caster) > 70;
+        bool immortal = Interpreter.TrustOf(caster) > Character.MortalMaxLevel;
         // Mortals list at most twice the cast level; a level 10 cast stops after 20 matches.
         int ceiling = immortal ? ImmortalMaxFound : 2 * attempt.Level;
         int matched = 0;

@@ -184,7 +184,7 @@ namespace SelroVan.Rules.Combat
 
             // Those trusted above seventy need no component; everyone else
             // must hold a warp stone.
-            bool wish = Interpreter.TrustOf(caster) > 70;
+            bool wish = Interpreter.TrustOf(caster) > Character.MortalMaxLevel;
             // Only an item held in the hold slot counts. A warp stone carried in the inventory
             // does not supply the component.
             Item? worn = caster.WornAt(WearLocation.Hold);

@@ -166,7 +166,7 @@ namespace SelroVan.Rules.Admin
             {
                 if (!victim.IsNpc)
                     return One(NotOnPcs);
-                if (number < 0 || number > 75)
+                if (number < 0 || number > Character.MaxLevel)
                     return One(LevelRange);
                 victim.Level = number;
                 return Done(victim, field, value);

@@ -53,7 +53,7 @@ namespace SelroVan.Rules.Admin
                 return result;
             }
 
-            if (number < 0 || number > 75)
+            if (number < 0 || number > Character.MaxLevel)
             {
                 result.Add(BadLevel);
                 return result;

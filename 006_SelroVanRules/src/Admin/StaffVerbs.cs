@@ -82,7 +82,7 @@ namespace SelroVan.Rules.Admin
 
         public static StaffResult Freeze(Character actor, string argument, IEnumerable<Character> world)
         {
-            var found = FindVictim(actor, argument, world, askage: FreezeWhom, npcsAllowed: false);
+            var found = FindVictim(actor, argument, world, prompt: FreezeWhom, npcsAllowed: false);
             if (found.Outcome != StaffOutcome.Done)
                 return found;
 
@@ -110,7 +110,7 @@ namespace SelroVan.Rules.Admin
         public static StaffResult Disconnect(Character actor, string argument, IEnumerable<Character> world)
         {
             var found = FindVictim(actor, argument, world,
-                askage: DisconnectWhom, npcsAllowed: false, trustTested: false);
+                prompt: DisconnectWhom, npcsAllowed: false, trustTested: false);
             if (found.Outcome != StaffOutcome.Done)
                 return found;
             return new StaffResult
@@ -182,14 +182,14 @@ namespace SelroVan.Rules.Admin
 
         /// <summary>Shared target hunt + the two gates general admin verbs share.</summary>
         private static StaffResult FindVictim(Character actor, string argument,
-            IEnumerable<Character> world, string askage, bool npcsAllowed,
+            IEnumerable<Character> world, string prompt, bool npcsAllowed,
             bool trustTested = true)
         {
             var said = new List<string>();
             string needle = (argument ?? "").Trim();
             if (needle.Length == 0)
             {
-                said.Add(askage);
+                said.Add(prompt);
                 return new StaffResult { Outcome = StaffOutcome.Refused, Said = said };
             }
             var victim = WorldLocator.Find(needle, world);

@@ -184,14 +184,14 @@ namespace SelroVan.Rules.Combat
 
             // Those trusted above seventy need no component; everyone else
             // must hold a warp stone.
-            bool wish = Interpreter.TrustOf(caster) > Character.MortalMaxLevel;
+            bool immortal = Interpreter.TrustOf(caster) > Character.MortalMaxLevel;
             // Only an item held in the hold slot counts. A warp stone carried in the inventory
             // does not supply the component.
             Item? worn = caster.WornAt(WearLocation.Hold);
             // The stone is only accepted when its Template is set.
             bool hasStone = worn?.Template != null && worn.Type == ItemType.WarpStone;
 
-            if (!wish && !hasStone)
+            if (!immortal && !hasStone)
             {
                 return Refused(outcome, caster, LacksComponent);
             }

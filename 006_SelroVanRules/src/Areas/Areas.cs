@@ -582,15 +582,15 @@ return Stairs.FootprintFor(roomSize);
     // Whether a cell of a room belongs to a door's opening. Up and down ask the stairs.
     public static bool Covers(int door,int roomSize,int cellX,int cellY)
     {
-if(door==4)return Stairs.Covers(Stairway.Up,roomSize,cellX,cellY);
-if(door==5)return Stairs.Covers(Stairway.Down,roomSize,cellX,cellY);
+if(door==Stairs.UpDoor)return Stairs.Covers(Stairway.Up,roomSize,cellX,cellY);
+if(door==Stairs.DownDoor)return Stairs.Covers(Stairway.Down,roomSize,cellX,cellY);
 return CoversRift(door,roomSize,cellX,cellY);
 }
     // The same answer for a particular room, so its stairs can be looked up.
     public static bool Covers(int roomVnum,int door,int roomSize,int cellX,int cellY)
     {
-if(door==4)return Stairs.Covers(roomVnum,Stairway.Up,roomSize,cellX,cellY);
-if(door==5)return Stairs.Covers(roomVnum,Stairway.Down,roomSize,cellX,cellY);
+if(door==Stairs.UpDoor)return Stairs.Covers(roomVnum,Stairway.Up,roomSize,cellX,cellY);
+if(door==Stairs.DownDoor)return Stairs.Covers(roomVnum,Stairway.Down,roomSize,cellX,cellY);
 return CoversRift(door,roomSize,cellX,cellY);
 }
     static bool CoversRift(int door,int roomSize,int cellX,int cellY)
@@ -626,8 +626,8 @@ at=default;
 if(!WorldRooms.TryPortal(roomVnum,door,out var subject))return false;
 if(!WorldRooms.TryCentreOf(subject,out var origin))return false;
 if(!WorldRooms.TryOriginOf(roomVnum,out (float X,float Y) corner))return false;
-if(door==4)return Stairs.TryPositionOf(roomVnum,Stairway.Up,roomSize,out at);
-if(door==5)return Stairs.TryPositionOf(roomVnum,Stairway.Down,roomSize,out at);
+if(door==Stairs.UpDoor)return Stairs.TryPositionOf(roomVnum,Stairway.Up,roomSize,out at);
+if(door==Stairs.DownDoor)return Stairs.TryPositionOf(roomVnum,Stairway.Down,roomSize,out at);
 // The centre of cells 0 to roomSize-1. For example, 10 gives 4.5.
 var centre=(roomSize-1)*0.5f;
 var near=1f;
@@ -705,8 +705,8 @@ return nowOn!=None&&wasOn!=nowOn;
     // The door on the far side: north and south, east and west, up and down.
     public static int Opposite(int door)
     {
-if(door==4)return 5;
-if(door==5)return 4;
+if(door==Stairs.UpDoor)return Stairs.DownDoor;
+if(door==Stairs.DownDoor)return Stairs.UpDoor;
 // For example, north (0) gives south (2), and west (3) gives north (1).
 if(door>=0&&door<=3)return (door+2)%4;
 return None;
@@ -721,8 +721,8 @@ return WorldRooms.TryCentreOf(toRoom,out at);
 }
     public static string Arrival(int door)
     {
-if(door==4)return Stairs.Arrival(Stairway.Up);
-if(door==5)return Stairs.Arrival(Stairway.Down);
+if(door==Stairs.UpDoor)return Stairs.Arrival(Stairway.Up);
+if(door==Stairs.DownDoor)return Stairs.Arrival(Stairway.Down);
 return"You step through the rift.";
 }
     public static IReadOnlyList<int>Doors{get;}=new[]{0,1,2,3,4,5};

@@ -101,7 +101,7 @@ namespace SelroVan.Rules.Combat
             decoy.Size = caster.Size;
             // There is one slot per wear location from 0 to 19. Empty slots, or items without a
             // template, stay 0.
-            int[] worn = new int[20];
+            int[] worn = new int[Character.WearLocationCount];
             for (int i = 0; i < worn.Length; i++)
             {
                 var item = caster.WornAt((WearLocation)i);

@@ -131,7 +131,7 @@ namespace SelroVan.Rules.Admin
                 number = -1;   // junk lands in the stat range lines
 
             // the five trainable stats (str/int/wis/dex/con)
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Character.StatCount; i++)
             {
                 var stat = (Stat)i;
                 if (!string.Equals(field, StatKeyword(stat),

@@ -194,15 +194,15 @@ namespace SelroVan.Rules.Clans
 
             // The return value is the old state: true means the channel was muted and is now heard
             // again.
-            bool mutedIt = (character.Comm & CommFlags.NoClan) != 0;
-            if (mutedIt)
+            bool wasMuted = (character.Comm & CommFlags.NoClan) != 0;
+            if (wasMuted)
             {
                 character.Comm &= ~CommFlags.NoClan;
-                return mutedIt;
+                return wasMuted;
             }
 
             character.Comm |= CommFlags.NoClan;
-            return mutedIt;
+            return wasMuted;
         }
 
         /// <summary>

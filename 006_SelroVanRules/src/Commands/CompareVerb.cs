@@ -107,7 +107,7 @@ namespace SelroVan.Rules.Commands
 
             // Walks wear locations 0 to 19 in order and returns the first match, so the
             // lowest-numbered slot wins when several fit.
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Carrying.MaxWear; i++)
             {
                 Item worn = actor.WornAt((WearLocation)i);
                 if (worn == null || ReferenceEquals(worn, item)) { continue; }

@@ -81,7 +81,7 @@ namespace SelroVan.Rules.Items
                     }
                     // The twenty slots are walked by index as well as the pack, because a worn
                     // item is taken out of the pack when it is put on.
-                    for (int slot = 0; slot < 20; slot++)
+                    for (int slot = 0; slot < Carrying.MaxWear; slot++)
                     {
                         Collect(character.WornAt((WearLocation)slot), character, decayed);
                     }
@@ -206,7 +206,7 @@ namespace SelroVan.Rules.Items
             carrier.Inventory.Remove(item);
             // The slots are cleared as well, in case a slot still holds the item when its WornAt
             // does not say so.
-            for (int slot = 0; slot < 20; slot++)
+            for (int slot = 0; slot < Carrying.MaxWear; slot++)
             {
                 if (ReferenceEquals(carrier.WornAt((WearLocation)slot), item))
                 {

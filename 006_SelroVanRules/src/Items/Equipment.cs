@@ -446,7 +446,7 @@ namespace SelroVan.Rules.Items
             for (int armour = 0; armour < 4; armour++)
             {
                 int total = 100;
-                for (int slot = 0; slot < 20; slot++)
+                for (int slot = 0; slot < Carrying.MaxWear; slot++)
                 {
                     Item item = character.WornAt((WearLocation)slot);
                     if (item != null)

@@ -88,7 +88,7 @@ public static class InventoryListing
 
         // Twenty slots match the length of the where-name table; worn items that are not
         // containers never appear in this report.
-        for (int slot = 0; slot < 20; slot++)
+        for (int slot = 0; slot < Carrying.MaxWear; slot++)
         {
             Item worn = character.WornAt((WearLocation) slot);
             if (worn != null && worn.Template != null && worn.CanHoldThings)
@@ -128,7 +128,7 @@ public static class InventoryListing
             if (held != null)
                 return held;
         }
-        for (int slot = 0; slot < 20; slot++)
+        for (int slot = 0; slot < Carrying.MaxWear; slot++)
         {
             Item worn = FindIn(character.WornAt((WearLocation) slot), instanceId, 0);
             if (worn != null)

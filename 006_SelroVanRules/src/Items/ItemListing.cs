@@ -99,7 +99,7 @@ public static class ItemListing
 
         int count = 0;
         // Slots 0 to 19 line up with the where-name table, so every printed slot gets its prefix.
-        for (int slot = 0; slot < 20; ++slot)
+        for (int slot = 0; slot < Carrying.MaxWear; ++slot)
         {
             WearLocation location = (WearLocation)slot;
             Item item = character.WornAt(location);

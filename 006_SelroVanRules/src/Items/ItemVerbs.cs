@@ -709,7 +709,7 @@ namespace SelroVan.Rules.Items
 
             // The 20 slots walked here line up with WearLocation values 0 to 19. A slot added past
             // 19 would not be searched.
-            for (int w = 0; w < 20; w++)
+            for (int w = 0; w < Carrying.MaxWear; w++)
             {
                 var item = character.WornAt((WearLocation)w);
                 if (item != null && Matches(item, argument)) return item;
@@ -886,7 +886,7 @@ namespace SelroVan.Rules.Items
 
         private static Item FindWorn(Character character, string argument)
         {
-            for (int w = 0; w < 20; w++)
+            for (int w = 0; w < Carrying.MaxWear; w++)
             {
                 var item = character.WornAt((WearLocation)w);
                 if (item != null && Matches(item, argument)) return item;

@@ -96,9 +96,7 @@ namespace SelroVan.Rules.Items
 
         public static long Purse(Character character)
         {
-            // Gold is widened to long before multiplying, so a large gold count does not overflow
-            // the total.
-            return character == null ? 0 : character.Silver + (long)character.Gold * SilverPerGold;
+            return character == null ? 0 : character.Silver + character.Gold * SilverPerGold;
         }
 
         /// <summary>

@@ -278,7 +278,7 @@ namespace SelroVan.Rules.Movement
         {
             var flags = (RoomFlags)room.RoomFlags;
 
-            var implementor = Interpreter.TrustOf(caster) > 70;
+            var immortal = Interpreter.TrustOf(caster) > 70;
 
             // ImpOnly refuses every caster, whatever the trust.
             if ((flags & RoomFlags.ImpOnly) != 0)
@@ -286,19 +286,19 @@ namespace SelroVan.Rules.Movement
                 return false;
             }
 
-            if ((flags & RoomFlags.GodsOnly) != 0 && !implementor)
+            if ((flags & RoomFlags.GodsOnly) != 0 && !immortal)
             {
                 return false;
             }
 
-            if ((flags & RoomFlags.HeroesOnly) != 0 && !implementor)
+            if ((flags & RoomFlags.HeroesOnly) != 0 && !immortal)
             {
                 return false;
             }
 
             // Only callers of level 6 and up are barred from newbie rooms, unless their trust is
             // above 70.
-            if ((flags & RoomFlags.NewbiesOnly) != 0 && caster.Level > 5 && !implementor)
+            if ((flags & RoomFlags.NewbiesOnly) != 0 && caster.Level > 5 && !immortal)
             {
                 return false;
             }

@@ -135,12 +135,12 @@ public static class Gateway
         var roomFlags = (RoomFlags)room.RoomFlags;
         // Trust above 70 passes the gods-, heroes- and newbies-only rooms; imp-only rooms refuse
         // everyone.
-        var trustedByMortals = Interpreter.TrustOf(who) > 70;
+        var immortal = Interpreter.TrustOf(who) > 70;
 
         if ((roomFlags & RoomFlags.ImpOnly) != 0) return false;
-        if ((roomFlags & RoomFlags.GodsOnly) != 0 && !trustedByMortals) return false;
-        if ((roomFlags & RoomFlags.HeroesOnly) != 0 && !trustedByMortals) return false;
-        if ((roomFlags & RoomFlags.NewbiesOnly) != 0 && who.Level > 5 && !trustedByMortals) return false;
+        if ((roomFlags & RoomFlags.GodsOnly) != 0 && !immortal) return false;
+        if ((roomFlags & RoomFlags.HeroesOnly) != 0 && !immortal) return false;
+        if ((roomFlags & RoomFlags.NewbiesOnly) != 0 && who.Level > 5 && !immortal) return false;
 
         return true;
     }

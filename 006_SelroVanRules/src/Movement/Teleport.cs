@@ -40,12 +40,12 @@ public static class Teleport
         var flags = (RoomFlags)room.RoomFlags;
         // Trust above 70 passes the gods-, heroes- and newbies-only rooms, as in the gateway's
         // room check.
-        var trustedByMortals = Interpreter.TrustOf(who) > 70;
+        var immortal = Interpreter.TrustOf(who) > 70;
 
         if ((flags & RoomFlags.ImpOnly) != 0) return false;
-        if ((flags & RoomFlags.GodsOnly) != 0 && !trustedByMortals) return false;
-        if ((flags & RoomFlags.HeroesOnly) != 0 && !trustedByMortals) return false;
-        if ((flags & RoomFlags.NewbiesOnly) != 0 && who.Level > NewbieLevel && !trustedByMortals) return false;
+        if ((flags & RoomFlags.GodsOnly) != 0 && !immortal) return false;
+        if ((flags & RoomFlags.HeroesOnly) != 0 && !immortal) return false;
+        if ((flags & RoomFlags.NewbiesOnly) != 0 && who.Level > NewbieLevel && !immortal) return false;
         if ((flags & RoomFlags.Private) != 0) return false;
         if ((flags & RoomFlags.Solitary) != 0) return false;
         if ((flags & RoomFlags.Safe) != 0) return false;

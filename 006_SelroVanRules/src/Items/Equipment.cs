@@ -24,7 +24,7 @@ namespace SelroVan.Rules.Items
         /// <summary>A main-hand weapon may weigh up to this many times the strength's wield capacity.</summary>
         public const int MainHandWeightMultiplier = 10;
 
-        /// <summary>An off-hand weapon may weigh up to the strength's wield capacity divided by this.</summary>
+        /// <summary>An off-hand weapon may weigh up to the main-hand limit divided by this.</summary>
         public const int OffHandWeightDivisor = 2;
 
         /// <summary>
@@ -258,9 +258,9 @@ namespace SelroVan.Rules.Items
             }
             int strength = character.CurrentStat(Stat.Strength);
             int bonusIndex = AttributeBonusTables.ClampIndex(strength);
-            int capacity = AttributeBonusTables.StrApp[bonusIndex].wieldCapacity * 10;
+            int capacity = AttributeBonusTables.StrApp[bonusIndex].wieldCapacity * MainHandWeightMultiplier;
             // Integer halving: a capacity of 15 from the table allows an off-hand weight of up to 75.
-            return template.Weight <= capacity / 2 ? WearError.None : WearError.TooHeavyForOffHand;
+            return template.Weight <= capacity / OffHandWeightDivisor ? WearError.None : WearError.TooHeavyForOffHand;
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace SelroVan.Rules.Items
             int strength = character.CurrentStat(Stat.Strength);
             int bonusIndex = AttributeBonusTables.ClampIndex(strength);
             // A capacity of 15 from the table allows a main-hand weight of up to 150.
-            int capacity = AttributeBonusTables.StrApp[bonusIndex].wieldCapacity * 10;
+            int capacity = AttributeBonusTables.StrApp[bonusIndex].wieldCapacity * MainHandWeightMultiplier;
             if (template.Weight > capacity)
             {
                 return WearError.TooHeavyToWield;

@@ -298,7 +298,7 @@ namespace SelroVan.Rules.Movement
 
             // Only callers of level 6 and up are barred from newbie rooms, unless their trust is
             // above 70.
-            if ((flags & RoomFlags.NewbiesOnly) != 0 && caster.Level > 5 && !immortal)
+            if ((flags & RoomFlags.NewbiesOnly) != 0 && caster.Level > Teleport.NewbieLevel && !immortal)
             {
                 return false;
             }

@@ -140,7 +140,7 @@ public static class Gateway
         if ((roomFlags & RoomFlags.ImpOnly) != 0) return false;
         if ((roomFlags & RoomFlags.GodsOnly) != 0 && !immortal) return false;
         if ((roomFlags & RoomFlags.HeroesOnly) != 0 && !immortal) return false;
-        if ((roomFlags & RoomFlags.NewbiesOnly) != 0 && who.Level > 5 && !immortal) return false;
+        if ((roomFlags & RoomFlags.NewbiesOnly) != 0 && who.Level > Teleport.NewbieLevel && !immortal) return false;
 
         return true;
     }

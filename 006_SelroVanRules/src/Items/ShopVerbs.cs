@@ -374,7 +374,7 @@ namespace SelroVan.Rules.Items
 
             // At 95 or above the item is counted as whole; a repair always sets condition to
             // exactly 100.
-            if (item.Condition >= 95)
+            if (item.Condition >= Shopping.PerfectCondition)
             {
                 said.Add(keeper.Name + " tells you 'That is already in perfect condition.'");
                 return said;
@@ -392,7 +392,7 @@ namespace SelroVan.Rules.Items
 
             Money.Spend(shopper, cost);
             Money.Credit(keeper, cost);
-            item.Condition = 100;
+            item.Condition = Shopping.RepairedTo;
 
             if (haggle.Said != null)
                 said.Add(haggle.Said);

@@ -158,7 +158,7 @@ namespace SelroVan.Rules.Items
             if (type == ItemType.Fountain)
             {
                 // A fountain gives three servings at once and is never checked for being empty.
-                amount = liquid.ServingSize * 3;
+                amount = liquid.ServingSize * Liquids.FountainServings;
             }
             else
             {
@@ -190,10 +190,10 @@ namespace SelroVan.Rules.Items
 
             // Each effect scales with the amount. For example, 4 units of proof 72 gives 4 * 72 /
             // 36 = 8 drunkenness, with integer division rounding each result down.
-            result.Said.AddRange(Conditions.Gain(drinker, Condition.Drunk, amount * liquid.Proof / 36));
-            result.Said.AddRange(Conditions.Gain(drinker, Condition.Full, amount * liquid.Full / 4));
-            result.Said.AddRange(Conditions.Gain(drinker, Condition.Thirst, amount * liquid.Thirst / 10));
-            result.Said.AddRange(Conditions.Gain(drinker, Condition.Hunger, amount * liquid.Food / 2));
+            result.Said.AddRange(Conditions.Gain(drinker, Condition.Drunk, amount * liquid.Proof / Liquids.DrunkDivisor));
+            result.Said.AddRange(Conditions.Gain(drinker, Condition.Full, amount * liquid.Full / Liquids.FullDivisor));
+            result.Said.AddRange(Conditions.Gain(drinker, Condition.Thirst, amount * liquid.Thirst / Liquids.ThirstDivisor));
+            result.Said.AddRange(Conditions.Gain(drinker, Condition.Hunger, amount * liquid.Food / Liquids.FoodDivisor));
 
             if (!drinker.IsNpc)
             {

@@ -10,7 +10,7 @@ namespace SelroVan.Rules.Items
     public static class Carrying
     {
         /// <summary>
-        /// Also the number of wear locations that CarriedWeight and Corpse walk, from 0 to 19.
+        /// Also the number of wear locations that the wear-slot loops walk, from 0 to 19.
         /// </summary>
         public const int MaxWear = 20;
 

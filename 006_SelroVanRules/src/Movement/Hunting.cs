@@ -116,9 +116,9 @@ public static class Hunting
 
         var path = new List<GridPoint>();
         var from = grid.CellAt(hunter.X, hunter.Y);
-        var center = grid.CellAt(quarry.X, quarry.Y);
+        var goal = grid.CellAt(quarry.X, quarry.Y);
 
-        if (!new PathFinder().TryFindPath(grid, from, center, path)) return false;
+        if (!new PathFinder().TryFindPath(grid, from, goal, path)) return false;
         // A one-cell path means hunter and quarry share a cell, which has no heading to report.
         if (path.Count < 2) return false;
 

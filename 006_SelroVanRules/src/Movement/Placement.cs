@@ -37,16 +37,14 @@ public static class Placement
             var bestY = 0f;
             var bestDistanceSq = float.MaxValue;
 
-            for (var dx = -distance; dx <= distance; dx++)
             for (var dy = -distance; dy <= distance; dy++)
+            for (var dx = -distance; dx <= distance; dx++)
             {
                 // Only cells on the square ring at exactly this distance are tried; the inner
                 // rings were searched already.
-                if (Math.Abs(dy) != distance && Math.Abs(dx) != distance) continue; // the ring's edge only
+                if (Math.Abs(dx) != distance && Math.Abs(dy) != distance) continue; // the ring's edge only
 
-                // dy goes into X and dx into Y; the loops cover the whole square either way, so
-                // every ring cell is still visited.
-                var cell = new GridPoint(centre.X + dy, centre.Y + dx);
+                var cell = new GridPoint(centre.X + dx, centre.Y + dy);
                 if (!grid.InBounds(cell)) continue;
 
                 grid.CellCentre(cell, out var candidateX, out var candidateY);

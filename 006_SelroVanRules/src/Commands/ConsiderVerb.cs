@@ -55,13 +55,13 @@ namespace SelroVan.Rules.Commands
             int hpDiff = target.Health - actor.Health;
             // Only the slash armour is used, divided by ten with truncation toward zero, so -19
             // gives -1 and 19 gives 1.
-            int acDiff = target.ArmourAt(ArmorCategory.Slash) / 10;
+            int acTenths = target.ArmourAt(ArmorCategory.Slash) / 10;
             // Negative when the target is lower level; -1 to 1 count as an even match.
-            int level = target.Level - actor.Level;
+            int levelDiff = target.Level - actor.Level;
 
-            lines.Add(Act.Render(LevelLine(level), actor, target, actor));
+            lines.Add(Act.Render(LevelLine(levelDiff), actor, target, actor));
             lines.Add(" -" + Act.Render(HealthLine(hpDiff), actor, target, actor));
-            lines.Add(" -" + Act.Render(ArmourLine(acDiff), actor, target, actor));
+            lines.Add(" -" + Act.Render(ArmourLine(acTenths), actor, target, actor));
             lines.Add(" -" + Act.Render(ExperienceLine(xp), actor, target, actor));
             return lines;
         }

@@ -87,10 +87,10 @@ namespace SelroVan.Rules.Items
                 // Banked silver is folded into gold at 100 silver to 1 gold, so the bank's silver
                 // always stays within 0..99. Depositing 250 onto 30 gives 280, which becomes 2
                 // gold and 80 silver.
-                if (bank.Silver / 100 >= 1)
+                if (bank.Silver / Money.SilverPerGold >= 1)
                 {
-                    bank.Gold += bank.Silver / 100;
-                    bank.Silver %= 100;
+                    bank.Gold += bank.Silver / Money.SilverPerGold;
+                    bank.Silver %= Money.SilverPerGold;
                     said.Add(Exchanged);
                 }
                 return said;

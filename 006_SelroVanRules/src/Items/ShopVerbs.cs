@@ -443,8 +443,8 @@ namespace SelroVan.Rules.Items
         {
             // 100 silver make a gold: 250 gives "2 gold and 50 silver", 50 gives "50 silver", 300
             // gives "3 gold".
-            long gold = silver / 100;
-            long small = silver % 100;
+            long gold = silver / Money.SilverPerGold;
+            long small = silver % Money.SilverPerGold;
             if (gold == 0)
                 return small + " silver";
             if (small == 0)

@@ -107,7 +107,7 @@ namespace SelroVan.Rules.Npc
                 case "ischarm": result = who.IsAffectedBy(AffFlags.Charm); return true;
                 case "level": result = Compare(who.Level, check); return true;
                 case "align": result = Compare(who.Alignment, check); return true;
-                case "money": result = Compare(who.Gold * 100 + who.Silver, check); return true;
+                case "money": result = Compare(who.Gold * Money.SilverPerGold + who.Silver, check); return true;
                 case "vnum": result = who.IsNpc && Compare(who.MobVnum, check); return true;
                 case "name": result = Names(who, check); return true;
                 case "sex": result = Compare((int)who.Sex, check); return true;

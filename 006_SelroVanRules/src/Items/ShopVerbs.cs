@@ -428,8 +428,7 @@ namespace SelroVan.Rules.Items
         private static Item Worn(Character shopper, string argument)
         {
             // Worn slots 0 to 19 are tried in WearLocation order.
-            int slots = 20;
-            for (int i = 0; i < slots; i++)
+            for (int i = 0; i < Carrying.MaxWear; i++)
             {
                 Item item = shopper.WornAt((WearLocation)i);
                 if (item != null && ItemVerbs.Matches(item, argument))

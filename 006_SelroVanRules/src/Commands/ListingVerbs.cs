@@ -29,7 +29,7 @@ public static class ListingVerbs
         foreach (var command in CommandTable.All)
         {
             // levels above 70 are the implementor-only bands and are never listed
-            if (command.MinimumLevel > 70 || command.MinimumLevel > trust)
+            if (command.MinimumLevel > Character.MortalMaxLevel || command.MinimumLevel > trust)
                 continue;
             // A null filter lists every command that passes the level checks.
             if (implemented != null && !implemented(command.Name))

@@ -26,7 +26,7 @@ namespace SelroVan.Rules.Items
             }
             // Player characters above level 70 get fixed staff limits. NPCs always use the
             // formula, whatever their level.
-            if (!character.IsNpc && character.Level > 70)
+            if (!character.IsNpc && character.Level > Character.MortalMaxLevel)
             {
                 return StaffCarryCount;
             }
@@ -41,7 +41,7 @@ namespace SelroVan.Rules.Items
             {
                 return 0;
             }
-            if (!character.IsNpc && character.Level > 70)
+            if (!character.IsNpc && character.Level > Character.MortalMaxLevel)
             {
                 return StaffCarryWeight;
             }

@@ -846,7 +846,7 @@ namespace SelroVan.Rules.Items
             if ((item.Template.ExtraFlags & ItemExtraFlags.NoDrop) == 0) return true;
 
             // Cursed items stay where their owner is, except at level 71 and up.
-            return !character.IsNpc && character.Level > 70;
+            return !character.IsNpc && character.Level > Character.MortalMaxLevel;
         }
 
         /// <summary>

@@ -192,7 +192,7 @@ namespace SelroVan.Rules.Movement
                 return Refuse(Failed);
             }
 
-            if (!victim.IsNpc && victim.Level > 70)
+            if (!victim.IsNpc && victim.Level > Character.MortalMaxLevel)
             {
                 return Refuse(Failed);
             }
@@ -278,7 +278,7 @@ namespace SelroVan.Rules.Movement
         {
             var flags = (RoomFlags)room.RoomFlags;
 
-            var immortal = Interpreter.TrustOf(caster) > 70;
+            var immortal = Interpreter.TrustOf(caster) > Character.MortalMaxLevel;
 
             // ImpOnly refuses every caster, whatever the trust.
             if ((flags & RoomFlags.ImpOnly) != 0)

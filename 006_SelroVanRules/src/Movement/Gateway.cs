@@ -135,7 +135,7 @@ public static class Gateway
         var roomFlags = (RoomFlags)room.RoomFlags;
         // Trust above 70 passes the gods-, heroes- and newbies-only rooms; imp-only rooms refuse
         // everyone.
-        var immortal = Interpreter.TrustOf(who) > 70;
+        var immortal = Interpreter.TrustOf(who) > Character.MortalMaxLevel;
 
         if ((roomFlags & RoomFlags.ImpOnly) != 0) return false;
         if ((roomFlags & RoomFlags.GodsOnly) != 0 && !immortal) return false;

@@ -40,7 +40,7 @@ public static class Teleport
         var flags = (RoomFlags)room.RoomFlags;
         // Trust above 70 passes the gods-, heroes- and newbies-only rooms, as in the gateway's
         // room check.
-        var immortal = Interpreter.TrustOf(who) > 70;
+        var immortal = Interpreter.TrustOf(who) > Character.MortalMaxLevel;
 
         if ((flags & RoomFlags.ImpOnly) != 0) return false;
         if ((flags & RoomFlags.GodsOnly) != 0 && !immortal) return false;

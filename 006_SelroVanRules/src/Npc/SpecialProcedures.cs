@@ -290,19 +290,19 @@ namespace SelroVan.Rules.Npc
                 return call;
             }
 
-            var index4 = random.Bits(4);
+            var pick = random.Bits(4);
 
             // Picks 7 to 15 have no entry, so on a chosen target the healer casts only 7 times in
             // 16.
-            if (index4 < 0 || index4 >= Adept.Length)
+            if (pick < 0 || pick >= Adept.Length)
             {
                 return call;
             }
 
-            call.Spell = Adept[index4].Spell;
+            call.Spell = Adept[pick].Spell;
             call.Target = victim;
             // Only $n is filled in here; the room line carries no other cipher.
-            call.ToRoom = Adept[index4].RoomLine.Replace("$n", monster.Name);
+            call.ToRoom = Adept[pick].RoomLine.Replace("$n", monster.Name);
             return call;
         }
 

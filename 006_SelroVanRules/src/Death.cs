@@ -34,7 +34,7 @@ namespace SelroVan.Rules
             victim.RecomputeAffectCache();
 
             for (int i = 0; i < victim.Armour.Length; i++)
-                victim.Armour[i] = 100;
+                victim.Armour[i] = Character.UnarmouredClass;
 
             victim.Position = Position.Resting;
             // Raises only a pool at zero or below; a positive pool is left as it was.

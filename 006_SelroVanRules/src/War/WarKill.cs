@@ -17,7 +17,7 @@ namespace SelroVan.Rules.War
             if (victim.IsNpc) return awards;
 
             // Victims of level 50 and up count as legends and are worth 2 war points instead of 1.
-            bool legend = victim.Level >= 50;
+            bool legend = victim.Level >= Warscore.LegendLevel;
             foreach (var c in nearby ?? System.Array.Empty<Character>())
             {
                 if (c == null || c.IsNpc) continue;

@@ -346,7 +346,7 @@ namespace SelroVan.Rules
         public readonly System.Collections.Generic.List<UnresolvedItem> UnresolvedItems = new System.Collections.Generic.List<UnresolvedItem>();
 
         /// <summary>The toolbar's ten slots.</summary>
-        public readonly ToolbarAction[] Toolbar = new ToolbarAction[10];
+        public readonly ToolbarAction[] Toolbar = new ToolbarAction[ToolbarLayout.Slots];
 
         public string Guild = "";
 

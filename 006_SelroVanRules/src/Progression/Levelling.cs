@@ -36,10 +36,10 @@ namespace SelroVan.Rules.Progression
 
             // Stats are read against a ceiling of 25, the same top score the stat caps allow, so
             // the bonus table index stays in range.
-            int constitution = character.CurrentStat(Stat.Constitution, 25);
-            int intelligence = character.CurrentStat(Stat.Intelligence, 25);
-            int wisdom = character.CurrentStat(Stat.Wisdom, 25);
-            int dexterity = character.CurrentStat(Stat.Dexterity, 25);
+            int constitution = character.CurrentStat(Stat.Constitution, Character.StatCeiling);
+            int intelligence = character.CurrentStat(Stat.Intelligence, Character.StatCeiling);
+            int wisdom = character.CurrentStat(Stat.Wisdom, Character.StatCeiling);
+            int dexterity = character.CurrentStat(Stat.Dexterity, Character.StatCeiling);
             // The result of the class lookup is not checked; the gains below read the profession
             // as returned.
             character.TryGetClass(out ClassInfo profession);

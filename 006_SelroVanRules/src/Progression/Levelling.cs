@@ -150,7 +150,7 @@ namespace SelroVan.Rules.Progression
             List<LevelGain> gains = null;
             // The cap of 70 stops the loop even when experience would buy more; the extra
             // experience is kept.
-            int cap = 70;
+            int cap = Character.MortalMaxLevel;
             // One call can buy several levels; each passes through AdvanceLevel in turn so every
             // gain is rolled separately.
             while (character.Level < cap

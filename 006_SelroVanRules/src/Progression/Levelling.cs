@@ -144,7 +144,7 @@ namespace SelroVan.Rules.Progression
 
             // Each level costs 2500, and experience is never allowed below one level's worth, so a
             // large loss leaves it at 2500 rather than negative.
-            const long floor = 2500L;
+            const long floor = Character.ExperiencePerLevel;
             character.Experience = Math.Max(floor, character.Experience + amount);
 
             List<LevelGain> gains = null;

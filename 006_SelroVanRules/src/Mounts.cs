@@ -404,7 +404,7 @@ public static class Mounts
             result.RoomAbout = rider;
 
             // Levels above 70 keep their position.
-            if (rider.Level <= 70)
+            if (rider.Level <= Character.MortalMaxLevel)
                 rider.Position = Position.Sitting;
 
             // Separate comes after the lines are built, as they read the names of both sides.

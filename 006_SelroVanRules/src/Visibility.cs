@@ -76,7 +76,7 @@ namespace SelroVan.Rules
             if (!looker.IsNpc && looker.PlayerFlags.HasFlag(PlrFlags.HolyLight))
                 return true;
             // The level bar sits above the blindness test, so such mobiles see even while blind.
-            if (looker.IsNpc && looker.Level > 70)
+            if (looker.IsNpc && looker.Level > Character.MortalMaxLevel)
                 return true;
             if (looker.IsAffectedBy(AffFlags.Blind))
                 return false;

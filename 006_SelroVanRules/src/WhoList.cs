@@ -26,7 +26,7 @@ namespace SelroVan.Rules
 
         /// <summary>A player above level 70: staff, who are on every kingdom's list.</summary>
         public static bool IsStaff(Character character)
-            => character != null && !character.IsNpc && character.Level > 70;
+            => character != null && !character.IsNpc && character.Level > Character.MortalMaxLevel;
 
         /// <summary>
         /// The staff label for a character's who line.

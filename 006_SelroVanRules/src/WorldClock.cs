@@ -25,7 +25,7 @@ namespace SelroVan.Rules
         /// <summary>
         /// Always kept within 0 to 23 by Advance and SetHour.
         /// </summary>
-        public static int Hour { get; private set; } = 7;
+        public static int Hour { get; private set; } = DaylightHour;
         public static Sunlight Sun => SunAt(Hour);
 
         /// <summary>Night is the direction: no sun.</summary>

@@ -139,13 +139,13 @@ namespace SelroVan.Rules.Ui
 
             // Food and drink containers leave the reason empty, so the row is enabled without the
             // edged or already-poisoned checks.
-            bool refused = item.Type == ItemType.Food
-                        || item.Type == ItemType.DrinkContainer;
+            bool foodOrDrink = item.Type == ItemType.Food
+                            || item.Type == ItemType.DrinkContainer;
             bool wrongTool = item.Type != ItemType.Weapon;
 
             // Checks run in order and the first failure becomes the reason; a non-weapon is
             // refused before edge or poison are looked at.
-            string why = refused
+            string why = foodOrDrink
                 ? ""
                 : wrongTool
                     ? string.Format("You can't poison {0}.", item.ShortDescription)

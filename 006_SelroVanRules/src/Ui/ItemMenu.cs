@@ -271,14 +271,14 @@ namespace SelroVan.Rules.Ui
             if (!Furniture.Allows(item, Position.Sleeping)) return;
 
             // NoDrop also blocks sleeping on the item, with the same wording as Drop.
-            bool puckered = (item.EffectiveExtraFlags & ItemExtraFlags.NoDrop) != 0;
+            bool pinned   = (item.EffectiveExtraFlags & ItemExtraFlags.NoDrop) != 0;
             bool bedded   = who.Position == Position.Sleeping;
 
             rows.Add(new ItemMenuEntry
             {
                 Action = ItemAction.Bed, Label = BedLabel,
-                Enabled = !puckered && !bedded,
-                Reason  = puckered ? "You can't let go of it."
+                Enabled = !pinned && !bedded,
+                Reason  = pinned   ? "You can't let go of it."
                         : bedded   ? "You are already sleeping." : "",
             });
         }

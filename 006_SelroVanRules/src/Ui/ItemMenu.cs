@@ -116,10 +116,10 @@ namespace SelroVan.Rules.Ui
                       && !string.Equals(item.LiquidName, "water",
                                         System.StringComparison.OrdinalIgnoreCase);
             // For example an amount of 10 against a capacity of 10 is full and refused.
-            bool alreadyWet = item.LiquidAmount >= item.Template.LiquidCapacity;
+            bool alreadyFull = item.LiquidAmount >= item.Template.LiquidCapacity;
 
             string why = mixed ? "It contains some other liquid."
-                               : alreadyWet ? "It is already full of water." : "";
+                               : alreadyFull ? "It is already full of water." : "";
 
             rows.Add(new ItemMenuEntry
             {

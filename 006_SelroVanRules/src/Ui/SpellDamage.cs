@@ -29,7 +29,7 @@ namespace SelroVan.Rules.Ui
         /// <summary>
         /// The low and high end of the roll, before the soft cap.
         /// </summary>
-        private static (int number, int size)? Rolls(string? skillName, int level)
+        private static (int low, int high)? Rolls(string? skillName, int level)
         {
             // A negative level gives no roll, so a negative level is never used in the dice sums
             // below.
@@ -93,8 +93,7 @@ namespace SelroVan.Rules.Ui
         {
             var roll = Rolls(skillName, level);
             if (roll == null) return null;
-            // As in Offset, the fields named number and size hold the low and high ends.
-            return random.Range(roll.Value.number, roll.Value.size);
+            return random.Range(roll.Value.low, roll.Value.high);
         }
 
         /// <summary>Whether the spell has a roll the panel can print.</summary>
@@ -107,9 +106,9 @@ namespace SelroVan.Rules.Ui
             => number <= 0 || size <= 0 ? (0, 0) : (number, number * size);
 
         /// <summary>
-        /// The tuple fields are named number and size, but here they hold the low and high ends.
+        /// Both ends of the range moved by the same amount.
         /// </summary>
-        private static (int, int) Offset((int number, int size) roll, int by)
-            => (roll.number + by, roll.size + by);
+        private static (int, int) Offset((int low, int high) roll, int by)
+            => (roll.low + by, roll.high + by);
     }
 }

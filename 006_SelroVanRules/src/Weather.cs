@@ -120,9 +120,9 @@ public static class Weather
     public static string? Update(int month, IRandomSource random)
     {
         // Months 9 to 12 pull the pressure towards 985; every other month pulls it towards 1015.
-        bool spring = month >= 9 && month <= 12;
+        bool lateYear = month >= 9 && month <= 12;
 
-        int diff = spring
+        int diff = lateYear
             ? (Pressure > 985 ? -2 : 2)
             : (Pressure > 1015 ? -2 : 2);
 

@@ -47,16 +47,16 @@ namespace SelroVan.Game
         /// </summary>
         public static Rect BoxOf(int cx, int cy)
         {
-            int min = cx * Chunk;
-            int min2 = cy * Chunk;
-            int max = min + Chunk;
-            int max2 = min2 + Chunk;
+            int minX = cx * Chunk;
+            int minY = cy * Chunk;
+            int maxX = minX + Chunk;
+            int maxY = minY + Chunk;
             // The projected corners of chunk (0,0) are (0,0), (12,6), (-12,6) and (0,12).
             Vector2 a = new Vector2(float.MaxValue, float.MaxValue);
             Vector2 b = new Vector2(float.MinValue, float.MinValue);
             foreach (Vector2 corner in new[] {
-                new Vector2(min, min2), new Vector2(max, min2),
-                new Vector2(min, max2), new Vector2(max, max2) })
+                new Vector2(minX, minY), new Vector2(maxX, minY),
+                new Vector2(minX, maxY), new Vector2(maxX, maxY) })
             {
                 Vector2 p = IsoView.Project(corner);
                 a = Vector2.Min(a, p);

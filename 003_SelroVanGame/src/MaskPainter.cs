@@ -204,14 +204,14 @@ namespace SelroVan.Game
         [Server]
         private static PaintedTile TileAt(int x, int y)
         {
-            bool twl = IsFloor(x, y), twr = IsFloor(x + 1, y), tbl = IsFloor(x, y + 1), tbr = IsFloor(x + 1, y + 1);
+            bool sw = IsFloor(x, y), se = IsFloor(x + 1, y), nw = IsFloor(x, y + 1), ne = IsFloor(x + 1, y + 1);
 
             // No floor around it and no room at its corners: the tile is cleared.
-            if (!twl && !twr && !tbl && !tbr && !InAnyRoom(x, y) && !InAnyRoom(x + 1, y + 1))
+            if (!sw && !se && !nw && !ne && !InAnyRoom(x, y) && !InAnyRoom(x + 1, y + 1))
                 return new PaintedTile { X = x, Y = y, Key = "" };
 
             string set = TileLibrary.SetFor(SectorFor(x, y));
-            string key = TileLibrary.KeyFor(set, tbl, tbr, twl, twr);
+            string key = TileLibrary.KeyFor(set, nw, ne, sw, se);
             return new PaintedTile { X = x, Y = y, Key = key };
         }
 

@@ -96,7 +96,7 @@ namespace SelroVan.Game
 			var p = piece.transform.position;
 			// Read a little below the piece's position, the offset it was
 			// stamped at, so a piece files to the cell it was stamped for.
-			var cell = IsoView.Unproject(new Vector2(p.x, p.y - 0.2f));
+			var cell = IsoView.Unproject(new Vector2(p.x, p.y - IsoView.WallBias));
 			var cxy = IsoWallFade.Key(Mathf.FloorToInt(cell.x), Mathf.FloorToInt(cell.y));
 			if (!byCell.TryGetValue(cxy, out var list))
 				byCell[cxy] = list = new List<GameObject>(3);
@@ -140,7 +140,7 @@ namespace SelroVan.Game
 				}
 
 				var center = IsoView.Project(new Vector2(p.X + 0.5f, p.Y + 0.5f));
-				var at = new Vector3(center.x, center.y + 0.2f, 0f);
+				var at = new Vector3(center.x, center.y + IsoView.WallBias, 0f);
 				var parent = ChunkFor(p.X, p.Y);
 				var row = PiecesOf((IsoKit)p.Row);
 				var column = PiecesOf((IsoKit)p.Column);

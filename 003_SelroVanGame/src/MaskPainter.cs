@@ -154,7 +154,7 @@ namespace SelroVan.Game
         private static IsoWallPiece[] WallsAround(int cellX, int cellY)
         {
             // The kits are solved over a window twice the reach on each side.
-            int reach = 4;
+            int reach = WallReach;
             // The solver's window starts twice the reach before the cell on each axis and spans 4
             // * reach + 1 corners, so with a reach of 4 it covers 17 by 17 from cellX - 8 and
             // cellY - 8. That leaves a margin of four corners beyond every piece that is read, so

@@ -928,7 +928,7 @@ namespace SelroVan.Game
                 return;
             // A worn item is taken off first; -1 stands for worn nowhere.
             if (item.IsWorn)
-                item.WornAt = (WearLocation)(-1);
+                item.WornAt = WearLocation.None;
             // When the item was not in the pack it is assumed to lie on the ground.
             if (self.Inventory.Remove(item))
                 return;
@@ -944,7 +944,7 @@ namespace SelroVan.Game
             if (item == null)
                 return;
             if (item.IsWorn)
-                item.WornAt = (WearLocation)(-1);
+                item.WornAt = WearLocation.None;
             // Without a holder, or when the holder's pack does not have it, the item is taken off
             // the ground instead.
             if (holder != null && holder.Inventory.Remove(item))

@@ -29,7 +29,7 @@ namespace SelroVan.Game
             // so the division below never sees a zero screen.
             if (!phone || screenWidth <= 0 || screenHeight <= 0)
             {
-                return (960, 540);
+                return (PixelScale.ReferenceWidth, PixelScale.ReferenceHeight);
             }
 
             int scale = PixelScale.For(screenWidth, screenHeight);

@@ -336,7 +336,7 @@ namespace SelroVan.Game
                 return;
             }
             // Any fourth word at all counts as lethal; its content is not read.
-            bool roll = lethalText.Length > 0;
+            bool lethal = lethalText.Length > 0;
 
             if (string.Equals(who, "all", StringComparison.OrdinalIgnoreCase))
             {
@@ -344,12 +344,12 @@ namespace SelroVan.Game
                 // room while it is being walked.
                 foreach (Character c in new List<Character>(Here(self)))
                     if (c != self)
-                        Hurt(c, low, high, roll);
+                        Hurt(c, low, high, lethal);
                 return;
             }
             Character victim = InRoom(self, who);
             if (victim != null)
-                Hurt(victim, low, high, roll);
+                Hurt(victim, low, high, lethal);
         }
 
         /// <summary>

@@ -322,9 +322,9 @@ namespace SelroVan.Game
             PropsFile props;
             try
             {
-                // Revision 7 is the same one Revert reads the files with.
+                // The room size is the same one Revert reads the files with.
                 props = File.Exists(path)
-                    ? PropsReader.Read(File.ReadAllText(path), Path.GetFileName(path), 7)
+                    ? PropsReader.Read(File.ReadAllText(path), Path.GetFileName(path), WorldRooms.RoomCells)
                     : new PropsFile { AreaFileName = areaFileName, FormatVersion = 1 };
             }
             catch (System.Exception e)
@@ -433,7 +433,7 @@ namespace SelroVan.Game
             {
                 try
                 {
-                    WorldRooms.AddProps(PropsReader.Read(File.ReadAllText(file), Path.GetFileName(file), 7));
+                    WorldRooms.AddProps(PropsReader.Read(File.ReadAllText(file), Path.GetFileName(file), WorldRooms.RoomCells));
                 }
                 catch (System.Exception e)
                 {

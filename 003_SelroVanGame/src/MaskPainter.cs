@@ -96,7 +96,7 @@ namespace SelroVan.Game
             if (!WorldRooms.TryCellIn(roomId, worldX, worldY, out int cellX, out int cellY))
             { why = "That room has no corner on record."; return false; }
 
-            int maskWidth = 7;
+            int maskWidth = WorldRooms.RoomCells;
             // The cell indices must lie in 0 to 6 on both axes, matching the mask width of 7.
             if (cellX < 0 || cellY < 0 || cellX >= maskWidth || cellY >= maskWidth)
             { why = "That cell is outside the room."; return false; }
@@ -338,7 +338,7 @@ namespace SelroVan.Game
             {
                 // One bad file is logged and skipped, so the rest still load. Its mask has already
                 // been cleared above and stays empty.
-                try { WorldRooms.AddProps(PropsReader.Read(File.ReadAllText(path), Path.GetFileName(path), 7)); }
+                try { WorldRooms.AddProps(PropsReader.Read(File.ReadAllText(path), Path.GetFileName(path), WorldRooms.RoomCells)); }
                 catch (System.Exception caught) { Debug.LogWarning($"[SelroVan][world] mask revert: {Path.GetFileName(path)}: {caught.Message}"); }
             }
 

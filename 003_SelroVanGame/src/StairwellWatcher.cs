@@ -60,7 +60,7 @@ namespace SelroVan.Game
             if (prefab == null) return 0;
             // The room size in tiles passed to every Portals call; Update uses the same value, so
             // markers and crossings agree.
-            var size = 7;
+            var size = WorldRooms.RoomCells;
             var placed = 0;
             // Copied first so the room collection can change while markers spawn.
             foreach (var vnum in new System.Collections.Generic.List<int>(WorldRooms.DescribedRooms))
@@ -105,7 +105,7 @@ namespace SelroVan.Game
             if (!NetworkServer.active) { placed = false; return; }
             // The markers go down on the first frame the server runs, as the scenery does.
             if (!placed) { placed = true; PlaceMarkers(); }
-            var size = 7;
+            var size = WorldRooms.RoomCells;
             // Copied because teleporting inside Take can change the registry while it is walked.
             foreach (var view in new System.Collections.Generic.List<CharacterView>(CharacterRegistry.All))
             {

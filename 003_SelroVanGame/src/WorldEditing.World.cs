@@ -208,8 +208,8 @@ namespace SelroVan.Game
             // Unlike scenery, which may stand outside any room, an object has to lie
             // inside one of its room's 7x7 cells.
             if (!SelroVan.Rules.Areas.WorldRooms.TryCellIn(vnum, x, y, out int cellX, out int cellY)
-                || cellX < 0 || cellY < 0 || cellX >= 7
-                || cellY >= 7)
+                || cellX < 0 || cellY < 0 || cellX >= SelroVan.Rules.Areas.WorldRooms.RoomCells
+                || cellY >= SelroVan.Rules.Areas.WorldRooms.RoomCells)
             {
                 Refuse("An object has to lie inside its room. Scenery may stand outside one; this cannot.");
                 return;

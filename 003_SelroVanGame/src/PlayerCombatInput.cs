@@ -57,7 +57,7 @@ namespace SelroVan.Game
             if (keyboard.spaceKey.wasPressedThisFrame)
                 CmdAttackTarget();
 
-            // A stand-in until skill slots exist (Pass 3). One key per skill is what
+            // A stand-in until skill slots exist. One key per skill is what
             // the design wants anyway: "no middle-of-the-screen ability bar".
             if (keyboard.qKey.wasPressedThisFrame)
                 CmdDisengage();
@@ -108,7 +108,7 @@ namespace SelroVan.Game
                 return;
             }
 
-            // Out of reach: travel to it, and strike on arrival — Pass 1's "follow the
+            // Out of reach: travel to it, and strike on arrival — "follow the
             // click, then begin combat". This is server-side, so NPCs walk to you the
             // same way you walk to them. The goal is the target's transform, so the
             // chase is live: a target that keeps moving is followed, not walked to the
@@ -250,12 +250,12 @@ namespace SelroVan.Game
         }
 
         /// <summary>
-        /// Select a target — Pass 3.3. Only the state is set here, no attack: select,
+        /// Select a target. Only the state is set here, no attack: select,
         /// then SPACE attacks that selection. One key per verb, per the design.
         ///
         /// The step runs on the server, which knows who has what and where. Asking for
-        /// "the nearest enemy" here would be the client deciding combat state (the thing
-        /// Pass 0 outlawed) — it can only say what it pointed at. `candidate` is the
+        /// "the nearest enemy" here would be the client deciding combat state (which only
+        /// the server does) — it can only say what it pointed at. `candidate` is the
         /// NetworkIdentity of a CharacterView, or null for "no target".
         /// </summary>
         [Command]
@@ -281,7 +281,7 @@ namespace SelroVan.Game
         [Command]
         private void CmdDisengage()
         {
-            // A stand-in for the disengage skill until the toolbar exists (Pass 3).
+            // A stand-in for the disengage skill until the toolbar exists.
             // Fighting → slip away. Not fighting → the short safety shuffle, as before.
             if (view == null || view.Character == null) return;
             var character = view.Character;
@@ -291,7 +291,7 @@ namespace SelroVan.Game
             {
                 // 3s, not the design's 5 — walking away from a fight is not the
                 // same as a rogue's dedicated disengage skill, and 5s felt like half
-                // the fight. Pass 3 gives disengage its own number.
+                // the fight.
                 SelroVan.Rules.Combat.CombatState.Flee(character, 3f);
                 // Fleeing changes combat state on the server, so the projection is pushed at once
                 // rather than waiting for the next update.

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace SelroVan.Game
 {
     /// <summary>
-    /// Screenshot-on-cue (Pass 0.7, WORKFLOW.md) as a Unity component rather than the
+    /// Screenshot-on-cue as a Unity component rather than the
     /// `-selrovanScreenshot` command line, so it works even when no launcher is running to
     /// add that flag — and a component already knows its own scene.
     ///

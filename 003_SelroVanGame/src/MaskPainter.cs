@@ -159,11 +159,11 @@ namespace SelroVan.Game
             // * reach + 1 corners, so with a reach of 4 it covers 17 by 17 from cellX - 8 and
             // cellY - 8. That leaves a margin of four corners beyond every piece that is read, so
             // each piece is worked out with its neighbours in view.
-            int first = cellX - 2 * reach, last = cellY - 2 * reach;
+            int left = cellX - 2 * reach, bottom = cellY - 2 * reach;
             int window = 4 * reach + 1;
 
-            IsoWallSolver solver = new IsoWallSolver(KindAt, first, last, window, window);
-            IsoWallKits kits = new IsoWallKits(KindAt, RoomSectorAt, first, last, window, window, solver);
+            IsoWallSolver solver = new IsoWallSolver(KindAt, left, bottom, window, window);
+            IsoWallKits kits = new IsoWallKits(KindAt, RoomSectorAt, left, bottom, window, window, solver);
 
             List<IsoWallPiece> pieces = new List<IsoWallPiece>((2 * reach + 1) * (2 * reach + 1));
             // This takes every corner within reach on both axes, 9 by 9 = 81 pieces for a reach of

@@ -62,35 +62,35 @@ namespace SelroVan.Game
 				// Each round writes into copies and reads the previous state, so a kit spreads
 				// exactly one cell per round whatever order the cells are walked in.
 				var nextRows = (IsoKit[])row.Clone();
-				var columns = (IsoKit[])column.Clone();
+				var nextColumns = (IsoKit[])column.Clone();
 				for (var dy = 0; dy < height; dy++)
 					for (var dx = 0; dx < width; dx++)
 					{
 						var x = x0 + dx;
 						var y = y0 + dy;
 						var (stands, lies) = solver.FacesAt(x, y);
-						var (isRow, isColumn) = solver.BaseAt(x, y);
+						var (baseRow, baseColumn) = solver.BaseAt(x, y);
 						var at = dy * width + dx;
 						// Base segments are skipped so a picked kit is never overwritten; only
 						// extension segments still at none are filled.
-						if (stands && !isRow && row[at] == IsoKit.None)
+						if (stands && !baseRow && row[at] == IsoKit.None)
 						{
 							// A row segment runs into the corners of its own cell and of the cell
 							// west of it, and excludes its own slot so it cannot adopt itself.
 							nextRows[at] = Max(ArmsAt(x - 1, y, at), ArmsAt(x, y, at));
 							moved |= nextRows[at] != IsoKit.None;
 						}
-						if (lies && !isColumn && column[at] == IsoKit.None)
+						if (lies && !baseColumn && column[at] == IsoKit.None)
 						{
-							columns[at] = Max(ArmsAt(x, y - 1, exceptColumnAt: at),
+							nextColumns[at] = Max(ArmsAt(x, y - 1, exceptColumnAt: at),
 								ArmsAt(x, y, exceptColumnAt: at));
-							moved |= columns[at] != IsoKit.None;
+							moved |= nextColumns[at] != IsoKit.None;
 						}
 					}
 				// Copied back only after the whole grid is walked, so this round's fills do not
 				// feed each other within the round.
 				Array.Copy(nextRows, row, n);
-				Array.Copy(columns, column, n);
+				Array.Copy(nextColumns, column, n);
 				if (!moved)
 					break;
 			}

@@ -121,7 +121,7 @@ namespace SelroVan.Game
         private void Look(CharacterView view, Character self, int size)
         {
             // -1 stands for no door, including standing outside every room.
-            var now = -1;
+            var now = Portals.None;
             var room = 0;
             if (WorldRooms.TryRoomAt(self.X, self.Y, out room))
                 now = Portals.Under(room, self.X, self.Y, size, Footprint.RadiusOf(self));

@@ -605,7 +605,7 @@ namespace SelroVan.Net
             var worn = new List<EquipmentSlotRow>();
             // Wear slots are walked as the integers 0 to 19. An empty slot is skipped, so the list
             // holds only what is actually worn.
-            for (int slot = 0; slot < 20; slot++)
+            for (int slot = 0; slot < Carrying.MaxWear; slot++)
             {
                 Item item = c.WornAt((WearLocation)slot);
                 if (item == null) continue;
@@ -967,7 +967,7 @@ namespace SelroVan.Net
             var slot = (WearLocation)message.Slot;
             // An out-of-range slot is caught before the cast value is used, and gets the same
             // wording as a missing item.
-            List<string> said = message.Slot >= 0 && message.Slot < 20
+            List<string> said = message.Slot >= 0 && message.Slot < Carrying.MaxWear
                 ? ItemVerbs.RemoveItem(c, c.WornAt(slot))
                 : new List<string> { "You do not have that item." };
 

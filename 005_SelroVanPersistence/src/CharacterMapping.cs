@@ -99,7 +99,7 @@ namespace SelroVan.Persistence
             {
                 // Only wear slots 0 to 19 are accepted, the same range ToRecord walks. Rows
                 // outside it are skipped and are not kept as unresolved.
-                if (row.Slot < 0 || row.Slot >= 20) { continue; }
+                if (row.Slot < 0 || row.Slot >= Carrying.MaxWear) { continue; }
 
                 Item item = ResolveItem(row);
                 if (item == null) { c.UnresolvedItems.Add(new UnresolvedItem(row.Vnum, row.Name)); continue; }
@@ -299,7 +299,7 @@ namespace SelroVan.Persistence
             // Row slots form one counter shared by worn contents, inventory and their nested
             // contents, so every inventory row slot is unique within a save.
             int next = 0;
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Carrying.MaxWear; i++)
             {
                 Item item = c.WornAt((WearLocation)i);
                 if (item == null) { continue; }

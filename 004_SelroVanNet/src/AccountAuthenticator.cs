@@ -98,11 +98,11 @@ namespace SelroVan.Net
             }
             // Both sides must agree on protocol 1; the client encodes the same number in
             // OnClientAuthenticate. Changing one without the other turns every client away.
-            if (clientProtocol != 1)
+            if (clientProtocol != SessionProtocol.Version)
             {
                 Reject(conn, UpgradeMessage(string.Format(
                     "Your game speaks version {0}; this server speaks {1}.",
-                    clientProtocol, 1)));
+                    clientProtocol, SessionProtocol.Version)));
                 return;
             }
 
@@ -250,7 +250,7 @@ namespace SelroVan.Net
                 Account = ClientAccount,
                 Password = ClientPassword,
                 ClientVersion = SelroVan.Rules.ClientVersionLine.Encode(
-                    1, Application.version)
+                    SessionProtocol.Version, Application.version)
             });
         }
 

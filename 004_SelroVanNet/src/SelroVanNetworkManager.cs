@@ -1193,8 +1193,8 @@ namespace SelroVan.Net
 
             // clamp before parsing: a line is at most 256 characters
             string line = message.Line ?? "";
-            if (line.Length > 256)
-                line = line.Substring(0, 256);
+            if (line.Length > CommandParsing.MaxInputLength)
+                line = line.Substring(0, CommandParsing.MaxInputLength);
 
             CommandDispatcher.Execute(c, line);
 

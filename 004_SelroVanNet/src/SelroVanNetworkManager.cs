@@ -1518,7 +1518,7 @@ namespace SelroVan.Net
             if (Time.time < nextRepopTime) return;
             // The next pass is set before the work, so a pass that throws still waits the full 100
             // seconds before the next one.
-            nextRepopTime = Time.time + 100f;
+            nextRepopTime = Time.time + Repopulator.SecondsPerAreaPulse;
 
             string dir = AreasDirectory();
             if (!Directory.Exists(dir)) return;

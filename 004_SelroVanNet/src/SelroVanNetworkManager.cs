@@ -764,9 +764,9 @@ namespace SelroVan.Net
 
             // one message, everything the attribute screen needs
             AttributeSheet s = AttributeSheet.For(c);
-            var to = new int[5];
+            var to = new int[Character.StatCount];
             // The five trainable caps are indexed by the Stat values 0 to 4.
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < Character.StatCount; i++)
                 to[i] = StatCaps.Trainable(c.RaceName, c.ClassName, (Stat)i, c.IsNpc, c.Level);
 
             conn.Send(new AttributeResponse

@@ -1296,7 +1296,7 @@ namespace SelroVan.Net
             }
 
             // a denied character (`deny`) cannot get back in; enforced here on the server
-            if ((record.PlayerFlags & 8388608) != 0)
+            if ((record.PlayerFlags & (int)SelroVan.Rules.Flags.PlrFlags.Deny) != 0)
             {
                 UnityEngine.Debug.Log("[SelroVan] Denied character '" + record.Name + "' was refused at character select.");
                 conn.Send(new CharacterSelectFailed { Message = "That character has been denied access." });

@@ -536,7 +536,7 @@ namespace SelroVan.Net
                 return;
             }
 
-            Character era = new Character
+            Character character = new Character
             {
                 Name = message.Name,
                 Account = account,
@@ -554,11 +554,11 @@ namespace SelroVan.Net
 
             // The starting state is applied before the outfit, so equipment goes onto a character
             // whose race and pools are already set.
-            ApplyStartingState(era);
-            Outfit.Equip(era, CharacterCreation.ResolveWeapon(message.Weapon), null);
+            ApplyStartingState(character);
+            Outfit.Equip(character, CharacterCreation.ResolveWeapon(message.Weapon), null);
             // NewRecord builds a fresh record. The creation path keeps no record around the way
             // `playing` does for a spawned character.
-            Store.Characters.Save(CharacterMapping.NewRecord(era));
+            Store.Characters.Save(CharacterMapping.NewRecord(character));
 
             conn.Send(new CharacterCreateResponse { Success = true, Message = "" });
             // The roster is sent again after a success, so the client sees the new character

@@ -1536,17 +1536,17 @@ namespace SelroVan.Net
 
             foreach (CharacterView view in CharacterRegistry.All)
             {
-                Character cast = view == null ? null : view.Character;
+                Character character = view == null ? null : view.Character;
                 // Dead characters count neither as players nor toward the population.
-                if (cast == null || cast.IsDead) continue;
+                if (character == null || character.IsDead) continue;
 
-                if (!cast.IsNpc)
+                if (!character.IsNpc)
                 {
-                    players.Add(new ValueTuple<float, float>(cast.X, cast.Y));
+                    players.Add(new ValueTuple<float, float>(character.X, character.Y));
                 }
-                else if (cast.MobVnum > 0 && WorldRooms.TryRoomAt(cast.X, cast.Y, out int room))
+                else if (character.MobVnum > 0 && WorldRooms.TryRoomAt(character.X, character.Y, out int room))
                 {
-                    population.Add(cast.MobVnum, room);
+                    population.Add(character.MobVnum, room);
                 }
             }
 

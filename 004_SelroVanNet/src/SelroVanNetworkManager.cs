@@ -676,17 +676,17 @@ namespace SelroVan.Net
             foreach (var row in WarReports.Ledger())
                 ledger.Add(new WarLedgerRow { Label = row.Label, Values = row.Values });
 
-            var peace = new List<WarLeaderRow>();
+            var leaders = new List<WarLeaderRow>();
             // The leaders come from the store, so a connected character's war points show as they
             // were last saved.
             foreach (TopPlayerEntry p in TopPlayersFromStore(WarWindowLimit))
-                peace.Add(new WarLeaderRow
+                leaders.Add(new WarLeaderRow
                 {
                     Rank = p.Rank, Name = p.Name, Race = p.Race, Kingdom = p.Kingdom.ToString(),
                     Level = p.Level, WarPoints = p.WarPoints
                 });
 
-            conn.Send(new WarResponse { KingdomNames = names, Ledger = ledger.ToArray(), Leaders = peace.ToArray() });
+            conn.Send(new WarResponse { KingdomNames = names, Ledger = ledger.ToArray(), Leaders = leaders.ToArray() });
         }
 
         /// <summary>Every window that has been moved, for this connection's account</summary>

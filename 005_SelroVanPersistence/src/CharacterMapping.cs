@@ -94,7 +94,7 @@ namespace SelroVan.Persistence
             }
 
             // Transfer the container identity as well as the item, after the location.
-            var byVnum = new Dictionary<int, Item>();
+            var bySlot = new Dictionary<int, Item>();
             foreach (var row in record.Equipment ?? new List<ItemSlotRow>())
             {
                 // Only wear slots 0 to 19 are accepted, the same range ToRecord walks. Rows
@@ -110,7 +110,7 @@ namespace SelroVan.Persistence
                 // Keyed at WornContainerBase plus the slot, so worn slot 3 is key 1003. The key
                 // space is shared with inventory row slots, which stay below 1000 as long as a
                 // save writes fewer than 1000 inventory rows.
-                byVnum[WornContainerBase + row.Slot] = item;
+                bySlot[WornContainerBase + row.Slot] = item;
             }
 
             // Inventory may come back out of order. Plant everything first, fix the
@@ -131,7 +131,7 @@ namespace SelroVan.Persistence
                     else { c.Inventory.Add(item); }
                     // When copies share a slot, the last copy overwrites the key, so contents that
                     // point at that slot go into that last copy.
-                    byVnum[row.Slot] = item;
+                    bySlot[row.Slot] = item;
                 }
             }
 
@@ -139,7 +139,7 @@ namespace SelroVan.Persistence
             {
                 // An item that would end up inside itself is treated like an item whose container
                 // is missing.
-                if (byVnum.TryGetValue(row.ContainerSlot, out Item container) && container != item)
+                if (bySlot.TryGetValue(row.ContainerSlot, out Item container) && container != item)
                 {
                     Containers.PutIn(item, container);
                 }

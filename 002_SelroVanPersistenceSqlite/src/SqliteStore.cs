@@ -457,8 +457,7 @@ namespace SelroVan.Persistence.Sqlite
 
             // last_insert_rowid belongs to the connection, so this id is right only while nothing
             // else inserts on the same connection between the two calls.
-            long id = connection.ExecuteScalar<long>("SELECT last_insert_rowid()");
-            return id;
+            return connection.ExecuteScalar<long>("SELECT last_insert_rowid()");
         }
 
         public IReadOnlyList<ReportRecord> Load()

@@ -185,7 +185,7 @@ namespace SelroVan.Net
         private void Accept(NetworkConnectionToClient conn, string accountName)
         {
             // Recorded before ServerAccept so that anything running on acceptance can already look
-            // the account up. Nothing in the shown code removes the entry on disconnect except
+            // the account up. Nothing here removes the entry on disconnect except
             // Forget, so callers must call it when a connection goes away.
             AccountByConnection[conn.connectionId] = accountName;
             conn.Send(new LoginResponse { Success = true, Message = "" });

@@ -22,8 +22,8 @@ namespace SelroVan.Net {
 		/// (Kingdom)(-1) maps to 0, kingdom 2 to 3.
 		/// </summary>
 		public Kingdom Kingdom {
-			get => KingdomPlusOne != 0 ? (Kingdom)(KingdomPlusOne - 1) : (Kingdom)(-1);
-			set => KingdomPlusOne = (value == (Kingdom)(-1)) ? 0 : ((int)value + 1);
+			get => KingdomPlusOne != 0 ? (Kingdom)(KingdomPlusOne - 1) : Kingdom.None;
+			set => KingdomPlusOne = (value == Kingdom.None) ? 0 : ((int)value + 1);
 		}
 	}
 }

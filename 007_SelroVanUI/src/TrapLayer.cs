@@ -110,12 +110,12 @@ namespace SelroVan.UI
         }
 
         /// <summary>
-        /// The argument is the mark's place in this frame's order; the mark at that place in the
+        /// The index is the mark's place in this frame's order; the mark at that place in the
         /// pool is reused, and a new one is spawned only when the pool is too short.
         /// </summary>
-        Mark Take(int _)
+        Mark Take(int index)
         {
-            if (_ < pool.Count) return pool[_];
+            if (index < pool.Count) return pool[index];
             return Spawn();
         }
 

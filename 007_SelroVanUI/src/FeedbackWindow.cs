@@ -169,7 +169,7 @@ namespace SelroVan.UI
             body.lineType = TMP_InputField.LineType.MultiLineNewline;
             // Caps what the input field accepts. Whether the text can be sent is still decided by
             // Feedback.CanSend.
-            body.characterLimit = 2000;
+            body.characterLimit = Feedback.MaxLength;
             if (body.textComponent != null)
             {
                 body.textComponent.textWrappingMode = TextWrappingModes.Normal;

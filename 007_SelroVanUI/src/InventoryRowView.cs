@@ -58,7 +58,7 @@ namespace SelroVan.UI
             var iconRect = UiFactory.Rect("Icon", rect);
             iconRect.anchorMin = iconRect.anchorMax = new Vector2(0f, 0.5f);
             iconRect.pivot = new Vector2(0f, 0.5f);
-            iconRect.sizeDelta = new Vector2(20f, 20f);
+            iconRect.sizeDelta = new Vector2(InventoryWindow.IconSize, InventoryWindow.IconSize);
             icon = UiFactory.Panel(iconRect, Color.white, null);
             icon.raycastTarget = false;
             icon.preserveAspect = true;
@@ -110,9 +110,9 @@ namespace SelroVan.UI
             gameObject.SetActive(true);
 
             // Indent by depth: a backpack inside a bag is two steps in.
-            float indent = row.Depth * 14f;
+            float indent = row.Depth * InventoryWindow.IndentWidth;
 
-            rect.anchoredPosition = new Vector2(18f, y);
+            rect.anchoredPosition = new Vector2(InventoryWindow.ContentInset, y);
             Move(twisty, indent);
             twisty.text = row.IsContainer ? (folded ? "+" : "-") : "";
             twisty.color = UiFactory.Quiet;
@@ -126,7 +126,7 @@ namespace SelroVan.UI
             // When an item has no art, the icon is made invisible rather than shown as a white
             // square.
             icon.color = sprite != null ? Color.white : UiFactory.Transparent;
-            Move(label, art + 20f + 4f);
+            Move(label, art + InventoryWindow.IconSize + 4f);
             label.text = row.Display;
             label.color = UiFactory.Ink;
             background.color = UiFactory.Transparent;
@@ -143,7 +143,7 @@ namespace SelroVan.UI
             canEquip = false;
 
             gameObject.SetActive(true);
-            rect.anchoredPosition = new Vector2(18f, y);
+            rect.anchoredPosition = new Vector2(InventoryWindow.ContentInset, y);
 
             twisty.text = "";
             icon.color = UiFactory.Transparent;

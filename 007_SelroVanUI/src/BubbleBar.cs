@@ -82,13 +82,13 @@ namespace SelroVan.UI
                 glyph.raycastTarget = false;
                 // A null glyph leaves the slot's bubble clickable with nothing drawn above it.
                 glyph.enabled = glyphs[i] != null;
-                var go = Place($"Bubble {i}", x, -Glyph / 2f, Bubble);
-                var image = go.gameObject.AddComponent<Image>();
+                var bubbleRect = Place($"Bubble {i}", x, -Glyph / 2f, Bubble);
+                var image = bubbleRect.gameObject.AddComponent<Image>();
                 image.sprite = empty;
                 // The bubble is what's clicked.
                 image.raycastTarget = true;
                 bubbles[i] = image;
-                var button = go.gameObject.AddComponent<Button>();
+                var button = bubbleRect.gameObject.AddComponent<Button>();
                 button.targetGraphic = image;
                 button.transition = Selectable.Transition.None;
             }

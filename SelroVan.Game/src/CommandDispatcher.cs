@@ -264,6 +264,10 @@ namespace SelroVan.Game
         static void Say(Character actor, PositionResult result)
         {
             Tell(actor, result.Actor);
+
+            // The posture is pushed out, so the body's own pose bar follows it at once.
+            var view = CharacterRegistry.ViewFor(actor);
+            if (view != null) view.PushProjection();
         }
 
         /// <summary>

@@ -166,9 +166,9 @@ namespace SelroVan.UI
             switch (position)
             {
                 case Position.Sleeping: return 0;   // SLEEP: off the feet
-                case Position.Resting: return 1;   // REST: low, but awake
-                case Position.Standing:
-                case Position.Sitting: return 2;   // STAND
+                case Position.Resting:
+                case Position.Sitting: return 1;   // REST: low, but awake
+                case Position.Standing: return 2;  // STAND
                 // Any other position leaves the pose bar with nothing selected.
                 default:               return -1;  // neither end
             }

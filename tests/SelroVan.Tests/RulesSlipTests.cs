@@ -3,6 +3,7 @@ using SelroVan.Rules;
 using SelroVan.Rules.Admin;
 using SelroVan.Rules.Areas;
 using SelroVan.Rules.Combat;
+using SelroVan.Rules.Commands;
 using SelroVan.Rules.Flags;
 using SelroVan.Rules.Items;
 using SelroVan.Rules.Npc;
@@ -48,6 +49,59 @@ namespace SelroVan.Tests
             ResetResult result = ResetRunner.RunAll(area, new SystemRandomSource(5), existing: existing);
 
             Assert.Equal(2, result.Mobiles.Count);
+        }
+
+        [Fact]
+        public void APAfterASkippedOFindsNoEarlierContainer()
+        {
+            AreaFile area = AreaReader.Read("#AREA\nbins.are~\nBins~\nTests~\n990300 990399\n\n"
+                + "#ROOMS\n#990300\nA store~\nShelves.\n~\n0 0 0\nS\n#990301\nA yard~\nMud.\n~\n0 0 0\nS\n#0\n\n"
+                + "#RESETS\nO 0 990310 1 990300\nO 0 990310 1 990301\nP 0 990311 1 0 1\nS\n\n#$\n", "bins.are");
+            WorldRooms.Register(area);
+            ItemCatalog.Register(new ItemTemplate { Vnum = 990310, Name = "chest", ShortDescription = "a chest", Type = ItemType.Container, Capacity = 50 });
+            ItemCatalog.Register(new ItemTemplate { Vnum = 990311, Name = "coin", ShortDescription = "a coin", Type = ItemType.Trash });
+
+            ResetResult result = ResetRunner.RunAll(area, new SystemRandomSource(5), onlyRooms: new HashSet<int> { 990300 });
+
+            Assert.Empty(Assert.Single(result.Objects).Item.Contents);
+        }
+
+        [Fact]
+        public void ARoomOfAMapBuiltLargerIsFoundAcrossItsWholeSquare()
+        {
+            AreaFile area = AreaReader.Read("#AREA\nwide.are~\nWide~\nTests~\n990400 990499\n\n"
+                + "#ROOMS\n#990400\nA hall~\nWide.\n~\n0 0 0\nS\n#0\n\n#$\n", "wide.are");
+            WorldRooms.Clear();
+            WorldRooms.Add(WorldMap.Build(area, RoomLayout.Build(area), 20));
+
+            Assert.True(WorldRooms.TryRoomAt(18f, 10f, out int vnum));
+            Assert.Equal(990400, vnum);
+        }
+
+        [Fact]
+        public void ADescriptionOfTildesAloneIsShownNotSet()
+        {
+            Character writer = new Character { Name = "Writer", Description = "Tall." };
+
+            Assert.Equal(new[] { DescriptionVerb.YourDescriptionIs, "Tall." }, DescriptionVerb.Describe(writer, "~~~"));
+        }
+
+        [Fact]
+        public void ACarriedCorpseSpillsWhatItsOverladenCarrierCannotTakeAtTheirFeet()
+        {
+            Ground.Clear();
+            Character carrier = new Character { Name = "Carrier", X = 3f, Y = 4f };
+            carrier.Inventory.Add(new Item(new ItemTemplate { Vnum = 990501, Name = "anvil", ShortDescription = "an anvil", Type = ItemType.Trash, Weight = 100000 }));
+            Item corpse = new Item(new ItemTemplate { Vnum = 990502, Name = "corpse", ShortDescription = "a corpse", Type = ItemType.CorpsePc }) { Timer = 1 };
+            Item ring = new Item(new ItemTemplate { Vnum = 990503, Name = "ring", ShortDescription = "a ring", Type = ItemType.Trash });
+            carrier.Inventory.Add(corpse);
+            Containers.PutIn(ring, corpse);
+
+            Decay.Tick(new[] { carrier });
+
+            GroundItem spilled = Assert.Single(Ground.All);
+            Assert.Same(ring, spilled.Item);
+            Assert.Equal((3f, 4f), (spilled.X, spilled.Y));
         }
 
         [Fact]

@@ -105,6 +105,21 @@ namespace SelroVan.Tests
         }
 
         [Fact]
+        public void FaerieFogRevealsARaceThatHidesByNature()
+        {
+            using GameRun run = Staff();
+            run.Type("/goto wolf");
+            Character wolf = Mobile(51002);
+            wolf.RaceAffects |= AffFlags.Invisible | AffFlags.Hide;
+            wolf.RecomputeAffectCache();
+            CombatService.Active.Random = new HighDice();
+
+            Cast(run, "faerie fog");
+
+            Assert.False(wolf.IsAffectedBy(AffFlags.Invisible | AffFlags.Hide));
+        }
+
+        [Fact]
         public void CreationSpellsMakeTheirItems()
         {
             using GameRun run = Staff();

@@ -79,6 +79,18 @@ namespace SelroVan.Tests
             Assert.NotEqual(before, ShownRing().anchoredPosition);
         }
 
+        [Fact]
+        public void APlayerWhoSitsIsShownRestingOnThePoseBar()
+        {
+            using var run = new GameRun(GameRun.Host);
+
+            run.Type("/sit");
+            run.Frames(3);
+
+            SelroVan.UI.BubbleBar pose = System.Array.Find(Object.FindObjectsByType<SelroVan.UI.BubbleBar>(FindObjectsSortMode.None), bar => bar.name == "Position Bar");
+            Assert.Equal(1, pose.Selected);
+        }
+
         private static RectTransform ShownRing()
         {
             Transform layer = Assert.Single(Object.FindObjectsByType<SelroVan.UI.TrapLayer>(FindObjectsSortMode.None)).transform;

@@ -14,7 +14,7 @@ namespace SelroVan.Rules.Areas
         /// <summary>
         /// Runs every reset, including objects and containers. Container
         /// contents go into the named container, or into the object that
-        /// was placed last.
+        /// the last O placed.
         /// </summary>
         /// <param name="existing">
         /// Mobiles that are already in the world, so a reset only tops a room
@@ -56,7 +56,7 @@ namespace SelroVan.Rules.Areas
         {
             // The last object that could hold things. A 'P' names the
             // container it goes into; where that is not found, the one
-            // most recently placed is used.
+            // the last O placed is used.
             Item lastContainer = null;
             // Zero is used as the room when no O has run yet; it only matters once lastContainer
             // is set.
@@ -169,6 +169,8 @@ namespace SelroVan.Rules.Areas
                     case 'O':
                         int itemVnum = reset.Arg1;
                         int objectRoom = reset.Arg3;
+                        // A skipped O leaves the P after it no container to fall back on.
+                        lastContainer = null;
 
                         if (onlyRooms != null && !onlyRooms.Contains(objectRoom)) break;
                         // Rooms with a player near get no fresh loose objects.
@@ -202,8 +204,8 @@ namespace SelroVan.Rules.Areas
                         // A count of zero or less means one.
                         int putLimit = reset.Arg4 > 0 ? reset.Arg4 : 1;
 
-                        // A named container placed this run wins; otherwise the last O placed is
-                        // used, whatever its vnum.
+                        // A named container placed this run wins; otherwise the object the last O
+                        // placed is used, whatever its vnum.
                         Item into = FindContainer(pendingObjects, intoVnum, out int intoRoom);
                         if (into == null)
                         {

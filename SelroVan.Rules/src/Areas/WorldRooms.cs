@@ -15,6 +15,9 @@ namespace SelroVan.Rules.Areas
     {
         private static readonly Dictionary<int, ValueTuple<float, float>> centres
             = new Dictionary<int, ValueTuple<float, float>>();
+        // The side of each room a map with its own room size added; every other room is
+        // DefaultRoomSize wide.
+        private static readonly Dictionary<int, int> sizes = new Dictionary<int, int>();
 
         /// <summary>How many rooms have a position.</summary>
         public static int Count
@@ -35,13 +38,11 @@ namespace SelroVan.Rules.Areas
         public static bool TryRoomAt(float x, float y, out int vnum)
         {
             vnum = 0;
-            // Half a room each way from the centre, using the default size whatever size the map
-            // was built with.
-            const float half = WorldMap.DefaultRoomSize * 0.5f;
-
             bool found = false;
             foreach (KeyValuePair<int, ValueTuple<float, float>> entry in centres)
             {
+                // Half a room each way from the centre, at the size the room's map was built with.
+                float half = (sizes.TryGetValue(entry.Key, out int size) ? size : WorldMap.DefaultRoomSize) * 0.5f;
                 if (Math.Abs(x - entry.Value.Item1) > half) continue;
                 if (Math.Abs(y - entry.Value.Item2) > half) continue;
                 // Keeps the lowest vnum among all matching rooms, so dictionary order does not
@@ -65,6 +66,7 @@ namespace SelroVan.Rules.Areas
 
                 // The centre stands at the middle of the cell.
                 centres[origin.Key] = (cell.Item1 + 0.5f, cell.Item2 + 0.5f);
+                sizes[origin.Key] = map.RoomSize;
             }
         }
 
@@ -95,6 +97,7 @@ namespace SelroVan.Rules.Areas
         public static void Clear()
         {
             centres.Clear();
+            sizes.Clear();
             described.Clear();
             origins.Clear();
             squares.Clear();
@@ -196,6 +199,7 @@ namespace SelroVan.Rules.Areas
                 float centreY = y * WorldMap.DefaultRoomSize + WorldMap.DefaultRoomSize * 0.5f;
                 squares[entry.Key] = (x, y);
                 centres[entry.Key] = (centreX, centreY);
+                sizes.Remove(entry.Key);
                 origins[entry.Key] = (centreX - RoomCells / 2, centreY - RoomCells / 2);
                 areaOf[entry.Key] = file;
             }

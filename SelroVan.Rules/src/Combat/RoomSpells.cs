@@ -139,7 +139,7 @@ namespace SelroVan.Rules.Combat
                 }
 
                 // Every affect carrying these bits is removed whole, along with any other
-                // modifiers on it.
+                // modifiers on it, and the bits go from the race's and the character's own sets.
                 StripFlag(target, AffFlags.Invisible);
                 StripFlag(target, AffFlags.Hide);
                 StripFlag(target, AffFlags.Sneak);
@@ -365,6 +365,8 @@ namespace SelroVan.Rules.Combat
                     who.Affects.RemoveAt(i);
                 }
             }
+            who.SelfAffects &= ~flag;
+            who.RaceAffects &= ~flag;
         }
 
         private static AddressedMessage To(Character who, string line)

@@ -20,13 +20,11 @@ namespace SelroVan.Rules.Commands
             List<string> lines = new List<string>();
             if (actor == null) { return lines; }
 
-            string text = (argument ?? "").Trim();
+            // Tildes are stripped from any new text before it is stored.
+            string text = (argument ?? "").Replace("~", "").Trim();
 
             if (text.Length > 0)
             {
-                // Tildes are stripped from any new text before it is stored.
-                text = text.Replace("~", "");
-
                 // A leading minus removes the last line; anything after the minus is ignored.
                 if (text[0] == '-')
                 {

@@ -133,7 +133,8 @@ namespace SelroVan.Rules.Items
 
         /// <summary>
         /// An item decays: a player's corpse spills its contents first — into the container it
-        /// was in, into the pack of the one who carried it, or onto the ground where it lay;
+        /// was in, into the pack of the one who carried it (or at their feet, what the pack cannot
+        /// take), or onto the ground where it lay;
         /// anything else loses its contents with it — and then it is gone: worn off, out of the
         /// pack, out of a container, or off the ground.
         /// </summary>
@@ -171,9 +172,11 @@ namespace SelroVan.Rules.Items
                 }
                 else if (carrier != null)
                 {
-                    // The return value is ignored, so a carrier who cannot take an item leaves it
-                    // out of both the corpse and the pack.
-                    Carrying.TryTake(carrier, inside);
+                    // What the carrier cannot take falls to the ground at their feet.
+                    if (!Carrying.TryTake(carrier, inside))
+                    {
+                        Ground.Put(inside, carrier.X, carrier.Y);
+                    }
                 }
                 else
                 {

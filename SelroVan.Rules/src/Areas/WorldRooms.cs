@@ -15,8 +15,8 @@ namespace SelroVan.Rules.Areas
     {
         private static readonly Dictionary<int, ValueTuple<float, float>> centres
             = new Dictionary<int, ValueTuple<float, float>>();
-        // The side of each room a map with its own room size added; every other room is
-        // DefaultRoomSize wide.
+        // The side of each room added from a map, at that map's room size; a room registered
+        // from its area is DefaultRoomSize wide.
         private static readonly Dictionary<int, int> sizes = new Dictionary<int, int>();
 
         /// <summary>How many rooms have a position.</summary>
